@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ButtonObject
+{
+	public GameObject ParentGameObject;
+	public string ID;
+}

@@ -1,0 +1,11 @@
+/*
+ * Pairs a floating text label with the time it has been shown.
+ */
+using UnityEngine;
+using CombatEnums;
+
+public class FloatingText
+{
+	public UISysFontLabel Label;
+	public float ElapsedTime;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HeroDataUI
+{
+    public HeroData HeroData;
+    public bool IsUnlocked;
+}

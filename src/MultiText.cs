@@ -1,0 +1,8 @@
+/*
+ * Declares a MonoBehaviour with no members, so attaching it adds no behaviour.
+ */
+using UnityEngine;
+
+public class MultiText : MonoBehaviour
+{
+}

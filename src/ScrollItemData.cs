@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ScrollItemData
+{
+	public string ItemId;
+	public GameObject ItemObject;
+}

@@ -1,0 +1,8 @@
+/*
+ * Declares an empty MonoBehaviour that adds no fields or behaviour.
+ */
+using UnityEngine;
+
+public class WorldMapWaypointButton : MonoBehaviour 
+{
+}
