@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using GarleNia.Localization;
-using GarleNia.Utility;
 using Ionic.Zlib;
 
 public class AnimationUtil : MonoBehaviour

@@ -165,7 +165,7 @@ public class AssetLoader : MonoBehaviour
 
         mBundleKeysBeingLoaded.Add(bundleKey);
 
-        Singleton<CacheManager>.Instance.LoadFileAsync(bundleKey);
+        Singleton<CacheManager>.Instance.LoadFileAsync(bundleKey, null, false, false);
 
         while (!Singleton<CacheManager>.Instance.IsFilePresentInLocalManifest(bundleKey))
         {

@@ -57,17 +57,6 @@ public enum ModelUpgradeType
 	None
 }
 
-public enum RuleProperty
-{
-    Hero,
-    Item,
-    Attack,
-    Stamina,
-    Health,
-    Accuracy,
-    None
-}
-
 public enum BattleType
 {
 	TitanBattle,

@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using JsonFx.Json;
-using AJavaTools;
+using static AJavaTools;
 
 public class CacheManager : Singleton<CacheManager>
 {

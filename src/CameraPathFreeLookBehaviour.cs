@@ -1,5 +1,4 @@
 using UnityEngine;
-using GarleNia.Common;
 
 public class CameraPathFreeLookBehaviour : ICameraBehaviour
 {

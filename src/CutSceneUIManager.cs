@@ -107,7 +107,7 @@ public class CutSceneUIManager : BasicUIManager
 		
 		if (mCutSceneUIPrefab != null)
 		{
-			GameObject newObj = Instantiate(mCutSceneUIPrefab) as GameObject;
+			GameObject newObj = GameObject.Instantiate(mCutSceneUIPrefab) as GameObject;
 
 			UIAnchor center = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 			newObj.transform.parent = center.transform;
@@ -134,7 +134,7 @@ public class CutSceneUIManager : BasicUIManager
 	{
 		if (mCutSceneUI != null)
 		{
-			Destroy(mCutSceneUI.gameObject);
+			GameObject.Destroy(mCutSceneUI.gameObject);
 			mCutSceneUI = null;
 		}
 	}

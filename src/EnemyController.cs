@@ -1076,7 +1076,7 @@ public class EnemyController : CharacterBase, IEnemyController
         this._currentHitPoints = this.mTotalHitPoints;
         this._playerStaminaDrain = this._enemyData.EnemyStats.StaminaData.PlayerStaminaReductionFactor;
         eMissionType missionType = Main.Instance.playerProfile.LabourManager.CurrentLabour.GetSelectedMission().CurrentMissionData.MissionType;
-        if (missionType == eMissionType.GenericMission || missionType == eMissionType.Endless)
+        if (missionType == eMissionType.GenericMission || missionType == eMissionType.FightingPit)
         {
             float totalAttackPower = Main.Instance.playerProfile.PlayerManager.CurrentPlayer.Config.Stats.TotalAttackPower;
             float recommendedValue = Main.Instance.playerProfile.LabourManager.CurrentBattleData.GetRecommendedValue(RuleProperty.Attack, 0);
@@ -1598,7 +1598,7 @@ public class EnemyController : CharacterBase, IEnemyController
         {
             enemyAttack.AttackPower += Singleton<HdContractFightEventDataManager>.Instance.GetCurrentDamageLevel();
         }
-        else if (missionType == eMissionType.GenericMission || missionType == eMissionType.Endless)
+        else if (missionType == eMissionType.GenericMission || missionType == eMissionType.FightingPit)
         {
             enemyAttack.AttackPower += this.GetDifficultyGainedAttackPower(enemyAttack.AttackPower);
         }

@@ -928,7 +928,7 @@ public class EnemyStateAttack : EnemyController.EnemyState
 						int requiredParryCount = Main.Instance.Settings.GetInt("tutorial_parry_success_count").Value;
 						if (Singleton<TutorialManager>.Instance.CurrentTutorial.ParryCount >= requiredParryCount)
 						{
-							CombatController.Instance.EnemyControllerWrapper.VerifyStageChange(overridePacingEnabled: true);
+							CombatController.Instance.EnemyControllerWrapper.VerifyStageChange(true);
 							forceVulnerable = false;
 						}
 					}
@@ -1006,9 +1006,9 @@ public class EnemyStateAttack : EnemyController.EnemyState
 			_fsm.SetState(_owner.StateVulnerable);
 			return _owner.StateVulnerable.Attacked(playerAttack);
 		}
-		if (_owner.PlayerController.NoGrazeEnabled)
+		if (((PlayerController)_owner.PlayerController).NoGrazeEnabled)
 		{
-			_owner.ReduceHitPoints(playerAttack.AttackPower, playerAttack.Type, useBossBuffer: false);
+			_owner.ReduceHitPoints(playerAttack.AttackPower, playerAttack.Type, false);
 			CombatController.Instance.UpdateComboStats(CombatController.Instance.CurrentComboData.ComboGainPercentageScratch);
 			string headAnim = string.Empty;
 			if (playerAttack.Direction == CombatEnums.Direction.Up || playerAttack.Direction == CombatEnums.Direction.UpLeft || playerAttack.Direction == CombatEnums.Direction.UpRight)
@@ -1050,7 +1050,7 @@ public class EnemyStateAttack : EnemyController.EnemyState
 		}
 		else
 		{
-			_owner.ReduceHitPoints(playerAttack.AttackPowerScratch, playerAttack.Type, useBossBuffer: false);
+			_owner.ReduceHitPoints(playerAttack.AttackPowerScratch, playerAttack.Type, false);
 			CombatController.Instance.UpdateComboStats(CombatController.Instance.CurrentComboData.ComboGainPercentageScratch);
 		}
 		return CombatEnums.AttackedResult.Scratch;

@@ -1,5 +1,4 @@
 using System;
-using HutongGames.PlayMaker;
 using UnityEngine;
 
 public class EnemyStateBlock : EnemyController.EnemyState

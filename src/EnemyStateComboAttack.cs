@@ -1,5 +1,4 @@
 using System;
-using HutongGames.PlayMaker;
 using UnityEngine;
 
 using Object = UnityEngine.Object;
@@ -40,7 +39,7 @@ public class EnemyStateComboAttack : EnemyController.EnemyState
 		this._owner.AnimationUtil.TimeScale = 1f;
 		
 		// Enemies that are not warriors show their bow and hide their default weapons
-		if (_owner.EnemyDataWrapper.Trait != EnemyData.eTrait.Warrior)
+		if (_owner.EnemyDataWrapper.Trait != CombatEnums.Trait.Melee)
 		{
 			_owner.EnemyModelSpawner.SetBowVisibility(true);
 			_owner.SetDefaultWeaponVisibility(false);
@@ -115,7 +114,7 @@ public class EnemyStateComboAttack : EnemyController.EnemyState
 	
 	public void CloseEnemyCombo()
 	{
-		if (_owner.EnemyDataWrapper.Trait != EnemyData.eTrait.Warrior)
+		if (_owner.EnemyDataWrapper.Trait != CombatEnums.Trait.Melee)
 		{
 			_owner.SetDefaultWeaponVisibility(true);
 			_owner.EffectsController.DestroyComboEffects();
@@ -206,7 +205,7 @@ public class EnemyStateComboAttack : EnemyController.EnemyState
 		mIsAnimPreparation = false;
 		mIsAnimExecution = true;
 		
-		if (_owner.EnemyDataWrapper.Trait == EnemyData.eTrait.Warrior)
+		if (_owner.EnemyDataWrapper.Trait == CombatEnums.Trait.Melee)
 		{
 			_owner.RightWeaponTrail.EnableEffect();
 			_owner.LeftWeaponTrail.EnableEffect();
@@ -219,7 +218,7 @@ public class EnemyStateComboAttack : EnemyController.EnemyState
 	{
 		mIsAnimExecution = false;
 		CombatController.Instance.OnComboMoveExecutionFinished();
-		if (_owner.EnemyDataWrapper.Trait == EnemyData.eTrait.Warrior)
+		if (_owner.EnemyDataWrapper.Trait == CombatEnums.Trait.Melee)
 		{
 			_owner.RightWeaponTrail.DisableEffect();
 			_owner.LeftWeaponTrail.DisableEffect();

@@ -1,5 +1,4 @@
 using System;
-using HutongGames.PlayMaker;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

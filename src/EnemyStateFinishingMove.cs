@@ -1,5 +1,4 @@
 using System;
-using HutongGames.PlayMaker;
 
 public class EnemyStateFinishingMove : EnemyController.EnemyState
 {

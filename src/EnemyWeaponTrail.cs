@@ -89,7 +89,7 @@ public class EnemyWeaponTrail : MonoBehaviour
 	 *----------------------------------------------*/
 	void LateUpdate () 
 	{
-		if( Singleton<HdPlatform>.Instance.DeviceGeneration == DeviceGeneration.Low )
+		if( Singleton<HdPlatform>.Instance.DeviceGeneration == eGeneration.Low )
 		{
 			return;
 		}

@@ -147,7 +147,7 @@ public class FightScene : GameMode
         mHud.CreateHUD();
         mHud.RootHUDTransform.gameObject.SetActive(true);
         mHud.SetHUDVisibility(false);
-        mHud.SetCinemaScopeVisibility(true);
+        mHud.SetCinemaScopeVisibility(true, false, null);
         Main.Instance.playerProfile.AchievementManager.SetDelegate();
 		Main.Instance.playerProfile.LeaderboardManager.SetDelegate();
         Main.Instance.playerProfile.ChallengeSystem.SetDelegate();

@@ -2,7 +2,7 @@
  * Pairs a floating text label with the time it has been shown.
  */
 using UnityEngine;
-using CombatEnums;
+using static CombatEnums;
 
 public class FloatingText
 {

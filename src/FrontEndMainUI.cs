@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AJavaTools;
+using static AJavaTools;
 using Zenmetor.Plugins.AInAppPurchase;
 using Zenmetor.Plugins.ASocial;
 

@@ -70,7 +70,7 @@ public class GamePlayUIManager : BasicUIManager
     public StorePanelUI InitializeInGameStorePanel()
     {
         GameObject storePanel = GameObject.Instantiate(Resources.Load("Core/Prefabs/Store/StorePanel")) as GameObject;
-        DontDestroyOnLoad(storePanel);
+        GameObject.DontDestroyOnLoad(storePanel);
 
         UIAnchor uiAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
         Utils.SetParent(storePanel.transform, uiAnchor.transform);
@@ -95,7 +95,7 @@ public class GamePlayUIManager : BasicUIManager
     public void InitializeFreeGoldPanel()
     {
         GameObject storePanel = GameObject.Instantiate(Resources.Load("Core/Prefabs/Store/FreeGoldPanel")) as GameObject;
-        DontDestroyOnLoad(storePanel);
+        GameObject.DontDestroyOnLoad(storePanel);
 
         UIAnchor uiAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
         Utils.SetParent(storePanel.transform, uiAnchor.transform);

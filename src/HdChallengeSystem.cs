@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using AJavaTools;
+using static AJavaTools;
 
 // Challenges logic
 public class HdChallengeSystem
@@ -471,31 +471,31 @@ public class HdChallengeSystem
                             case "WIN_BATTLES_USING_HERCULES":
                                 if ( _victory && _heros.Contains( "Hercules" ) )
                                 {
-                                    entry.GoogleCount += 1f;
+                                    entry.GoogleCount += 1;
                                 }
                                 break;
                             case "WIN_BATTLES_USING_TYDEUS":
                                 if ( _victory && _heros.Contains( "Tydeus" ) )
                                 {
-                                    entry.GoogleCount += 1f;
+                                    entry.GoogleCount += 1;
                                 }
                                 break;
                             case "WIN_BATTLES_USING_AMPHIARIUS":
                                 if ( _victory && _heros.Contains( "Amphiarius" ) )
                                 {
-                                    entry.GoogleCount += 1f;
+                                    entry.GoogleCount += 1;
                                 }
                                 break;
                             case "WIN_BATTLES_USING_ATALANTA":
                                 if ( _victory && _heros.Contains( "Atalanta" ) )
                                 {
-                                    entry.GoogleCount += 1f;
+                                    entry.GoogleCount += 1;
                                 }
                                 break;
                             case "WIN_BATTLES_USING_AUTOLYCUS":
                                 if ( _victory && _heros.Contains( "Autolycus" ) )
                                 {
-                                    entry.GoogleCount += 1f;
+                                    entry.GoogleCount += 1;
                                 }
                                 break;
                             default:

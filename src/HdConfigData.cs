@@ -16,7 +16,7 @@ public class HdConfigData
 
     public static int ScreenSleepTimeout { get { return -1; } }
 
-    public static string ServerURL { get { return "http://s3.amazonaws.com"; } }
+    public static string ServerURL { get { return Singleton<DebugSettings>.Instance.Settings.GetString("content_server_url").Value; } }
     public static string Bucket { get { return "example-bucket"; } }
     public static string StagingFolder { get { return "prod"; } }
 

@@ -4,7 +4,7 @@
  */
 using System.Xml;
 using System.Collections.Generic;
-using CombatEnums;
+using static CombatEnums;
 
 public class HdFinishingMoveDataManager : Singleton< HdFinishingMoveDataManager >
 {	

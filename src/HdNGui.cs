@@ -27,7 +27,7 @@ public class HdNGui : Singleton<HdNGui>
 		mScreenHeight = screenHeight;
 		
 		// Init must run after a UICamera exists in the scene; Camera and FadeInOut depend on it.
-		mCamera = FindObjectOfType( typeof( UICamera ) ) as UICamera;
+		mCamera = GameObject.FindObjectOfType( typeof( UICamera ) ) as UICamera;
 		
 		mScaleFactor = 1.0f;
 		

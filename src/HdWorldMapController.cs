@@ -131,7 +131,7 @@ public class HdWorldMapController
         }
 
         Labour currentLabour = lm.AllLabours[mShowingLabourIndex];
-        if (currentLabour.BundleDownloadedState == Labour.eDownloadState.Idle)
+        if (currentLabour.BundleDownloadedState == Labour.eDownloadState.NotStarted)
         {
             ShowPackageDownloadScreen(currentLabour);
             this.WorldMapPanelUI.EnableHeroSelectionButton = false;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GarleNia.Utility;
 
 public class HoverBehaviour : ICameraBehaviour
 {

@@ -10,7 +10,7 @@ public class InventoryItem
 		mUpgradeLevel = 0;
 	}
 	
-	public InventoryItem(ItemData itemData, int upgradeLevel, int amount)
+	public InventoryItem(ItemData itemData, int upgradeLevel, int amount = 1)
 	{
 		mItemData = itemData;
 		mUpgradeLevel = upgradeLevel;

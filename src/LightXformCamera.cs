@@ -2,7 +2,6 @@
  * On start, parents this object under the given camera with a fixed local rotation.
  */
 using UnityEngine;
-using MasterBuilder;
 
 public class LightXformCamera : MonoBehaviour
 {

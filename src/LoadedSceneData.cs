@@ -69,14 +69,14 @@ public class LoadedSceneData
             mPostProcessManager.enabled = true;
 
             //Disable Bloom and Dof on low generation devices
-            if (Singleton<HdPlatform>.Instance.DeviceGeneration == HdPlatform.eDeviceGeneration.LowGeneration)
+            if (Singleton<HdPlatform>.Instance.DeviceGeneration == eGeneration.Low)
             {
                 mPostProcessConfig.GetComponent<BloomPostEffectSettings>().enabled = false;
                 mPostProcessConfig.GetComponent<DepthOfFieldPostEffectSettings>().enabled = false;
             }
         }
 
-        if (Singleton<HdPlatform>.Instance.DeviceGeneration == HdPlatform.eDeviceGeneration.LowGeneration)
+        if (Singleton<HdPlatform>.Instance.DeviceGeneration == eGeneration.Low)
         {
             SetParticlesEnabled(false);
         }
@@ -198,7 +198,7 @@ public class LoadedSceneData
         {
             return;
         }
-        GameObject[] allObjects = mRootObject.GetAllChildrenRecursively();
+        GameObject[] allObjects = HdGameObjectUtils.GetAllChildrenRecursively(mRootObject).ToArray();
         foreach (GameObject go in allObjects)
         {
             if (go.particleSystem != null || go.particleEmitter != null)

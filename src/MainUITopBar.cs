@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.Plugins.ACrossPromo;
 using System.Collections;
 using System.Collections.Generic;
 

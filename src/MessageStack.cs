@@ -59,7 +59,7 @@ public class AddItemMessage : Message
 	
 	public override void Start ()
 	{
-		PlayerProfile playerProfile = Main.Instance.playerProfile;
+		PlayerClientProfile playerProfile = Main.Instance.playerProfile;
 		playerProfile.PlayerManager.PlayerSelectedInMenu.AttachItem(mItem, false);
 	}
 	
@@ -97,7 +97,7 @@ public class EquipItemMessage : Message
 	
 	public override void Start ()
 	{
-		PlayerProfile playerProfile = Main.Instance.playerProfile;
+		PlayerClientProfile playerProfile = Main.Instance.playerProfile;
 		playerProfile.PlayerManager.PlayerSelectedInMenu.EquipItem(mItem, true);
 	}
 	
@@ -137,7 +137,7 @@ public class RecreatePlayerMessage : Message
 	
 	public override void Start ()
 	{
-		PlayerProfile playerProfile = Main.Instance.playerProfile;
+		PlayerClientProfile playerProfile = Main.Instance.playerProfile;
 		
 		playerProfile.PlayerManager.PlayerSelectedInMenu.ResetPreviousArmorUpgrades();
 		if( mFromAttachSlots )

@@ -1,4 +1,3 @@
-using UI;
 using UnityEngine;
 
 public class PackageDownload_GUI : MonoBehaviour

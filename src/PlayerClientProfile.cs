@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Xml;
 using System.IO;
 
-using HeavenAndHell;
-using helpers.extensions;
 
 //Client Profile
 public class PlayerClientProfile
@@ -631,7 +629,7 @@ public class PlayerClientProfile
 
 			switch (ItemData.GetItemType(item))
 			{
-			case ItemData.ItemType.Character:
+			case ItemData.ItemType.Equippable:
 				if (mPlayerInventory.GetItemAmount(item) == 0)
 				{
 					return item;

@@ -1295,7 +1295,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
 
         if (_fsm.CurrentState == this.StateDodge)
         {
-            if (_fsm.CurrentState.IsDodgeActive(enemyAttack.AttackDir))
+            if (((PlayerController.State)_fsm.CurrentState).IsDodgeActive(enemyAttack.AttackDir))
             {
                 if (enemyAttack.PlayerCanDodge)
                 {
@@ -1364,7 +1364,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
             }
         }
 
-        if (_fsm.CurrentState.IsBlockActive())
+        if (((PlayerController.State)_fsm.CurrentState).IsBlockActive())
         {
             CombatController.Instance.CombatStats.UpdateMissionStat(CombatStatTracker.StatType.BlockAttempts, 1);
 
@@ -1378,7 +1378,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
                 if (ReduceStamina(staminaDrain))
                 {
                     result = CombatEnums.AttackedResult.Block;
-                    _fsm.CurrentState.Damage(enemyAttack);
+                    ((PlayerController.State)_fsm.CurrentState).Damage(enemyAttack);
                     CombatController.Instance.UpdateComboStats(CombatController.Instance.CurrentComboData.ComboGainPercentageBlock);
 
                     //block success
@@ -1407,7 +1407,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
                     Debug.Log(string.Format("Damage cal: {0} - {1} = {2} ", enemyAttack.AttackPower, attackPowerMitigated, enemyAttack.AttackPower - attackPowerMitigated));
                     enemyAttack.AttackPower = enemyAttack.AttackPower - attackPowerMitigated;
 
-                    _fsm.CurrentState.InterruptState();
+                    ((PlayerController.State)_fsm.CurrentState).InterruptState();
                 }
 
                 if (IsLowOnStamina())
@@ -1421,7 +1421,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
 
                     if (_fsm.CurrentState == StateBlock)
                     {
-                        _fsm.CurrentState.InterruptState();
+                        ((PlayerController.State)_fsm.CurrentState).InterruptState();
                     }
                 }
             }
@@ -1474,7 +1474,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
     {
         if (IsAble() && _fsm.CurrentState == StateAttack)
         {
-            _fsm.CurrentState.StartParry();
+            ((PlayerController.State)_fsm.CurrentState).StartParry();
         }
     }
 
@@ -1484,7 +1484,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
         {
             if (_fsm.CurrentState == StateBlock || _fsm.CurrentState == StateDodge)
             {
-                _fsm.CurrentState.InterruptState();
+                ((PlayerController.State)_fsm.CurrentState).InterruptState();
             }
 
             _queueCinematics = true;
@@ -1578,7 +1578,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
 
     public void CloseComboAttack(bool isEnemyDead)
     {
-        _fsm.CurrentState.CloseComboAttack(isEnemyDead);
+        ((PlayerController.State)_fsm.CurrentState).CloseComboAttack(isEnemyDead);
         mGestureController.CheckForPatterns = false;
         CanHandleGesture = true;
         mIsAutoCombo = false;
@@ -1623,9 +1623,9 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
         
             if (_canHandleBlock && IsAble())
             {
-                if (_fsm.CurrentState != StateBlock && pressed && _fsm.CurrentState.IsBlockable())
+                if (_fsm.CurrentState != StateBlock && pressed && ((PlayerController.State)_fsm.CurrentState).IsBlockable())
                 {
-                    _fsm.CurrentState.InterruptState();
+                    ((PlayerController.State)_fsm.CurrentState).InterruptState();
                 }
 
                 if (CanBlock())
@@ -1642,7 +1642,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
                             EventHandleBlock(pressed);
                         }
 
-                        _fsm.CurrentState.Block(pressed);
+                        ((PlayerController.State)_fsm.CurrentState).Block(pressed);
                     }
                 }
                 else if (_staminaDepleted && _shouldPlayStaminaOutClickSound)
@@ -1681,7 +1681,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
                                 EventHandleDodge(dodgeDirection, pressed);
                             }
 
-                            _fsm.CurrentState.Dodge(dodgeDirection, pressed);
+                            ((PlayerController.State)_fsm.CurrentState).Dodge(dodgeDirection, pressed);
                         }
                     }
                 }
@@ -1781,9 +1781,9 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
                             EventHandleGesture(data.direction);
                         }
 
-                        _fsm.CurrentState.Attack(ref data);
+                        ((PlayerController.State)_fsm.CurrentState).Attack(ref data);
                     }
-                    else if (_canQueueAttack && !EnemyController.IsOpenForPlayerCombo && _fsm.CurrentState.CanQueueAttack())
+                    else if (_canQueueAttack && !EnemyController.IsOpenForPlayerCombo && ((PlayerController.State)_fsm.CurrentState).CanQueueAttack())
                     {
                         _nextAttack = data;
                     }
@@ -2101,7 +2101,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
                     _fsm.SetState(StateDamage);
                 }
 
-                _fsm.CurrentState.Damage(enemyAttack);
+                ((PlayerController.State)_fsm.CurrentState).Damage(enemyAttack);
             }
 
             EffectsController.Damage(enemyAttack.AttackDir);
@@ -2312,7 +2312,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
         {
             _queueCinematics = false;
             _fsm.SetState(StateIdle);
-            _fsm.CurrentState.ForceIdleAnim();
+            ((PlayerController.State)_fsm.CurrentState).ForceIdleAnim();
         }
     }
 
@@ -2392,16 +2392,16 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
             {
                 if (_fsm.CurrentState == StateAttack)
                 {
-                    return _fsm.CurrentState.CanOverride();
+                    return ((PlayerController.State)_fsm.CurrentState).CanOverride();
                 }
 
                 return true;
             }
         }
 
-        if (_fsm.CurrentState == StateDodge && _fsm.CurrentState.CanOverride())
+        if (_fsm.CurrentState == StateDodge && ((PlayerController.State)_fsm.CurrentState).CanOverride())
         {
-            _fsm.CurrentState.InterruptState();
+            ((PlayerController.State)_fsm.CurrentState).InterruptState();
         }
 
         return false;
@@ -2437,7 +2437,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
                 {
                     if (_fsm.CurrentState != null)
                     {
-                        _fsm.CurrentState.FinishCinematics();
+                        ((PlayerController.State)_fsm.CurrentState).FinishCinematics();
                     }
                 }
             }
@@ -2447,7 +2447,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
 
                 if (_fsm.CurrentState != null)
                 {
-                    _fsm.CurrentState.FinishCinematics();
+                    ((PlayerController.State)_fsm.CurrentState).FinishCinematics();
                 }
             }
         }

@@ -115,7 +115,7 @@ public class PlayerInfoData
 
     public bool IsEquipped(ItemData item)
     {
-        if (ItemData.GetItemType(item) == ItemType.TYPE_EQUIPPABLE) 
+        if (ItemData.GetItemType(item) == ItemData.ItemType.Equippable) 
         {
             ItemEquippable itemEquip = (ItemEquippable)item;
             switch (ItemEquippable.GetEquipType(itemEquip))
@@ -231,7 +231,7 @@ public class PlayerInfoData
                     mTempPlayerConfig.Visual.HelmetId = itemEquip.ObjectID;
                     for (int i = 0; i < itemEquip.AssetInfo.Count; ++i)
                     {
-                        if (itemEquip.AssetInfo[i].Type == BaseItem.AssetType.ItemModelBase)
+                        if (itemEquip.AssetInfo[i].Type == ItemEquippable.EquipType.Armor)
                         {
                             mTempPlayerConfig.Visual.ModelBody = itemEquip.AssetInfo[i].Paths[0];
                         }
@@ -242,9 +242,9 @@ public class PlayerInfoData
                     {
                         ItemVisualUpgrade upgrade = visual.GetUpgrade(i);
                         string itemPath = upgrade.GetObjectPath(mTempPlayerConfig.Visual.ModelBody);
-                        if (upgrade.UpgradeType == BaseItem.VisualUpgradeType.Model)
+                        if (upgrade.UpgradeType == VisualUpgradeType.Model)
                         {
-                            if (upgrade.ModelType == ItemVisualUpgrade.ModelUpgradeType.ArmPads)
+                            if (upgrade.ModelType == ModelUpgradeType.ArmPads)
                             {
                                 string[] paths = itemPath.Split(',');
                                 mTempPlayerConfig.Visual.ModelLeftArm = IsFilePresent(paths[0]);
@@ -254,7 +254,7 @@ public class PlayerInfoData
                                     mModelSpawner.LoadArmPads(mTempPlayerConfig.Visual, true);
                                 }
                             }
-                            if (upgrade.ModelType == ItemVisualUpgrade.ModelUpgradeType.ShoulderPads)
+                            if (upgrade.ModelType == ModelUpgradeType.ShoulderPads)
                             {
                                 string[] paths = itemPath.Split(',');
                                 mTempPlayerConfig.Visual.ModelLeftShoulder = IsFilePresent(paths[0]);
@@ -264,7 +264,7 @@ public class PlayerInfoData
                                     mModelSpawner.LoadShoulderPads(mTempPlayerConfig.Visual, true);
                                 }
                             }
-                            if (upgrade.ModelType == ItemVisualUpgrade.ModelUpgradeType.ShinPads)
+                            if (upgrade.ModelType == ModelUpgradeType.ShinPads)
                             {
                                 string[] paths = itemPath.Split(',');
                                 mTempPlayerConfig.Visual.ModelLeftShin = IsFilePresent(paths[0]);
@@ -274,7 +274,7 @@ public class PlayerInfoData
                                     mModelSpawner.LoadShinPads(mTempPlayerConfig.Visual, true);
                                 }
                             }
-                            if (upgrade.ModelType == ItemVisualUpgrade.ModelUpgradeType.Helmet)
+                            if (upgrade.ModelType == ModelUpgradeType.Helmet)
                             {
                                 mTempPlayerConfig.Visual.ModelHead = IsFilePresent(itemPath);
                                 if (loadImmediatley)
@@ -307,7 +307,7 @@ public class PlayerInfoData
 
                     ItemVisual visual = HdItemDataManager.Instance.GetVisualUpgarde(ItemEquippable.EquipType.Shield);
                     ItemVisualUpgrade upgrade = visual.GetUpgrade(invItem.UpgradeLevel);
-                    if (upgrade.UpgradeType == BaseItem.VisualUpgradeType.Color)
+                    if (upgrade.UpgradeType == VisualUpgradeType.Color)
                     {
                         mModelSpawner.ShieldColor = upgrade.UpgradeColor;
                         mModelSpawner.ShieldReflectionBoost = upgrade.ReflectionBoost;
@@ -335,7 +335,7 @@ public class PlayerInfoData
 
                     ItemVisual visual = HdItemDataManager.Instance.GetVisualUpgarde(ItemEquippable.EquipType.Weapon);
                     ItemVisualUpgrade upgrade = visual.GetUpgrade(invItem.UpgradeLevel);
-                    if (upgrade.UpgradeType == BaseItem.VisualUpgradeType.Color)
+                    if (upgrade.UpgradeType == VisualUpgradeType.Color)
                     {
                         mModelSpawner.WeaponColor = upgrade.UpgradeColor;
                         mModelSpawner.WeaponReflectionBoost = upgrade.ReflectionBoost;
@@ -358,7 +358,7 @@ public class PlayerInfoData
 						    }
 					    }
 
-                        if (upgrade.UpgradeType == BaseItem.VisualUpgradeType.Color)
+                        if (upgrade.UpgradeType == VisualUpgradeType.Color)
                         {
                             mModelSpawner.ShieldColor = upgrade.UpgradeColor;
                             mModelSpawner.ShieldReflectionBoost = upgrade.ReflectionBoost;
@@ -473,7 +473,7 @@ public class PlayerInfoData
                     mConfig.Visual.HelmetId = item.Id;
                     for (int i = 0; i < itemEquip.AssetInfo.Count; ++i)
                     {
-                        if (itemEquip.AssetInfo[i].Type == BaseItem.AssetType.ItemModelBase)
+                        if (itemEquip.AssetInfo[i].Type == ItemEquippable.EquipType.Armor)
 						{
 							mConfig.Visual.ModelBody = itemEquip.AssetInfo[i].Paths[0];
 						}
@@ -490,27 +490,27 @@ public class PlayerInfoData
 
 						string itemPath = upgrade.GetObjectPath(mConfig.Visual.ModelBody);
                         {
-							if (upgrade.UpgradeType == BaseItem.VisualUpgradeType.Model)
+							if (upgrade.UpgradeType == VisualUpgradeType.Model)
 							{
-								if (upgrade.ModelType == ItemVisualUpgrade.ModelUpgradeType.ArmPads)
+								if (upgrade.ModelType == ModelUpgradeType.ArmPads)
 								{
 									string[] paths = itemPath.Split(',');
 									mConfig.Visual.ModelLeftArm = IsFilePresent(paths[0]);
 									mConfig.Visual.ModelRightArm = IsFilePresent(paths[1]);
 								}
-								if (upgrade.ModelType == ItemVisualUpgrade.ModelUpgradeType.ShoulderPads)
+								if (upgrade.ModelType == ModelUpgradeType.ShoulderPads)
 								{
 									string[] paths = itemPath.Split(',');
 									mConfig.Visual.ModelLeftShoulder = IsFilePresent(paths[0]);
 									mConfig.Visual.ModelRightShoulder = IsFilePresent(paths[1]);
 								}
-								if (upgrade.ModelType == ItemVisualUpgrade.ModelUpgradeType.ShinPads)
+								if (upgrade.ModelType == ModelUpgradeType.ShinPads)
 								{
 									string[] paths = itemPath.Split(',');
 									mConfig.Visual.ModelLeftShin = IsFilePresent(paths[0]);
 									mConfig.Visual.ModelRightShin = IsFilePresent(paths[1]);
 								}
-								if (upgrade.ModelType == ItemVisualUpgrade.ModelUpgradeType.Helmet)
+								if (upgrade.ModelType == ModelUpgradeType.Helmet)
 								{
 									mConfig.Visual.ModelHead = IsFilePresent(itemPath);
 								}
@@ -537,7 +537,7 @@ public class PlayerInfoData
 
                     ItemVisual visual = HdItemDataManager.Instance.GetVisualUpgarde(ItemEquippable.EquipType.Shield);
                     ItemVisualUpgrade upgrade = visual.GetUpgrade(item.UpgradeLevel);
-                    if (upgrade.UpgradeType == BaseItem.VisualUpgradeType.Color)
+                    if (upgrade.UpgradeType == VisualUpgradeType.Color)
                     {
                         mModelSpawner.ShieldColor = upgrade.UpgradeColor;
                         mModelSpawner.ShieldReflectionBoost = upgrade.ReflectionBoost;
@@ -578,7 +578,7 @@ public class PlayerInfoData
 
                     ItemVisual visual = HdItemDataManager.Instance.GetVisualUpgarde(ItemEquippable.EquipType.Weapon);
                     ItemVisualUpgrade upgrade = visual.GetUpgrade(item.UpgradeLevel);
-                    if (upgrade.UpgradeType == BaseItem.VisualUpgradeType.Color)
+                    if (upgrade.UpgradeType == VisualUpgradeType.Color)
                     {
                         mModelSpawner.WeaponColor = upgrade.UpgradeColor;
                         mModelSpawner.WeaponReflectionBoost = upgrade.ReflectionBoost;
@@ -607,7 +607,7 @@ public class PlayerInfoData
 							}
 						}
 
-                        if (upgrade.UpgradeType == BaseItem.VisualUpgradeType.Color)
+                        if (upgrade.UpgradeType == VisualUpgradeType.Color)
                         {
                             mModelSpawner.ShieldColor = upgrade.UpgradeColor;
                             mModelSpawner.ShieldReflectionBoost = upgrade.ReflectionBoost;

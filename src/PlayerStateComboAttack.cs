@@ -35,7 +35,7 @@ public class PlayerStateComboAttack : PlayerController.State
 
         _owner.AnimationUtil.CrossFade(_owner.GetAnimPath(_owner.CurrentPlayerCombatData.Idle.IdleAnim), 0.1f);
 
-        if (_owner.CurrentHeroData.Trait != HeroData.HeroTrait.NEUTRAL)
+        if (_owner.CurrentHeroData.Trait != CombatEnums.Trait.Melee)
         {
             _owner.CurrentModelSpawner.SetBowVisibility(true);
             if (_owner.CurrentHeroData.FightStyle != CombatEnums.FightStyles.PoleArm)
@@ -67,7 +67,7 @@ public class PlayerStateComboAttack : PlayerController.State
         mIsAnimExitCombo                = false;
         _owner.IsSwipeDoneCorrectly     = false;
 
-        if (_owner.CurrentHeroData.Trait == HeroData.HeroTrait.NEUTRAL)
+        if (_owner.CurrentHeroData.Trait == CombatEnums.Trait.Melee)
         {
             _owner.RightWeaponTrail.DisableEffect();
             _owner.LeftWeaponTrail.DisableEffect();
@@ -149,7 +149,7 @@ public class PlayerStateComboAttack : PlayerController.State
 
     public override void CloseComboAttack(bool isEnemyDead)
     {
-        if (_owner.CurrentHeroData.Trait != HeroData.HeroTrait.NEUTRAL)
+        if (_owner.CurrentHeroData.Trait != CombatEnums.Trait.Melee)
         {
             _owner.SetDefaultWeaponVisibility(true);
             _owner.EffectsController.DestroyComboEffects();
@@ -279,7 +279,7 @@ public class PlayerStateComboAttack : PlayerController.State
         mIsAnimPreparation = false;
         mIsAnimExecution = true;
 
-        if (_owner.CurrentHeroData.Trait == HeroData.HeroTrait.NEUTRAL)
+        if (_owner.CurrentHeroData.Trait == CombatEnums.Trait.Melee)
         {
             _owner.RightWeaponTrail.EnableEffect();
             _owner.LeftWeaponTrail.EnableEffect();
@@ -294,7 +294,7 @@ public class PlayerStateComboAttack : PlayerController.State
 
         CombatController.Instance.OnComboMoveExecutionFinished();
 
-        if (_owner.CurrentHeroData.Trait == HeroData.HeroTrait.NEUTRAL)
+        if (_owner.CurrentHeroData.Trait == CombatEnums.Trait.Melee)
         {
             _owner.RightWeaponTrail.DisableEffect();
             _owner.LeftWeaponTrail.DisableEffect();

@@ -29,7 +29,7 @@ public class PlayerStateFinishingMove : PlayerController.State
             _owner.AnimationUtil.Play(mFinishingMoveAnimPath);
         }
 
-        if (_owner.CurrentHeroData.Trait != HeroData.HeroTrait.NEUTRAL)
+        if (_owner.CurrentHeroData.Trait != CombatEnums.Trait.Melee)
         {
             _owner.CurrentModelSpawner.SetBowVisibility(true);
             if (_owner.CurrentHeroData.FightStyle != CombatEnums.FightStyles.PoleArm)

@@ -192,7 +192,7 @@ public class PlayerStoreUI : MonoBehaviour
 		mBaseHealthDifference = mSelectedHeroData.Config.Stats.TotalHp - mSelectedHeroData.Config.Stats.CurrentHp;
 		mCurrentHealth = mSelectedHeroData.Config.Stats.CurrentHp;
 
-		if (mSelectedHeroData.HeroData.FightStyle != FightStyle.STYLE_SHIELD)
+		if (mSelectedHeroData.HeroData.FightStyle != CombatEnums.FightStyles.WeaponAndShield)
 		{
 			if (mRequiredPageId == PageID.Shield)
 			{
@@ -207,7 +207,7 @@ public class PlayerStoreUI : MonoBehaviour
 
 		SetRootButtonName("Armor", "characterarmor");
 		SetRootButtonName("Weapon", "characterweapon");
-		if (mSelectedHeroData.HeroData.FightStyle == FightStyle.STYLE_SHIELD)
+		if (mSelectedHeroData.HeroData.FightStyle == CombatEnums.FightStyles.WeaponAndShield)
 		{
 			SetRootButtonName("Block", "charactershield");
 		}
@@ -1447,7 +1447,7 @@ public class PlayerStoreUI : MonoBehaviour
 
 		if (mItemState != ItemState.Upgrade)
 		{
-			if (ItemData.GetItemType(mSelectedItemData as ItemData) == ItemData.ItemType.WEAPON)
+			if (ItemData.GetItemType(mSelectedItemData as ItemData) == ItemData.ItemType.Equippable)
 			{
 				if (Main.Instance.playerProfile.PlayerInventory.GetItemAmount(mSelectedItemData as ItemData) >= 1)
 				{
@@ -1738,7 +1738,7 @@ public class PlayerStoreUI : MonoBehaviour
 			ResetCharacter(true);
 
 			mPreviousPageID = mPageID;
-			if (mSelectedHeroData.HeroData.FightStyle == FightStyle.STYLE_SHIELD)
+			if (mSelectedHeroData.HeroData.FightStyle == CombatEnums.FightStyles.WeaponAndShield)
 			{
 				mPageID = PageID.Shield;
 			}
@@ -2119,7 +2119,7 @@ public class PlayerStoreUI : MonoBehaviour
 		
 		ItemData.ItemType itemType = ItemData.GetItemType(mSelectedItemData);
 
-		if (itemType != ItemData.ItemType.WEAPON)
+		if (itemType != ItemData.ItemType.Equippable)
 		{
 			Main.Instance.playerProfile.ApplyCost(cost, mSelectedItemData.ObjectID, mSelectedItemData.AnalyticsCategory, useSoftcurrency, useHardCurrency, false);
 		}
@@ -2156,7 +2156,7 @@ public class PlayerStoreUI : MonoBehaviour
 			}
 		}
 
-		if (ItemData.GetItemType(mSelectedItemData) == ItemData.ItemType.WEAPON)
+		if (ItemData.GetItemType(mSelectedItemData) == ItemData.ItemType.Equippable)
 		{
 			mItemState = ItemState.Equipped;
 			EquipItem();
@@ -2287,7 +2287,7 @@ public class PlayerStoreUI : MonoBehaviour
 			mEquippedItemInArmorPage = mSelectedHeroData.GetItemEquipped(ItemEquippable.EquipType.Armor).Data;
 		}
 
-		if (ItemData.GetItemType(mSelectedItemData as ItemData) == ItemData.ItemType.WEAPON)
+		if (ItemData.GetItemType(mSelectedItemData as ItemData) == ItemData.ItemType.Equippable)
 		{
 			if (isupgrade == false && type == ItemEquippable.EquipType.Armor)
 			{
@@ -2351,7 +2351,7 @@ public class PlayerStoreUI : MonoBehaviour
 
 	void EquipItem(bool load = false)
 	{
-		if (ItemData.GetItemType(mSelectedItemData as ItemData) == ItemData.ItemType.WEAPON)
+		if (ItemData.GetItemType(mSelectedItemData as ItemData) == ItemData.ItemType.Equippable)
 		{
 			ItemEquippable.EquipType type = ItemEquippable.GetEquipType(mSelectedItemData as ItemEquippable);
 			

@@ -12,7 +12,7 @@ public static class PluginUtils
     {
         PluginManager plugins = Singleton<PluginManager>.Instance;
 
-        if (result == PluginIap.Result.Passed)
+        if (result == PluginIap.Result.Success)
         {
             // Always track using our plugins
             plugins.Nanigans.TrackPurchase(productId);

@@ -14,7 +14,7 @@ public class PopUpTwoButton : PopUpBase
     protected object mYesUserData = null;
     protected object mNoUserData = null;
 	
-    public void SetDelegates(OnButtonPressed yesButton, OnButtonPressed noButton, object userDataForYes, object userDataForNo)
+    public void SetDelegates(OnButtonPressed yesButton, OnButtonPressed noButton = null, object userDataForYes = null, object userDataForNo = null)
     {
         onYesButtonPressed = yesButton;
         onNoButtonPressed = noButton;

@@ -51,7 +51,7 @@ public class PreResultLeaderboardScreen : MonoBehaviour
                 if(Main.Instance.playerProfile.LeaderboardManager.LeaderboardList[i].GetAchievementType() == HdAchievementData.Type.PlayerStreak)
                 {
                     HdAchievementPlayerStreak achievement = (HdAchievementPlayerStreak)Main.Instance.playerProfile.LeaderboardManager.LeaderboardList[i];
-                    if(achievement.GetData().EventId == Main.Instance.playerProfile.LabourManager.CurrentBattleData.Name)
+                    if(((HdAchievementPlayerStreakData)achievement.GetData()).EventId == Main.Instance.playerProfile.LabourManager.CurrentBattleData.Name)
                     {
                         mSelectedPit = achievement.GetData().AchievementName;
                         break;

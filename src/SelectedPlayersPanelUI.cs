@@ -66,7 +66,7 @@ public class SelectedPlayersPanelUI : MonoBehaviour
 
             MissionData curMissionData = Main.Instance.playerProfile.LabourManager.CurrentLabour.GetSelectedMission().CurrentMissionData;
 
-            if((curMissionData.MissionType == eMissionType.DefaultMission) || (curMissionData.MissionType == eMissionType.GenericMission))
+            if((curMissionData.MissionType == eMissionType.StoryMission) || (curMissionData.MissionType == eMissionType.GenericMission))
             {
                 dragableObject.IsDraggable = false;  
             }

@@ -7,7 +7,7 @@ using UnityEngine;
 
         public void InitializeStorePanel()
         {
-            mStorePanel = Instantiate(Resources.Load("Core/Prefabs/Store/StorePanel")) as GameObject;
+            mStorePanel = GameObject.Instantiate(Resources.Load("Core/Prefabs/Store/StorePanel")) as GameObject;
 
             UIAnchor centerAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
             Utils.SetParent(mStorePanel.transform, centerAnchor.transform);

@@ -522,7 +522,7 @@ public class TutorialUtils
                     conditionUsed = true;
                 }
             } else if (condition.type == TutorialData.eCondition.CombatState) {
-                CombatController.COMBATSTATE controllerState = CombatController.Instance.CombatState;
+                CombatController.eCombatState controllerState = CombatController.Instance.CombatState;
                 string conditionState = controllerState.ToString();
                 if (conditionState == condition.args) {
                     conditionUsed = true;

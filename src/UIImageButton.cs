@@ -345,7 +345,7 @@ public class UIImageButton : MonoBehaviour
     /// <summary>
     /// Registering replaces any earlier handler; only one pressed handler is kept.
     /// </summary>
-    public void SetOnPressed(OnEvent func, string userData)
+    public void SetOnPressed(OnEvent func, string userData = null)
     {
         onPressedDelegate = func;
         onPressedUserData = userData;

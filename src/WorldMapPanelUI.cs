@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Zenmetor.Localization;
 
 public class WorldMapPanelUI : MonoBehaviour
 {
@@ -235,7 +234,7 @@ public class WorldMapPanelUI : MonoBehaviour
             
                 Labour labour = labourManager.AllLabours[i];
             
-                if (labour.BundleDownloadedState == Labour.eDownloadState.NotDownloaded ||
+                if (labour.BundleDownloadedState == Labour.eDownloadState.NotStarted ||
                     labour.BundleDownloadedState == Labour.eDownloadState.Downloading)
                 {
                     labourItemUI.SetStatusOfDottedLine(false);
@@ -1092,7 +1091,7 @@ public class WorldMapPanelUI : MonoBehaviour
                 if (mController.ShowingLabourIndex < lManager.AllLabours.Count)
                 {
                     Labour nextLabour = lManager.AllLabours[mController.ShowingLabourIndex];
-                    if (nextLabour.BundleDownloadedState == Labour.eDownloadState.NotDownloaded ||
+                    if (nextLabour.BundleDownloadedState == Labour.eDownloadState.NotStarted ||
                         nextLabour.BundleDownloadedState == Labour.eDownloadState.Downloading)
                     {
                         

@@ -9,8 +9,8 @@ public class WorldMapUIManager : BasicUIManager {
 	public void InitializePackPanel(string packIAPId)
 	{
 		SetVisibilityOfTOS(false);
-		GameObject packpanel = Instantiate(Resources.Load("Core/Prefabs/Store/SalesPackPanel")) as GameObject;
-		DontDestroyOnLoad(packpanel);
+		GameObject packpanel = GameObject.Instantiate(Resources.Load("Core/Prefabs/Store/SalesPackPanel")) as GameObject;
+		GameObject.DontDestroyOnLoad(packpanel);
 
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(packpanel.transform, anchor.transform);
@@ -38,8 +38,8 @@ public class WorldMapUIManager : BasicUIManager {
 			mIsStoreActive = false;
 			SetVisibilityOfTOS (false);
 		}
-		GameObject storePanel = Instantiate(Resources.Load("Core/Prefabs/Store/StorePanel")) as GameObject;
-		DontDestroyOnLoad(storePanel);
+		GameObject storePanel = GameObject.Instantiate(Resources.Load("Core/Prefabs/Store/StorePanel")) as GameObject;
+		GameObject.DontDestroyOnLoad(storePanel);
 		
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(storePanel.transform, anchor.transform);
@@ -65,8 +65,8 @@ public class WorldMapUIManager : BasicUIManager {
 
 	public void InitializeFreeGoldPanel()
 	{
-		GameObject freeGoldPanel = Instantiate(Resources.Load("Core/Prefabs/Store/FreeGoldPanel")) as GameObject;
-		DontDestroyOnLoad(freeGoldPanel);
+		GameObject freeGoldPanel = GameObject.Instantiate(Resources.Load("Core/Prefabs/Store/FreeGoldPanel")) as GameObject;
+		GameObject.DontDestroyOnLoad(freeGoldPanel);
 		
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(freeGoldPanel.transform, anchor.transform);
@@ -82,8 +82,8 @@ public class WorldMapUIManager : BasicUIManager {
 	
 	public void InitializeFrontEndMain()
 	{
-		GameObject storePanel = Instantiate(Resources.Load("Core/Prefabs/FrontEnd/FrontEndMain")) as GameObject;
-		DontDestroyOnLoad(storePanel);
+		GameObject storePanel = GameObject.Instantiate(Resources.Load("Core/Prefabs/FrontEnd/FrontEndMain")) as GameObject;
+		GameObject.DontDestroyOnLoad(storePanel);
 		
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(storePanel.transform, anchor.transform);
@@ -99,8 +99,8 @@ public class WorldMapUIManager : BasicUIManager {
 
 	public void InitializeWorldMapPanel()
 	{
-		mWorldMapPanelObject = Instantiate(Resources.Load("Core/Prefabs/WorldMapScene/WorldMapPanel")) as GameObject;
-		DontDestroyOnLoad(mWorldMapPanelObject);
+		mWorldMapPanelObject = GameObject.Instantiate(Resources.Load("Core/Prefabs/WorldMapScene/WorldMapPanel")) as GameObject;
+		GameObject.DontDestroyOnLoad(mWorldMapPanelObject);
 		
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(mWorldMapPanelObject.transform, anchor.transform);
@@ -115,8 +115,8 @@ public class WorldMapUIManager : BasicUIManager {
 	
 	public void InitializeAllHeroStorePanel()
 	{
-		mWorldMapPanelObject = Instantiate(Resources.Load("Core/Prefabs/WorldMapScene/HeroScreen")) as GameObject;
-		DontDestroyOnLoad(mWorldMapPanelObject);
+		mWorldMapPanelObject = GameObject.Instantiate(Resources.Load("Core/Prefabs/WorldMapScene/HeroScreen")) as GameObject;
+		GameObject.DontDestroyOnLoad(mWorldMapPanelObject);
 		
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(mWorldMapPanelObject.transform, anchor.transform);
@@ -131,8 +131,8 @@ public class WorldMapUIManager : BasicUIManager {
 
 	public void InitializeStoryMissionPanel(int laborIndex)
 	{
-		GameObject storyMissionPanel = Instantiate(Resources.Load("Core/Prefabs/WorldMapScene/StoryMissionScreen")) as GameObject;
-		DontDestroyOnLoad(storyMissionPanel);
+		GameObject storyMissionPanel = GameObject.Instantiate(Resources.Load("Core/Prefabs/WorldMapScene/StoryMissionScreen")) as GameObject;
+		GameObject.DontDestroyOnLoad(storyMissionPanel);
 		
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(storyMissionPanel.transform, anchor.transform);
@@ -153,8 +153,8 @@ public class WorldMapUIManager : BasicUIManager {
 
 	public void InitializeSFHPanel(int laborIndex)
 	{
-		GameObject sfhPanel = Instantiate(Resources.Load("Core/Prefabs/WorldMapScene/SFHScreen")) as GameObject;
-		DontDestroyOnLoad(sfhPanel);
+		GameObject sfhPanel = GameObject.Instantiate(Resources.Load("Core/Prefabs/WorldMapScene/SFHScreen")) as GameObject;
+		GameObject.DontDestroyOnLoad(sfhPanel);
 		
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(sfhPanel.transform, anchor.transform);
@@ -178,8 +178,8 @@ public class WorldMapUIManager : BasicUIManager {
 
 	public void InitializeHeroSelectionPanel(bool enableDragAndDrop)
 	{
-		GameObject playerStorePanelObject = Instantiate (Resources.Load ("Core/Prefabs/WorldMapScene/PlayerSelection")) as GameObject;
-		DontDestroyOnLoad(playerStorePanelObject);
+		GameObject playerStorePanelObject = GameObject.Instantiate (Resources.Load ("Core/Prefabs/WorldMapScene/PlayerSelection")) as GameObject;
+		GameObject.DontDestroyOnLoad(playerStorePanelObject);
 
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(playerStorePanelObject.transform, anchor.transform);
@@ -199,8 +199,8 @@ public class WorldMapUIManager : BasicUIManager {
 	
 	public PlayerStoreUI InitializeHeroStorePanel()
 	{
-		GameObject playerStorePanelObject = Instantiate (Resources.Load ("Core/Prefabs/Store/PlayerItemStore")) as GameObject;
-		DontDestroyOnLoad(playerStorePanelObject);
+		GameObject playerStorePanelObject = GameObject.Instantiate (Resources.Load ("Core/Prefabs/Store/PlayerItemStore")) as GameObject;
+		GameObject.DontDestroyOnLoad(playerStorePanelObject);
 		
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
 		Utils.SetParent(playerStorePanelObject.transform, anchor.transform);
@@ -219,7 +219,7 @@ public class WorldMapUIManager : BasicUIManager {
 
 	public void InitializeChallengePanel()
 	{
-		GameObject playerStorePanelObject = Instantiate (Resources.Load ("Core/Prefabs/PreResultScreen/PreResultChallengeScreen")) as GameObject; 
+		GameObject playerStorePanelObject = GameObject.Instantiate (Resources.Load ("Core/Prefabs/PreResultScreen/PreResultChallengeScreen")) as GameObject; 
 		AnalyticsEvents.EnteredChallenges();
 
 		UIAnchor anchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);

@@ -1,0 +1,158 @@
+// The start: does the Unity player's part. It creates the first scene's MainSpawner object, steps frames and turns
+// typed commands into engine input (touches, clicks, keys, pause). It does none of the game's work itself.
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+    const float FrameTime = 1f / 30f;
+
+    public static int Main(string[] args)
+    {
+        RuntimePlatform platform = RuntimePlatform.Android;
+        string data = Path.Combine(Directory.GetCurrentDirectory(), "PlayerData");
+        for (int i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--platform")
+            {
+                platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), args[++i]);
+            }
+            else if (args[i] == "--data")
+            {
+                data = Path.GetFullPath(args[++i]);
+            }
+        }
+        Directory.CreateDirectory(data);
+        Application.SetPlatform(platform);
+        Application.SetPersistentDataPath(data);
+
+        new GameObject("MainSpawner").AddComponent<MainSpawner>();
+        Frames(1);
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+            {
+                continue;
+            }
+            string arg = words.Length > 1 ? words[1].Trim() : "";
+            Console.WriteLine("> " + line.Trim());
+            try
+            {
+                if (!Run(words[0], arg))
+                {
+                    break;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("! " + e);
+            }
+        }
+        return 0;
+    }
+
+    static bool Run(string command, string arg)
+    {
+        switch (command)
+        {
+            case "frames":
+                Frames(int.Parse(arg));
+                break;
+            case "wait":
+                Frames((int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / FrameTime));
+                break;
+            case "click":
+                GameObject target = GameObject.Find(arg);
+                if (target == null)
+                {
+                    Console.WriteLine("! no active object " + arg);
+                    break;
+                }
+                UICamera.SimulateClick(target);
+                Frames(1);
+                break;
+            case "swipe":
+                Swipe(arg);
+                break;
+            case "tap":
+                Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), Vector2.zero, 0f);
+                break;
+            case "hold":
+                Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), Vector2.zero,
+                    float.Parse(arg, CultureInfo.InvariantCulture));
+                break;
+            case "key":
+                Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                Frames(1);
+                break;
+            case "screen":
+                Console.Write(UIScreenPrinter.Print());
+                break;
+            case "pause":
+                Application.SimulatePause(true);
+                Frames(1);
+                break;
+            case "resume":
+                Application.SimulatePause(false);
+                Frames(1);
+                break;
+            case "quit":
+                Application.SimulateQuit();
+                return false;
+            default:
+                Console.WriteLine("! unknown command " + command);
+                break;
+        }
+        return true;
+    }
+
+    static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineLoop.Step(FrameTime);
+        }
+    }
+
+    // A swipe of a third of the screen's height in a compass direction (up, upright, right, ... or ne, e, ...).
+    static void Swipe(string direction)
+    {
+        Vector2 delta = Vector2.zero;
+        string d = direction.ToLowerInvariant().Replace("-", "");
+        if (d.Contains("up") || d.StartsWith("n")) delta.y += 1f;
+        if (d.Contains("down") || d.StartsWith("s")) delta.y -= 1f;
+        if (d.Contains("right") || d.EndsWith("e")) delta.x += 1f;
+        if (d.Contains("left") || d.EndsWith("w")) delta.x -= 1f;
+        Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), delta.normalized * (Screen.height / 3f), 0f);
+    }
+
+    // One finger: down at start, moved by delta over four frames, held for the given seconds, then lifted.
+    static void Touch(Vector2 start, Vector2 delta, float hold)
+    {
+        Input.SetTouches(new Touch(0, start, Vector2.zero, TouchPhase.Began));
+        Frames(1);
+        const int steps = 4;
+        Vector2 position = start;
+        for (int i = 0; i < steps && delta != Vector2.zero; i++)
+        {
+            Vector2 step = delta / steps;
+            position += step;
+            Input.SetTouches(new Touch(0, position, step, TouchPhase.Moved));
+            Frames(1);
+        }
+        for (float t = 0f; t < hold; t += FrameTime)
+        {
+            Input.SetTouches(new Touch(0, position, Vector2.zero, TouchPhase.Stationary));
+            Frames(1);
+        }
+        Input.SetTouches(new Touch(0, position, Vector2.zero, TouchPhase.Ended));
+        Frames(1);
+        Input.SetTouches();
+        Frames(1);
+    }
+}

@@ -1,0 +1,18 @@
+/*
+ * The rate-the-game prompt plugin: SetReady gives it the localised texts of the prompt.
+ */
+public class PluginAppirater : PluginBase
+{
+	private string[] mTexts;
+
+	public PluginAppirater()
+		: base(DebugLog.Type.Advertizing, "Appirater")
+	{
+	}
+
+	public void SetReady(string title, string message, string yes, string no, string later)
+	{
+		mTexts = new string[] { title, message, yes, no, later };
+		AddMessage("Ready: " + title);
+	}
+}

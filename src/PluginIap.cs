@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+
+/*
+ * The game's in-app purchase plugin: the items named in Plugins.xml, their store prices, and purchases
+ * whose outcome is handed back as a Result with the product, transaction and receipt.
+ */
+public class PluginIap : PluginBase
+{
+	public enum Result
+	{
+		Success,
+		Fail,
+		Cancel
+	}
+
+	private Dictionary<string, IapItem> mItems = new Dictionary<string, IapItem>();
+
+	public PluginIap()
+		: base(DebugLog.Type.Network, "Iap")
+	{
+	}
+
+	public IapItem GetItem(string iapId)
+	{
+		IapItem item;
+		if (iapId == null || !mItems.TryGetValue(iapId, out item))
+		{
+			item = new IapItem(iapId);
+			if (iapId != null)
+			{
+				mItems[iapId] = item;
+			}
+		}
+		return item;
+	}
+
+	public void Purchase(string iapId, Action<Result, string, string, string> onDone)
+	{
+		AddMessage("Purchase " + iapId + ": the store is not available.");
+		onDone(Result.Fail, iapId, null, null);
+	}
+
+	public void QueryOwnedItems()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for NGUI: put on a panel's contents (with a collider) so dragging them scrolls the
+// enclosing draggable panel. Touch dragging is not simulated; it names the panel it drags.
+using UnityEngine;
+
+public class UIDragPanelContents : MonoBehaviour
+{
+	public UIDraggablePanel draggablePanel;
+}

@@ -1,0 +1,240 @@
+// Stand-in for UnityEngine.Input: touches, keys and the mouse are fed by the Runner or a test through the
+// stand-in-only setters (SetTouches, SetKeyDown, SetMouse); the game reads them through the Unity API.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+
+    public struct Touch
+    {
+        public Touch(int fingerId, Vector2 position, Vector2 deltaPosition, TouchPhase phase) : this()
+        {
+            this.fingerId = fingerId;
+            this.position = position;
+            this.deltaPosition = deltaPosition;
+            this.phase = phase;
+            tapCount = 1;
+        }
+
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public sealed class Input
+    {
+        private static Touch[] sTouches = new Touch[0];
+        private static Touch[] sNextTouches;
+        private static readonly HashSet<KeyCode> sPendingDown = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> sDown = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> sUp = new HashSet<KeyCode>();
+        private static Vector3 sMousePosition;
+        private static Vector3 sLastMousePosition;
+        private static bool sMouseHeld;
+        private static bool sNextMouseHeld;
+        private static bool sMouseDown;
+        private static bool sMouseUp;
+
+        // Stand-in only: the touches of the next frame (they last one frame; set them again for the next).
+        public static void SetTouches(params Touch[] touches)
+        {
+            sNextTouches = touches ?? new Touch[0];
+        }
+
+        // Stand-in only: the key goes down in the next frame and up in the one after.
+        public static void SetKeyDown(KeyCode key)
+        {
+            sPendingDown.Add(key);
+        }
+
+        // Stand-in only: the mouse position and whether button 0 is held, from the next frame on.
+        public static void SetMouse(Vector3 position, bool down)
+        {
+            sMousePosition = position;
+            sNextMouseHeld = down;
+        }
+
+        internal static void Reset()
+        {
+            sTouches = new Touch[0];
+            sNextTouches = null;
+            sPendingDown.Clear();
+            sDown.Clear();
+            sUp.Clear();
+            sMousePosition = Vector3.zero;
+            sLastMousePosition = Vector3.zero;
+            sMouseHeld = sNextMouseHeld = sMouseDown = sMouseUp = false;
+        }
+
+        internal static void BeginFrame()
+        {
+            sTouches = sNextTouches ?? new Touch[0];
+            sNextTouches = null;
+            sUp.Clear();
+            sUp.UnionWith(sDown);
+            sDown.Clear();
+            sDown.UnionWith(sPendingDown);
+            sPendingDown.Clear();
+            sMouseDown = sNextMouseHeld && !sMouseHeld;
+            sMouseUp = !sNextMouseHeld && sMouseHeld;
+            sMouseHeld = sNextMouseHeld;
+        }
+
+        internal static void EndFrame()
+        {
+            sLastMousePosition = sMousePosition;
+        }
+
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static bool simulateMouseWithTouches { get; set; }
+        public static Vector3 acceleration { get; set; } = new Vector3(0f, 0f, -1f);
+        public static bool compensateSensors { get; set; }
+        public static string inputString { get { return string.Empty; } }
+
+        public static int touchCount
+        {
+            get { return sTouches.Length; }
+        }
+
+        public static Touch[] touches
+        {
+            get { return (Touch[])sTouches.Clone(); }
+        }
+
+        public static Touch GetTouch(int index)
+        {
+            return sTouches[index];
+        }
+
+        public static bool GetKey(KeyCode key)
+        {
+            return sDown.Contains(key);
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return sDown.Contains(key);
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return sUp.Contains(key);
+        }
+
+        public static bool GetKey(string name)
+        {
+            return GetKey(KeyFromName(name));
+        }
+
+        public static bool GetKeyDown(string name)
+        {
+            return GetKeyDown(KeyFromName(name));
+        }
+
+        public static bool GetKeyUp(string name)
+        {
+            return GetKeyUp(KeyFromName(name));
+        }
+
+        private static KeyCode KeyFromName(string name)
+        {
+            KeyCode key;
+            if (name == "escape")
+            {
+                return KeyCode.Escape;
+            }
+            if (System.Enum.TryParse(name, true, out key))
+            {
+                return key;
+            }
+            return KeyCode.None;
+        }
+
+        public static bool anyKey
+        {
+            get { return sDown.Count > 0 || sMouseHeld; }
+        }
+
+        public static bool anyKeyDown
+        {
+            get { return sDown.Count > 0 || sMouseDown; }
+        }
+
+        public static Vector3 mousePosition
+        {
+            get { return sMousePosition; }
+        }
+
+        public static bool mousePresent
+        {
+            get { return true; }
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return button == 0 && sMouseHeld;
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return button == 0 && sMouseDown;
+        }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return button == 0 && sMouseUp;
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            switch (axisName)
+            {
+                case "Mouse X":
+                    return (sMousePosition.x - sLastMousePosition.x) * 0.1f;
+                case "Mouse Y":
+                    return (sMousePosition.y - sLastMousePosition.y) * 0.1f;
+                case "Horizontal":
+                    return (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f);
+                case "Vertical":
+                    return (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f);
+                default:
+                    return 0f;
+            }
+        }
+
+        public static float GetAxisRaw(string axisName)
+        {
+            return GetAxis(axisName);
+        }
+
+        public static bool GetButton(string buttonName)
+        {
+            return buttonName == "Fire1" && sMouseHeld;
+        }
+
+        public static bool GetButtonDown(string buttonName)
+        {
+            return buttonName == "Fire1" && sMouseDown;
+        }
+
+        public static bool GetButtonUp(string buttonName)
+        {
+            return buttonName == "Fire1" && sMouseUp;
+        }
+
+        public static void ResetInputAxes()
+        {
+        }
+    }
+}

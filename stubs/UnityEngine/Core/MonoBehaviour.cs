@@ -1,0 +1,180 @@
+// Stand-in for UnityEngine.MonoBehaviour: coroutines and Invoke on top of the engine loop's lifecycle messages.
+using System.Collections;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class MonoBehaviour : Behaviour
+    {
+        public bool useGUILayout { get; set; }
+
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+
+        // Coroutines
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null)
+            {
+                return null;
+            }
+            if (mGameObject == null || !mGameObject.IsLive)
+            {
+                Debug.LogWarning("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return EngineLoop.StartCoroutine(this, routine, null);
+        }
+
+        public Coroutine StartCoroutine(string methodName)
+        {
+            return StartCoroutine(methodName, null);
+        }
+
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            MethodInfo m = MessageCache.FindMessage(GetType(), methodName, value);
+            if (m == null)
+            {
+                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                return null;
+            }
+            object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
+            IEnumerator routine = m.Invoke(this, args) as IEnumerator;
+            if (routine == null || mGameObject == null || !mGameObject.IsLive)
+            {
+                return null;
+            }
+            return EngineLoop.StartCoroutine(this, routine, methodName);
+        }
+
+        public Coroutine StartCoroutine_Auto(IEnumerator routine)
+        {
+            return StartCoroutine(routine);
+        }
+
+        public void StopCoroutine(string methodName)
+        {
+            EngineLoop.StopCoroutines(this, methodName, null, null);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            if (routine != null)
+            {
+                EngineLoop.StopCoroutines(this, null, routine, null);
+            }
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+            {
+                EngineLoop.StopCoroutines(this, null, null, routine);
+            }
+        }
+
+        public void StopAllCoroutines()
+        {
+            EngineLoop.StopCoroutines(this, null, null, null);
+        }
+
+        // Invoke
+
+        public void Invoke(string methodName, float time)
+        {
+            EngineLoop.AddInvoke(this, methodName, time, -1f);
+        }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+            EngineLoop.AddInvoke(this, methodName, time, repeatRate);
+        }
+
+        public void CancelInvoke()
+        {
+            EngineLoop.CancelInvoke(this, null);
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            EngineLoop.CancelInvoke(this, methodName);
+        }
+
+        public bool IsInvoking()
+        {
+            return EngineLoop.IsInvoking(this, null);
+        }
+
+        public bool IsInvoking(string methodName)
+        {
+            return EngineLoop.IsInvoking(this, methodName);
+        }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static ScriptableObject CreateInstance(System.Type type)
+        {
+            ScriptableObject so = (ScriptableObject)System.Activator.CreateInstance(type, true);
+            MethodInfo awake = MessageCache.FindMessage(type, "Awake", null);
+            if (awake != null)
+            {
+                EngineLoop.SafeInvoke(so, awake, null);
+            }
+            return so;
+        }
+
+        public static ScriptableObject CreateInstance(string className)
+        {
+            System.Type t = TypeFinder.Find(className);
+            return t == null ? null : CreateInstance(t);
+        }
+
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+    }
+
+    public sealed class TextAsset : Object
+    {
+        private byte[] mBytes;
+        private string mText;
+
+        public TextAsset()
+        {
+        }
+
+        internal TextAsset(string name, byte[] bytes)
+        {
+            this.name = name;
+            mBytes = bytes;
+        }
+
+        public string text
+        {
+            get
+            {
+                if (mText == null)
+                {
+                    mText = mBytes == null ? string.Empty : Resources.DecodeText(mBytes);
+                }
+                return mText;
+            }
+        }
+
+        public byte[] bytes
+        {
+            get { return mBytes ?? new byte[0]; }
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+// Stand-in for UnityEngine: Collider, BoxCollider and Rigidbody. No physics runs; colliders keep
+// their shape and give world bounds for Physics.Raycast.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        private bool mEnabled = true;
+
+        public bool enabled
+        {
+            get { return mEnabled; }
+            set { mEnabled = value; }
+        }
+
+        // The world-space box around the collider.
+        public virtual Bounds bounds
+        {
+            get { return TransformMath.WorldBounds(transform, Vector3.zero, Vector3.zero); }
+        }
+
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+        {
+            hitInfo = new RaycastHit();
+            float enter;
+            if (!bounds.IntersectRay(ray, out enter) || enter > distance)
+            {
+                return false;
+            }
+            hitInfo.collider = this;
+            hitInfo.distance = enter;
+            hitInfo.point = ray.GetPoint(enter);
+            hitInfo.normal = -ray.direction;
+            return true;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public BoxCollider()
+        {
+            size = Vector3.one;
+        }
+
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; }
+
+        public override Bounds bounds
+        {
+            get { return TransformMath.WorldBounds(transform, center, size); }
+        }
+    }
+
+    // No physics runs here; the type is there for the component shortcut.
+    public class Rigidbody : Component
+    {
+    }
+}

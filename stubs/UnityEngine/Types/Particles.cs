@@ -1,0 +1,137 @@
+// Stand-in for UnityEngine: ParticleSystem (Shuriken) and the legacy ParticleEmitter. No particle is
+// simulated or drawn; a system knows when it was played and plays for its delay, duration and the
+// lifetime of its last particles (for ever when looping), at its playback speed.
+namespace UnityEngine
+{
+    public sealed class ParticleSystem : Component
+    {
+        private bool mPlaying;
+        private bool mPaused;
+        private float mElapsed;
+        private float mClock;
+        private float mPlaybackSpeed = 1f;
+
+        public ParticleSystem()
+        {
+            duration = 5f;
+            loop = true;
+            playOnAwake = true;
+            startColor = Color.white;
+            startLifetime = 5f;
+        }
+
+        public float duration { get; set; }
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; }
+        public float startDelay { get; set; }
+        public Color startColor { get; set; }
+        public float startLifetime { get; set; }
+
+        public float playbackSpeed
+        {
+            get { return mPlaybackSpeed; }
+            set
+            {
+                mElapsed = Elapsed;
+                mClock = Time.time;
+                mPlaybackSpeed = value;
+            }
+        }
+
+        // Seconds of play since Play, scaled by the playback speed.
+        private float Elapsed
+        {
+            get
+            {
+                if (!mPlaying || mPaused)
+                {
+                    return mElapsed;
+                }
+                return mElapsed + (Time.time - mClock) * mPlaybackSpeed;
+            }
+        }
+
+        public bool isPlaying
+        {
+            get { return mPlaying && !mPaused && (loop || Elapsed < startDelay + duration + startLifetime); }
+        }
+
+        private ParticleSystem[] Targets(bool withChildren)
+        {
+            return withChildren ? GetComponentsInChildren<ParticleSystem>() : new ParticleSystem[] { this };
+        }
+
+        public void Play()
+        {
+            Play(true);
+        }
+
+        // A paused system goes on; a stopped or finished one starts again.
+        public void Play(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Targets(withChildren))
+            {
+                if (ps.mPlaying && ps.mPaused)
+                {
+                    ps.mPaused = false;
+                    ps.mClock = Time.time;
+                }
+                else if (!ps.isPlaying)
+                {
+                    ps.mPlaying = true;
+                    ps.mPaused = false;
+                    ps.mElapsed = 0f;
+                    ps.mClock = Time.time;
+                }
+            }
+        }
+
+        public void Stop()
+        {
+            Stop(true);
+        }
+
+        public void Stop(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Targets(withChildren))
+            {
+                ps.mPlaying = false;
+                ps.mPaused = false;
+                ps.mElapsed = 0f;
+            }
+        }
+
+        public void Pause()
+        {
+            foreach (ParticleSystem ps in Targets(true))
+            {
+                if (ps.mPlaying && !ps.mPaused)
+                {
+                    ps.mElapsed = ps.Elapsed;
+                    ps.mPaused = true;
+                }
+            }
+        }
+
+        // No particles are kept, so there are none to remove.
+        public void Clear()
+        {
+        }
+    }
+
+    public sealed class ParticleEmitter : Component
+    {
+        private bool mEnabled = true;
+
+        public bool enabled
+        {
+            get { return mEnabled; }
+            set { mEnabled = value; }
+        }
+
+        // No particles are kept: a burst leaves nothing to read back.
+        public void Emit()
+        {
+        }
+    }
+}

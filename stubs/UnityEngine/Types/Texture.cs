@@ -1,0 +1,541 @@
+// Stand-in for UnityEngine: Texture, Texture2D, RenderTexture and Cubemap. Nothing is drawn; a
+// Texture2D keeps real pixels (SetPixels/GetPixels/Resize, PNG in and out), render textures keep
+// their size and format.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum FilterMode
+    {
+        Point = 0,
+        Bilinear = 1,
+        Trilinear = 2
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat = 0,
+        Clamp = 1
+    }
+
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        ARGB4444 = 2,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5,
+        RGB565 = 7,
+        DXT1 = 10,
+        DXT5 = 12,
+        RGBA4444 = 13,
+        BGRA32 = 14,
+        PVRTC_RGB2 = 30,
+        PVRTC_RGBA2 = 31,
+        PVRTC_RGB4 = 32,
+        PVRTC_RGBA4 = 33,
+        ETC_RGB4 = 34,
+        ATC_RGB4 = 35,
+        ATC_RGBA8 = 36
+    }
+
+    public enum RenderTextureFormat
+    {
+        ARGB32 = 0,
+        Depth = 1,
+        ARGBHalf = 2,
+        RGB565 = 4,
+        ARGB4444 = 5,
+        ARGB1555 = 6,
+        Default = 7,
+        DefaultHDR = 9,
+        RFloat = 14,
+        RGFloat = 12,
+        RHalf = 15
+    }
+
+    public enum RenderTextureReadWrite
+    {
+        Default = 0,
+        Linear = 1,
+        sRGB = 2
+    }
+
+    public enum CubemapFace
+    {
+        PositiveX = 0,
+        NegativeX = 1,
+        PositiveY = 2,
+        NegativeY = 3,
+        PositiveZ = 4,
+        NegativeZ = 5
+    }
+
+    public class Texture : Object
+    {
+        protected int mWidth;
+        protected int mHeight;
+
+        public Texture()
+        {
+            filterMode = FilterMode.Bilinear;
+            anisoLevel = 1;
+        }
+
+        public virtual int width { get { return mWidth; } set { mWidth = value; } }
+        public virtual int height { get { return mHeight; } set { mHeight = value; } }
+        public FilterMode filterMode { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; }
+        public float mipMapBias { get; set; }
+
+        public int GetNativeTextureID()
+        {
+            return GetInstanceID();
+        }
+
+        public IntPtr GetNativeTexturePtr()
+        {
+            return new IntPtr(GetInstanceID());
+        }
+    }
+
+    public class Texture2D : Texture
+    {
+        private Color[] mPixels;
+
+        // A blank placeholder texture (the loader fills it from its file with LoadImage).
+        public Texture2D() : this(1, 1)
+        {
+        }
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        {
+            mWidth = Math.Max(0, width);
+            mHeight = Math.Max(0, height);
+            this.format = format;
+            mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(mWidth, mHeight)), 2)) : 1;
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap)
+        {
+        }
+
+        internal override Object CloneAsset()
+        {
+            Texture2D copy = (Texture2D)base.CloneAsset();
+            copy.mPixels = mPixels != null ? (Color[])mPixels.Clone() : null;
+            return copy;
+        }
+
+        public override int width { get { return mWidth; } set { } }
+        public override int height { get { return mHeight; } set { } }
+        public TextureFormat format { get; private set; }
+        public int mipmapCount { get; private set; }
+
+        private Color[] Pixels
+        {
+            get
+            {
+                if (mPixels == null || mPixels.Length != mWidth * mHeight)
+                {
+                    mPixels = new Color[mWidth * mHeight];
+                }
+                return mPixels;
+            }
+        }
+
+        public Color GetPixel(int x, int y)
+        {
+            if (mWidth == 0 || mHeight == 0)
+            {
+                return Color.clear;
+            }
+            if (wrapMode == TextureWrapMode.Repeat)
+            {
+                x = ((x % mWidth) + mWidth) % mWidth;
+                y = ((y % mHeight) + mHeight) % mHeight;
+            }
+            else
+            {
+                x = Mathf.Clamp(x, 0, mWidth - 1);
+                y = Mathf.Clamp(y, 0, mHeight - 1);
+            }
+            return Pixels[y * mWidth + x];
+        }
+
+        // u, v in 0..1 over the whole texture, sampled between the four nearest texel centres.
+        public Color GetPixelBilinear(float u, float v)
+        {
+            float fx = u * mWidth - 0.5f;
+            float fy = v * mHeight - 0.5f;
+            int x0 = Mathf.FloorToInt(fx);
+            int y0 = Mathf.FloorToInt(fy);
+            float tx = fx - x0;
+            float ty = fy - y0;
+            Color bottom = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), tx);
+            Color top = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx);
+            return Color.Lerp(bottom, top, ty);
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x < 0 || y < 0 || x >= mWidth || y >= mHeight)
+            {
+                return;
+            }
+            Pixels[y * mWidth + x] = color;
+        }
+
+        public Color[] GetPixels()
+        {
+            return (Color[])Pixels.Clone();
+        }
+
+        public Color[] GetPixels(int miplevel)
+        {
+            return GetPixels();
+        }
+
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            Color[] result = new Color[blockWidth * blockHeight];
+            for (int row = 0; row < blockHeight; row++)
+            {
+                for (int col = 0; col < blockWidth; col++)
+                {
+                    result[row * blockWidth + col] = GetPixel(x + col, y + row);
+                }
+            }
+            return result;
+        }
+
+        public Color32[] GetPixels32()
+        {
+            Color[] pixels = Pixels;
+            Color32[] result = new Color32[pixels.Length];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                result[i] = pixels[i];
+            }
+            return result;
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            SetPixels(0, 0, mWidth, mHeight, colors);
+        }
+
+        public void SetPixels(Color[] colors, int miplevel)
+        {
+            SetPixels(colors);
+        }
+
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            if (colors == null || colors.Length < blockWidth * blockHeight)
+            {
+                throw new ArgumentException("Array size must be at least width*height");
+            }
+            for (int row = 0; row < blockHeight; row++)
+            {
+                for (int col = 0; col < blockWidth; col++)
+                {
+                    SetPixel(x + col, y + row, colors[row * blockWidth + col]);
+                }
+            }
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            Color[] converted = new Color[colors.Length];
+            for (int i = 0; i < colors.Length; i++)
+            {
+                converted[i] = colors[i];
+            }
+            SetPixels(converted);
+        }
+
+        public void Apply()
+        {
+        }
+
+        public void Apply(bool updateMipmaps)
+        {
+        }
+
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
+        {
+        }
+
+        // The pixels are not kept (as after a resize in the engine).
+        public bool Resize(int width, int height)
+        {
+            mWidth = Math.Max(0, width);
+            mHeight = Math.Max(0, height);
+            mPixels = null;
+            return true;
+        }
+
+        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
+        {
+            this.format = format;
+            return Resize(width, height);
+        }
+
+        // Compression keeps the pixels here; only the format changes.
+        public void Compress(bool highQuality)
+        {
+            format = format == TextureFormat.RGB24 ? TextureFormat.DXT1 : TextureFormat.DXT5;
+        }
+
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+        }
+
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        {
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            return PngCodec.Encode(mWidth, mHeight, Pixels);
+        }
+
+        // Replaces size and pixels with those of the PNG; false (and unchanged) when the data is not one.
+        public bool LoadImage(byte[] data)
+        {
+            int w;
+            int h;
+            Color[] pixels;
+            if (!PngCodec.Decode(data, out w, out h, out pixels))
+            {
+                return false;
+            }
+            mWidth = w;
+            mHeight = h;
+            mPixels = pixels;
+            format = TextureFormat.ARGB32;
+            return true;
+        }
+
+        public void LoadRawTextureData(byte[] data)
+        {
+            Color[] pixels = Pixels;
+            for (int i = 0; i < pixels.Length && i * 4 + 3 < data.Length; i++)
+            {
+                pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]);
+            }
+        }
+
+        public static Texture2D whiteTexture
+        {
+            get
+            {
+                Texture2D t = new Texture2D(4, 4);
+                Color[] white = new Color[16];
+                for (int i = 0; i < white.Length; i++)
+                {
+                    white[i] = Color.white;
+                }
+                t.SetPixels(white);
+                return t;
+            }
+        }
+
+        public static Texture2D blackTexture
+        {
+            get
+            {
+                Texture2D t = new Texture2D(4, 4);
+                Color[] black = new Color[16];
+                for (int i = 0; i < black.Length; i++)
+                {
+                    black[i] = Color.black;
+                }
+                t.SetPixels(black);
+                return t;
+            }
+        }
+    }
+
+    public class RenderTexture : Texture
+    {
+        private static readonly List<RenderTexture> msFreeTemporaries = new List<RenderTexture>();
+        private static RenderTexture msActive;
+        private bool mCreated;
+
+        public RenderTexture()
+        {
+            format = RenderTextureFormat.ARGB32;
+        }
+
+        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
+        {
+        }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+        {
+            mWidth = width;
+            mHeight = height;
+            this.depth = depth;
+            this.format = format;
+        }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format)
+        {
+        }
+
+        public int depth { get; set; }
+        public RenderTextureFormat format { get; set; }
+        public bool isPowerOfTwo { get; set; }
+        public bool isCubemap { get; set; }
+        public bool useMipMap { get; set; }
+        public int antiAliasing { get; set; }
+
+        public static RenderTexture active
+        {
+            get { return msActive; }
+            set { msActive = value; }
+        }
+
+        public bool Create()
+        {
+            mCreated = true;
+            return true;
+        }
+
+        public void Release()
+        {
+            mCreated = false;
+        }
+
+        public bool IsCreated()
+        {
+            return mCreated;
+        }
+
+        public void DiscardContents()
+        {
+        }
+
+        public static RenderTexture GetTemporary(int width, int height)
+        {
+            return GetTemporary(width, height, 0, RenderTextureFormat.Default);
+        }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
+        {
+            return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
+        }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
+        {
+            return GetTemporary(width, height, depthBuffer, format, RenderTextureReadWrite.Default, 1);
+        }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite)
+        {
+            return GetTemporary(width, height, depthBuffer, format, readWrite, 1);
+        }
+
+        // A released temporary of the same description is handed out again before a new one is made.
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing)
+        {
+            for (int i = 0; i < msFreeTemporaries.Count; i++)
+            {
+                RenderTexture free = msFreeTemporaries[i];
+                if (free != null && free.width == width && free.height == height && free.depth == depthBuffer && free.format == format)
+                {
+                    msFreeTemporaries.RemoveAt(i);
+                    return free;
+                }
+            }
+            RenderTexture texture = new RenderTexture(width, height, depthBuffer, format);
+            texture.name = "TempBuffer";
+            texture.antiAliasing = antiAliasing;
+            texture.Create();
+            return texture;
+        }
+
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+            if (temp != null && !msFreeTemporaries.Contains(temp))
+            {
+                msFreeTemporaries.Add(temp);
+            }
+        }
+
+        public void SetGlobalShaderProperty(string propertyName)
+        {
+            Shader.SetGlobalTexture(propertyName, this);
+        }
+    }
+
+    public class Cubemap : Texture
+    {
+        private readonly Color[][] mFaces = new Color[6][];
+
+        public Cubemap() : this(1, TextureFormat.RGBA32, false)
+        {
+        }
+
+        public Cubemap(int size, TextureFormat format, bool mipmap)
+        {
+            mWidth = size;
+            mHeight = size;
+            this.format = format;
+        }
+
+        public TextureFormat format { get; private set; }
+
+        private Color[] Face(CubemapFace face)
+        {
+            int i = (int)face;
+            if (mFaces[i] == null || mFaces[i].Length != mWidth * mHeight)
+            {
+                mFaces[i] = new Color[mWidth * mHeight];
+            }
+            return mFaces[i];
+        }
+
+        public void SetPixel(CubemapFace face, int x, int y, Color color)
+        {
+            if (x >= 0 && y >= 0 && x < mWidth && y < mHeight)
+            {
+                Face(face)[y * mWidth + x] = color;
+            }
+        }
+
+        public Color GetPixel(CubemapFace face, int x, int y)
+        {
+            x = Mathf.Clamp(x, 0, mWidth - 1);
+            y = Mathf.Clamp(y, 0, mHeight - 1);
+            return Face(face)[y * mWidth + x];
+        }
+
+        public Color[] GetPixels(CubemapFace face)
+        {
+            return (Color[])Face(face).Clone();
+        }
+
+        public void SetPixels(Color[] colors, CubemapFace face)
+        {
+            Color[] target = Face(face);
+            Array.Copy(colors, target, Math.Min(colors.Length, target.Length));
+        }
+
+        public void Apply()
+        {
+        }
+
+        public void Apply(bool updateMipmaps)
+        {
+        }
+    }
+}
