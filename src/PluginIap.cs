@@ -36,13 +36,32 @@ public class PluginIap : PluginBase
 		return item;
 	}
 
-	public void Purchase(string iapId, Action<Result, string, string, string> onDone)
+	public override void Initialize()
 	{
-		AddMessage("Purchase " + iapId + ": the store is not available.");
-		onDone(Result.Fail, iapId, null, null);
+		if (!Enabled)
+			return;
+
+		Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.Init();
+		AddMessage("Initialized.");
 	}
 
+	public void Purchase(string iapId, Action<Result, string, string, string> onDone)
+	{
+		if (!Enabled)
+		{
+			onDone(Result.Fail, iapId, null, null);
+			return;
+		}
+		Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.Purchase(iapId, delegate(bool paid, string transactionId, string receipt)
+		{
+			AddMessage(string.Format("Purchase {0}: {1}", iapId, paid ? "paid" : "cancelled"));
+			onDone(paid ? Result.Success : Result.Cancel, iapId, transactionId, receipt);
+		});
+	}
+
+	// Items bought earlier and not consumed would be restored here; the store keeps none.
 	public void QueryOwnedItems()
 	{
+		AddMessage("Query owned items: none.");
 	}
 }

@@ -48,12 +48,17 @@ namespace UnityEngine
         {
             EngineLoop.SendToAll("OnApplicationPause", paused);
             EngineLoop.SendToAll("OnApplicationFocus", !paused);
+            if (paused)
+            {
+                PlayerPrefs.SaveIfLoaded();
+            }
         }
 
         // Stand-in only: sends OnApplicationQuit to every live behaviour.
         public static void SimulateQuit()
         {
             EngineLoop.SendToAll("OnApplicationQuit", null);
+            PlayerPrefs.SaveIfLoaded();
         }
 
         // Stand-in only: true once the game has called Application.Quit.

@@ -65,6 +65,15 @@ namespace UnityEngine
             }
         }
 
+        // The player writes the prefs when the application is paused or quits.
+        internal static void SaveIfLoaded()
+        {
+            if (sValues != null)
+            {
+                Save();
+            }
+        }
+
         public static void Save()
         {
             StringBuilder sb = new StringBuilder();

@@ -311,6 +311,10 @@ namespace UnityEngine
             {
                 parts = text.Split(',');
             }
+            if (type == typeof(Quaternion) && parts.Length == 3)
+            {
+                return Quaternion.Euler((Vector3)ParseStruct(text, typeof(Vector3)));
+            }
             foreach (ConstructorInfo ctor in type.GetConstructors())
             {
                 ParameterInfo[] ps = ctor.GetParameters();

@@ -247,22 +247,16 @@ namespace UnityEngine
             {
                 return PrefabLoader.BuildDescribedAsset(name, bytes, file, null);
             }
-            Object asset = null;
-            int width;
-            int height;
-            if (type == typeof(Texture2D) && PngSize(bytes, out width, out height))
+            Object asset = (Object)Activator.CreateInstance(type);
+            Texture2D texture = asset as Texture2D;
+            if (texture != null)
             {
-                try
-                {
-                    asset = (Object)Activator.CreateInstance(type, width, height);
-                }
-                catch (MissingMethodException)
-                {
-                }
+                texture.LoadImage(bytes);
             }
-            if (asset == null)
+            AudioClip clip = asset as AudioClip;
+            if (clip != null)
             {
-                asset = (Object)Activator.CreateInstance(type);
+                ReadWaveLength(bytes, clip);
             }
             asset.name = name;
             if (bytes.Length > 0 && bytes[0] == (byte)'<')
@@ -272,16 +266,34 @@ namespace UnityEngine
             return asset;
         }
 
-        private static bool PngSize(byte[] b, out int width, out int height)
+        // A .wav placeholder gives its clip the real sample count and rate of its data chunk.
+        private static void ReadWaveLength(byte[] b, AudioClip clip)
         {
-            width = height = 0;
-            if (b.Length < 24 || b[0] != 0x89 || b[1] != (byte)'P' || b[2] != (byte)'N' || b[3] != (byte)'G')
+            if (b.Length < 12 || Encoding.ASCII.GetString(b, 0, 4) != "RIFF" || Encoding.ASCII.GetString(b, 8, 4) != "WAVE")
             {
-                return false;
+                return;
             }
-            width = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
-            height = (b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23];
-            return true;
+            int channels = 1;
+            int bits = 16;
+            int rate = 0;
+            for (int pos = 12; pos + 8 <= b.Length;)
+            {
+                string id = Encoding.ASCII.GetString(b, pos, 4);
+                int size = BitConverter.ToInt32(b, pos + 4);
+                if (id == "fmt " && pos + 24 <= b.Length)
+                {
+                    channels = Math.Max(1, (int)BitConverter.ToInt16(b, pos + 10));
+                    rate = BitConverter.ToInt32(b, pos + 12);
+                    bits = Math.Max(8, (int)BitConverter.ToInt16(b, pos + 22));
+                }
+                else if (id == "data" && rate > 0)
+                {
+                    clip.frequency = rate;
+                    clip.samples = Math.Min(size, b.Length - pos - 8) / (channels * bits / 8);
+                    return;
+                }
+                pos += 8 + size + (size & 1);
+            }
         }
 
         // The folder for a path under root, matching names without regard to case as Unity does.

@@ -44,7 +44,6 @@ namespace UnityEngine
         private float mClock;
         private float mSpeed = 1f;
         private float mStopAt = -1f;
-        private readonly List<Transform> mMixingTransforms = new List<Transform>();
 
         internal AnimationState(Animation owner, AnimationClip clip, string name)
         {
@@ -226,17 +225,9 @@ namespace UnityEngine
             }
         }
 
-        public void AddMixingTransform(Transform mix)
-        {
-            AddMixingTransform(mix, true);
-        }
-
+        // Nothing is posed here, so no mixing mask is kept.
         public void AddMixingTransform(Transform mix, bool recursive)
         {
-            if (mix != null && !mMixingTransforms.Contains(mix))
-            {
-                mMixingTransforms.Add(mix);
-            }
         }
     }
 

@@ -57,7 +57,6 @@ namespace UnityEngine
 
         public AddComponentMenu(string menuName, int order)
         {
-
         }
     }
 

@@ -2,10 +2,8 @@
 // keeps its settings and knows how far it has played, by the engine's clock.
 namespace UnityEngine
 {
-
     public sealed class AudioClip : Object
     {
-
         // A blank placeholder clip is one second of silence at 44.1 kHz unless the loader says otherwise.
         public AudioClip()
         {

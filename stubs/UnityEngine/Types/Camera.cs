@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-
     public enum DepthTextureMode
     {
         None = 0,

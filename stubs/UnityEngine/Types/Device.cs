@@ -69,7 +69,6 @@ namespace UnityEngine
 
     public sealed class QualitySettings
     {
-
         public static BlendWeights blendWeights { get; set; }
     }
 
@@ -91,7 +90,6 @@ namespace UnityEngine
 
     public sealed class Handheld
     {
-
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
         {
             Debug.Log("Handheld.PlayFullScreenMovie: " + path + " (no movie player in the stand-in)");

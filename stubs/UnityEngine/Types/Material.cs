@@ -11,6 +11,7 @@ namespace UnityEngine
         private Dictionary<string, Color> mColors = new Dictionary<string, Color>();
         private Dictionary<string, Vector4> mVectors = new Dictionary<string, Vector4>();
         private Dictionary<string, Texture> mTextures = new Dictionary<string, Texture>();
+        private Dictionary<string, Vector2> mTextureOffsets = new Dictionary<string, Vector2>();
         private Dictionary<string, Vector2> mTextureScales = new Dictionary<string, Vector2>();
         private Dictionary<string, Matrix4x4> mMatrices = new Dictionary<string, Matrix4x4>();
 
@@ -34,6 +35,7 @@ namespace UnityEngine
                 mColors = new Dictionary<string, Color>(source.mColors);
                 mVectors = new Dictionary<string, Vector4>(source.mVectors);
                 mTextures = new Dictionary<string, Texture>(source.mTextures);
+                mTextureOffsets = new Dictionary<string, Vector2>(source.mTextureOffsets);
                 mTextureScales = new Dictionary<string, Vector2>(source.mTextureScales);
                 mMatrices = new Dictionary<string, Matrix4x4>(source.mMatrices);
             }
@@ -59,6 +61,16 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
+        public Vector2 mainTextureOffset
+        {
+            get
+            {
+                Vector2 value;
+                return mTextureOffsets.TryGetValue("_MainTex", out value) ? value : Vector2.zero;
+            }
+            set { mTextureOffsets["_MainTex"] = value; }
+        }
+
         public Vector2 mainTextureScale
         {
             get
@@ -73,7 +85,7 @@ namespace UnityEngine
         public bool HasProperty(string propertyName)
         {
             return mFloats.ContainsKey(propertyName) || mColors.ContainsKey(propertyName) || mVectors.ContainsKey(propertyName)
-                || mTextures.ContainsKey(propertyName) || mTextureScales.ContainsKey(propertyName) || mMatrices.ContainsKey(propertyName);
+                || mTextures.ContainsKey(propertyName) || mTextureOffsets.ContainsKey(propertyName) || mTextureScales.ContainsKey(propertyName) || mMatrices.ContainsKey(propertyName);
         }
 
         public void SetFloat(string propertyName, float value) { mFloats[propertyName] = value; }

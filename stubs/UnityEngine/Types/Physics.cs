@@ -108,7 +108,6 @@ namespace UnityEngine
 
     public class Physics
     {
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
         {
             RaycastHit[] hits = RaycastAll(ray, distance, layerMask);

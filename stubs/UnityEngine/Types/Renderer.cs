@@ -6,7 +6,8 @@ namespace UnityEngine
     {
         private bool mEnabled = true;
         private Material[] mSharedMaterials = new Material[0];
-        private bool mInstanced;
+        // The renderer whose own materials these are: a copy made by Instantiate makes its own again.
+        private Renderer mInstancedBy;
 
         public bool enabled
         {
@@ -23,8 +24,10 @@ namespace UnityEngine
                 {
                     mSharedMaterials = new Material[1];
                 }
-                mSharedMaterials[0] = value;
-                mInstanced = false;
+                Material[] shared = (Material[])mSharedMaterials.Clone();
+                shared[0] = value;
+                mSharedMaterials = shared;
+                mInstancedBy = null;
             }
         }
 
@@ -34,7 +37,7 @@ namespace UnityEngine
             set
             {
                 mSharedMaterials = value != null ? (Material[])value.Clone() : new Material[0];
-                mInstanced = false;
+                mInstancedBy = null;
             }
         }
 
@@ -50,7 +53,7 @@ namespace UnityEngine
             set
             {
                 sharedMaterial = value;
-                mInstanced = true;
+                mInstancedBy = this;
             }
         }
 
@@ -58,30 +61,27 @@ namespace UnityEngine
         {
             get
             {
-                if (!mInstanced)
+                if (mInstancedBy != this)
                 {
-                    if (mSharedMaterials.Length == 0)
+                    Material[] shared = mSharedMaterials.Length > 0 ? mSharedMaterials : new Material[] { new Material((Shader)null) };
+                    Material[] own = new Material[shared.Length];
+                    for (int i = 0; i < shared.Length; i++)
                     {
-                        mSharedMaterials = new Material[] { new Material((Shader)null) };
-                    }
-                    for (int i = 0; i < mSharedMaterials.Length; i++)
-                    {
-                        Material shared = mSharedMaterials[i];
-                        if (shared != null)
+                        if (shared[i] != null)
                         {
-                            Material copy = new Material(shared);
-                            copy.name = shared.name + " (Instance)";
-                            mSharedMaterials[i] = copy;
+                            own[i] = new Material(shared[i]);
+                            own[i].name = shared[i].name + " (Instance)";
                         }
                     }
-                    mInstanced = true;
+                    mSharedMaterials = own;
+                    mInstancedBy = this;
                 }
                 return (Material[])mSharedMaterials.Clone();
             }
             set
             {
                 sharedMaterials = value;
-                mInstanced = true;
+                mInstancedBy = this;
             }
         }
     }
@@ -94,12 +94,14 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
         public bool updateWhenOffscreen { get; set; }
+        public Transform[] bones { get; set; }
+        public Transform rootBone { get; set; }
     }
 
     public class MeshFilter : Component
     {
         private Mesh mSharedMesh;
-        private bool mInstanced;
+        private MeshFilter mInstancedBy;
 
         public Mesh sharedMesh
         {
@@ -107,7 +109,7 @@ namespace UnityEngine
             set
             {
                 mSharedMesh = value;
-                mInstanced = false;
+                mInstancedBy = null;
             }
         }
 
@@ -116,17 +118,17 @@ namespace UnityEngine
         {
             get
             {
-                if (!mInstanced)
+                if (mInstancedBy != this)
                 {
                     mSharedMesh = mSharedMesh != null ? mSharedMesh.Copy() : new Mesh();
-                    mInstanced = true;
+                    mInstancedBy = this;
                 }
                 return mSharedMesh;
             }
             set
             {
                 mSharedMesh = value;
-                mInstanced = true;
+                mInstancedBy = this;
             }
         }
     }

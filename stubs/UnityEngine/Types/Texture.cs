@@ -55,23 +55,6 @@ namespace UnityEngine
         RHalf = 15
     }
 
-    public enum RenderTextureReadWrite
-    {
-        Default = 0,
-        Linear = 1,
-        sRGB = 2
-    }
-
-    public enum CubemapFace
-    {
-        PositiveX = 0,
-        NegativeX = 1,
-        PositiveY = 2,
-        NegativeY = 3,
-        PositiveZ = 4,
-        NegativeZ = 5
-    }
-
     public class Texture : Object
     {
         protected int mWidth;
@@ -80,25 +63,12 @@ namespace UnityEngine
         public Texture()
         {
             filterMode = FilterMode.Bilinear;
-            anisoLevel = 1;
         }
 
         public virtual int width { get { return mWidth; } set { mWidth = value; } }
         public virtual int height { get { return mHeight; } set { mHeight = value; } }
         public FilterMode filterMode { get; set; }
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
-        public float mipMapBias { get; set; }
-
-        public int GetNativeTextureID()
-        {
-            return GetInstanceID();
-        }
-
-        public IntPtr GetNativeTexturePtr()
-        {
-            return new IntPtr(GetInstanceID());
-        }
     }
 
     public class Texture2D : Texture
@@ -119,11 +89,6 @@ namespace UnityEngine
             mWidth = Math.Max(0, width);
             mHeight = Math.Max(0, height);
             this.format = format;
-            mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(mWidth, mHeight)), 2)) : 1;
-        }
-
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap)
-        {
         }
 
         internal override Object CloneAsset()
@@ -136,7 +101,6 @@ namespace UnityEngine
         public override int width { get { return mWidth; } set { } }
         public override int height { get { return mHeight; } set { } }
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; }
 
         private Color[] Pixels
         {
@@ -197,43 +161,9 @@ namespace UnityEngine
             return (Color[])Pixels.Clone();
         }
 
-        public Color[] GetPixels(int miplevel)
-        {
-            return GetPixels();
-        }
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            Color[] result = new Color[blockWidth * blockHeight];
-            for (int row = 0; row < blockHeight; row++)
-            {
-                for (int col = 0; col < blockWidth; col++)
-                {
-                    result[row * blockWidth + col] = GetPixel(x + col, y + row);
-                }
-            }
-            return result;
-        }
-
-        public Color32[] GetPixels32()
-        {
-            Color[] pixels = Pixels;
-            Color32[] result = new Color32[pixels.Length];
-            for (int i = 0; i < pixels.Length; i++)
-            {
-                result[i] = pixels[i];
-            }
-            return result;
-        }
-
         public void SetPixels(Color[] colors)
         {
             SetPixels(0, 0, mWidth, mHeight, colors);
-        }
-
-        public void SetPixels(Color[] colors, int miplevel)
-        {
-            SetPixels(colors);
         }
 
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
@@ -251,29 +181,10 @@ namespace UnityEngine
             }
         }
 
-        public void SetPixels32(Color32[] colors)
-        {
-            Color[] converted = new Color[colors.Length];
-            for (int i = 0; i < colors.Length; i++)
-            {
-                converted[i] = colors[i];
-            }
-            SetPixels(converted);
-        }
-
         public void Apply()
         {
         }
 
-        public void Apply(bool updateMipmaps)
-        {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-        {
-        }
-
-        // The pixels are not kept (as after a resize in the engine).
         public bool Resize(int width, int height)
         {
             mWidth = Math.Max(0, width);
@@ -282,24 +193,10 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            this.format = format;
-            return Resize(width, height);
-        }
-
         // Compression keeps the pixels here; only the format changes.
         public void Compress(bool highQuality)
         {
             format = format == TextureFormat.RGB24 ? TextureFormat.DXT1 : TextureFormat.DXT5;
-        }
-
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-        }
-
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
-        {
         }
 
         public byte[] EncodeToPNG()
@@ -322,45 +219,6 @@ namespace UnityEngine
             mPixels = pixels;
             format = TextureFormat.ARGB32;
             return true;
-        }
-
-        public void LoadRawTextureData(byte[] data)
-        {
-            Color[] pixels = Pixels;
-            for (int i = 0; i < pixels.Length && i * 4 + 3 < data.Length; i++)
-            {
-                pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]);
-            }
-        }
-
-        public static Texture2D whiteTexture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(4, 4);
-                Color[] white = new Color[16];
-                for (int i = 0; i < white.Length; i++)
-                {
-                    white[i] = Color.white;
-                }
-                t.SetPixels(white);
-                return t;
-            }
-        }
-
-        public static Texture2D blackTexture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(4, 4);
-                Color[] black = new Color[16];
-                for (int i = 0; i < black.Length; i++)
-                {
-                    black[i] = Color.black;
-                }
-                t.SetPixels(black);
-                return t;
-            }
         }
     }
 
@@ -387,16 +245,8 @@ namespace UnityEngine
             this.format = format;
         }
 
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format)
-        {
-        }
-
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public bool isPowerOfTwo { get; set; }
-        public bool isCubemap { get; set; }
-        public bool useMipMap { get; set; }
-        public int antiAliasing { get; set; }
 
         public static RenderTexture active
         {
@@ -415,15 +265,6 @@ namespace UnityEngine
             mCreated = false;
         }
 
-        public bool IsCreated()
-        {
-            return mCreated;
-        }
-
-        public void DiscardContents()
-        {
-        }
-
         public static RenderTexture GetTemporary(int width, int height)
         {
             return GetTemporary(width, height, 0, RenderTextureFormat.Default);
@@ -436,17 +277,6 @@ namespace UnityEngine
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
         {
-            return GetTemporary(width, height, depthBuffer, format, RenderTextureReadWrite.Default, 1);
-        }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite)
-        {
-            return GetTemporary(width, height, depthBuffer, format, readWrite, 1);
-        }
-
-        // A released temporary of the same description is handed out again before a new one is made.
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing)
-        {
             for (int i = 0; i < msFreeTemporaries.Count; i++)
             {
                 RenderTexture free = msFreeTemporaries[i];
@@ -458,7 +288,6 @@ namespace UnityEngine
             }
             RenderTexture texture = new RenderTexture(width, height, depthBuffer, format);
             texture.name = "TempBuffer";
-            texture.antiAliasing = antiAliasing;
             texture.Create();
             return texture;
         }
@@ -470,17 +299,10 @@ namespace UnityEngine
                 msFreeTemporaries.Add(temp);
             }
         }
-
-        public void SetGlobalShaderProperty(string propertyName)
-        {
-            Shader.SetGlobalTexture(propertyName, this);
-        }
     }
 
     public class Cubemap : Texture
     {
-        private readonly Color[][] mFaces = new Color[6][];
-
         public Cubemap() : this(1, TextureFormat.RGBA32, false)
         {
         }
@@ -493,49 +315,5 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; }
-
-        private Color[] Face(CubemapFace face)
-        {
-            int i = (int)face;
-            if (mFaces[i] == null || mFaces[i].Length != mWidth * mHeight)
-            {
-                mFaces[i] = new Color[mWidth * mHeight];
-            }
-            return mFaces[i];
-        }
-
-        public void SetPixel(CubemapFace face, int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < mWidth && y < mHeight)
-            {
-                Face(face)[y * mWidth + x] = color;
-            }
-        }
-
-        public Color GetPixel(CubemapFace face, int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, mWidth - 1);
-            y = Mathf.Clamp(y, 0, mHeight - 1);
-            return Face(face)[y * mWidth + x];
-        }
-
-        public Color[] GetPixels(CubemapFace face)
-        {
-            return (Color[])Face(face).Clone();
-        }
-
-        public void SetPixels(Color[] colors, CubemapFace face)
-        {
-            Color[] target = Face(face);
-            Array.Copy(colors, target, Math.Min(colors.Length, target.Length));
-        }
-
-        public void Apply()
-        {
-        }
-
-        public void Apply(bool updateMipmaps)
-        {
-        }
     }
 }
