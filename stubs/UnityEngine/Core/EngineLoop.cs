@@ -682,7 +682,8 @@ namespace UnityEngine
             {
                 foreach (GameObject go in SceneGameObjects())
                 {
-                    if (go.transform.parent == null && !go.mDontDestroyOnLoad && !go.mDestroyed)
+                    // Objects marked DontDestroyOnLoad, or DontSave by their hide flags, outlive the level.
+                    if (go.transform.parent == null && !go.mDontDestroyOnLoad && (go.hideFlags & HideFlags.DontSave) == 0 && !go.mDestroyed)
                     {
                         go.DestroyNow();
                     }
@@ -701,12 +702,12 @@ namespace UnityEngine
     // Finds script methods by name (any visibility, declared on the type or a base type), cached.
     internal static class MessageCache
     {
-        private static readonly Dictionary<string, MethodInfo> sCache = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, Type), MethodInfo> sCache = new Dictionary<(Type, string, Type), MethodInfo>();
 
         internal static MethodInfo FindMessage(Type type, string name, object arg)
         {
             Type argType = arg == null ? null : arg.GetType();
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + (argType == null ? "" : argType.FullName);
+            (Type, string, Type) key = (type, name, argType);
             MethodInfo found;
             if (sCache.TryGetValue(key, out found))
             {

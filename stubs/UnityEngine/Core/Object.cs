@@ -61,7 +61,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (other != null && o == null)
+            if (other != null && ReferenceEquals(o, null))
             {
                 return false;
             }
@@ -117,8 +117,16 @@ namespace UnityEngine
         }
 
         // A shallow copy for assets (materials, textures, scriptable objects); game objects go through Cloner.
+        // A type's copy constructor (as Material(Material) has) makes the copy when there is one.
         internal virtual Object CloneAsset()
         {
+            System.Reflection.ConstructorInfo copyCtor = GetType().GetConstructor(new Type[] { GetType() });
+            if (copyCtor != null)
+            {
+                Object made = (Object)copyCtor.Invoke(new object[] { this });
+                made.mName = mName + "(Clone)";
+                return made;
+            }
             Object copy = (Object)MemberwiseClone();
             copy.mInstanceId = sNextId++;
             copy.mDestroyed = false;

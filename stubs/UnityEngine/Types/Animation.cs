@@ -239,6 +239,19 @@ namespace UnityEngine
         public Animation()
         {
             wrapMode = WrapMode.Default;
+            playAutomatically = true;
+        }
+
+        // Set from a prefab description: the default clip plays when the object becomes active.
+        public bool playAutomatically { get; set; }
+
+        // The engine's message: the default clip starts when the object becomes active.
+        private void OnEnable()
+        {
+            if (playAutomatically && mClip != null)
+            {
+                Play();
+            }
         }
 
         public AnimationClip clip

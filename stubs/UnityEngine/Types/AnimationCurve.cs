@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine: AnimationCurve and Keyframe, a curve of keys evaluated with Hermite
-// interpolation between keys (tangents as given, or flat).
+// interpolation between keys (tangents as given, or flat), held at its end values outside them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -34,11 +34,9 @@ namespace UnityEngine
 
         public AnimationCurve()
         {
-            preWrapMode = WrapMode.ClampForever;
-            postWrapMode = WrapMode.ClampForever;
         }
 
-        public AnimationCurve(params Keyframe[] keys) : this()
+        public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;
         }
@@ -51,27 +49,6 @@ namespace UnityEngine
                 mKeys = new List<Keyframe>(value ?? new Keyframe[0]);
                 mKeys.Sort((a, b) => a.time.CompareTo(b.time));
             }
-        }
-
-        public WrapMode preWrapMode { get; set; }
-        public WrapMode postWrapMode { get; set; }
-
-        private static float WrapTime(float t, float start, float end, WrapMode mode)
-        {
-            float len = end - start;
-            if (len <= 0f)
-            {
-                return start;
-            }
-            if (mode == WrapMode.Loop)
-            {
-                return start + Mathf.Repeat(t - start, len);
-            }
-            if (mode == WrapMode.PingPong)
-            {
-                return start + Mathf.PingPong(t - start, len);
-            }
-            return Mathf.Clamp(t, start, end);
         }
 
         public float Evaluate(float time)
@@ -87,14 +64,7 @@ namespace UnityEngine
             }
             float start = mKeys[0].time;
             float end = mKeys[count - 1].time;
-            if (time < start)
-            {
-                time = WrapTime(time, start, end, preWrapMode);
-            }
-            else if (time > end)
-            {
-                time = WrapTime(time, start, end, postWrapMode);
-            }
+            time = Mathf.Clamp(time, start, end);
             int i = 0;
             while (i < count - 2 && time > mKeys[i + 1].time)
             {

@@ -139,6 +139,21 @@ namespace UnityEngine
             mStartClock = Clock;
         }
 
+        // The engine's messages: a source set to play on awake starts its clip when its object becomes
+        // active, and an inactive object's source stops.
+        private void OnEnable()
+        {
+            if (playOnAwake && mClip != null)
+            {
+                Play();
+            }
+        }
+
+        private void OnDisable()
+        {
+            Stop();
+        }
+
         public void Play()
         {
             if (mClip == null)

@@ -29,7 +29,10 @@ namespace UnityEngine
         }
 
         // The camera that is rendering now; the stand-in renders nothing, so none.
-        public static Camera current { get; internal set; }
+        public static Camera current
+        {
+            get { return null; }
+        }
 
         // The first enabled camera on an active object tagged "MainCamera".
         public static Camera main
@@ -107,10 +110,6 @@ namespace UnityEngine
             {
                 Rect r = rect;
                 return new Rect(r.x * TargetWidth, r.y * TargetHeight, r.width * TargetWidth, r.height * TargetHeight);
-            }
-            set
-            {
-                rect = new Rect(value.x / TargetWidth, value.y / TargetHeight, value.width / TargetWidth, value.height / TargetHeight);
             }
         }
 

@@ -43,13 +43,9 @@ namespace UnityEngine
 
         public static Display main { get { return msMain; } }
 
-        public int renderingWidth { get; private set; }
-        public int renderingHeight { get; private set; }
-
+        // Nothing is rendered, at any resolution.
         public void SetRenderingResolution(int w, int h)
         {
-            renderingWidth = w;
-            renderingHeight = h;
         }
     }
 

@@ -56,6 +56,21 @@ namespace UnityEngine
             get { return mPlaying && !mPaused && (loop || Elapsed < startDelay + duration + startLifetime); }
         }
 
+        // The engine's messages: a system set to play on awake starts when its object becomes active,
+        // and an inactive object's system stops.
+        private void OnEnable()
+        {
+            if (playOnAwake)
+            {
+                Play(false);
+            }
+        }
+
+        private void OnDisable()
+        {
+            Stop(false);
+        }
+
         private ParticleSystem[] Targets(bool withChildren)
         {
             return withChildren ? GetComponentsInChildren<ParticleSystem>() : new ParticleSystem[] { this };

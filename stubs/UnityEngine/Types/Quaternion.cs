@@ -56,14 +56,6 @@ namespace UnityEngine
             set { this = Euler(value); }
         }
 
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
-        }
-
         public void SetLookRotation(Vector3 view)
         {
             this = LookRotation(view, Vector3.up);

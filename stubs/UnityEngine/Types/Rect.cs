@@ -31,40 +31,6 @@ namespace UnityEngine
         public float y { get { return mY; } set { mY = value; } }
         public float width { get { return mWidth; } set { mWidth = value; } }
         public float height { get { return mHeight; } set { mHeight = value; } }
-        public float left { get { return mX; } }
-        public float right { get { return mX + mWidth; } }
-        public float top { get { return mY; } }
-        public float bottom { get { return mY + mHeight; } }
-
-        public Vector2 position
-        {
-            get { return new Vector2(mX, mY); }
-            set { mX = value.x; mY = value.y; }
-        }
-
-        public Vector2 size
-        {
-            get { return new Vector2(mWidth, mHeight); }
-            set { mWidth = value.x; mHeight = value.y; }
-        }
-
-        public Vector2 center
-        {
-            get { return new Vector2(mX + mWidth / 2f, mY + mHeight / 2f); }
-            set { mX = value.x - mWidth / 2f; mY = value.y - mHeight / 2f; }
-        }
-
-        public Vector2 min
-        {
-            get { return new Vector2(xMin, yMin); }
-            set { xMin = value.x; yMin = value.y; }
-        }
-
-        public Vector2 max
-        {
-            get { return new Vector2(xMax, yMax); }
-            set { xMax = value.x; yMax = value.y; }
-        }
 
         public float xMin
         {
@@ -93,11 +59,6 @@ namespace UnityEngine
         public bool Contains(Vector2 point)
         {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            return Contains(new Vector2(point.x, point.y));
         }
 
         public static bool operator ==(Rect lhs, Rect rhs)
