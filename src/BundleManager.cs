@@ -113,8 +113,9 @@ public class BundleManager : MonoBehaviour
 		return AssetLoader.Instance.LoadAsset(path, bundleName, handle);
 	}
 
-	// The bundle of an asset is named after its folder under BundleData: BundleData/Config/ConfigCore/a.xml
-	// is in config_configcore. Returns null when no bundle holds the asset.
+	// A bundle is named after the folder under BundleData that it holds, with its subfolders:
+	// BundleData/Config/ConfigFrontEnd/Labours/a.xml is in config_configfrontend when the package
+	// map lists that bundle. Returns null when no bundle holds the asset.
 	public string GetOwningBundle(string assetPath)
 	{
 		if (string.IsNullOrEmpty(assetPath))
@@ -131,22 +132,39 @@ public class BundleManager : MonoBehaviour
 		{
 			folder = folder.Substring("BundleData/".Length);
 		}
-		if (!LoadAssetsFromBundles && LoadFromResources(assetPath) == null)
+		if (!LoadAssetsFromBundles)
 		{
-			return null;
+			return LoadFromResources(assetPath) != null ? GetBundleName(folder) : null;
 		}
-		return folder.Replace('/', '_').Replace(' ', '_').ToLower();
+		for (; !string.IsNullOrEmpty(folder); folder = Path.GetDirectoryName(folder))
+		{
+			string bundleName = GetBundleName(folder);
+			if (GetPackageOfBundle(bundleName) != null)
+			{
+				return bundleName;
+			}
+		}
+		return null;
 	}
 
 	// The bundle's path under the server bundle folder: the package that lists it, then its name.
 	public string GetBundlePath(string bundleName)
 	{
-		string package = null;
-		if (Main.Instance != null && Main.Instance.PackageDataManager != null)
+		return string.Format("{0}/{1}", GetPackageOfBundle(bundleName) ?? kDefaultPackage, bundleName);
+	}
+
+	private static string GetBundleName(string folder)
+	{
+		return folder.Replace('/', '_').Replace(' ', '_').ToLower();
+	}
+
+	private static string GetPackageOfBundle(string bundleName)
+	{
+		if (Main.Instance == null || Main.Instance.PackageDataManager == null)
 		{
-			package = Main.Instance.PackageDataManager.PackageMapData.GetPackageOfFile(bundleName);
+			return null;
 		}
-		return string.Format("{0}/{1}", package ?? kDefaultPackage, bundleName);
+		return Main.Instance.PackageDataManager.PackageMapData.GetPackageOfFile(bundleName);
 	}
 
 	private void AddJob(BundleJob job)

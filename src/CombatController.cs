@@ -306,7 +306,8 @@ public class CombatController
 	{
 		foreach (EnemyController enemy in mEnemies)
 		{
-			if (!enemy.EnemyModelSpawner.IsLoaded)
+			// The model calls back once all its parts are in; the animation helper is set then.
+			if (enemy.AnimationUtil == null)
 			{
 				return false;
 			}

@@ -112,7 +112,7 @@ public class EnemyStateAttack : EnemyController.EnemyState
 		}
 		UIPanel comboUIPanel = CombatController.Instance.GeneralEffectsController.GetComboUIPanel();
 		mParryHint = UnityUtils.findChildRecursively(comboUIPanel.gameObject, "ParryHintArrow");
-		mParryHintSprite = mParryHint.GetComponentInChildren<UISprite>();
+		mParryHintSprite = mParryHint.GetComponent<UISprite>();
 		mParryHint.SetActive(false);
 		mParrySettingLabour = Main.Instance.Settings.GetInt("deflect_helper_labour");
 	}

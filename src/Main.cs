@@ -879,10 +879,12 @@ public class Main : MonoBehaviour
 			HdDebug.Log("DDD: Application entered background. Pausing game.");
 			CombatController cc = CombatController.Instance;		// Pause Game for combat scenes. 
 			if (cc != null) { UnityEngine.Debug.Log("--- Combat Controller Exists"); cc.OnApplicationPause(pause); }
+			ApplicationEnteredBackground();
 		}
 		else
 		{
 			HdDebug.Log("DDD: Application entered foreground.");
+			ApplicationEnteredForeground();
 		
 			SponsorPay.QueryRewards();
 			ANotificationManager.ClearActiveNotifications();

@@ -98,6 +98,29 @@ namespace UnityEngine
             }
         }
 
+        // Engine objects compare equal to null (and to each other) once destroyed, so the engine's own lists
+        // find their entries by reference.
+        internal static int IndexOfRef<T>(List<T> list, T item) where T : class
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (ReferenceEquals(list[i], item))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        internal static void RemoveRef<T>(List<T> list, T item) where T : class
+        {
+            int i = IndexOfRef(list, item);
+            if (i >= 0)
+            {
+                list.RemoveAt(i);
+            }
+        }
+
         // Scene registry
 
         internal static void RegisterGameObject(GameObject go)
@@ -177,7 +200,7 @@ namespace UnityEngine
             if (IsEnabled(c) && !c.mEnableCalled)
             {
                 c.mEnableCalled = true;
-                if (!c.mStartCalled && !sPendingStart.Contains(c))
+                if (!c.mStartCalled && EngineLoop.IndexOfRef(sPendingStart, c) < 0)
                 {
                     sPendingStart.Add(c);
                 }
@@ -255,7 +278,7 @@ namespace UnityEngine
             {
                 if (c.mDestroyed || c.mStartCalled)
                 {
-                    sPendingStart.Remove(c);
+                    RemoveRef(sPendingStart, c);
                     continue;
                 }
                 if (!c.mGameObject.IsLive || !IsEnabled(c))
@@ -263,7 +286,7 @@ namespace UnityEngine
                     continue;
                 }
                 c.mStartCalled = true;
-                sPendingStart.Remove(c);
+                RemoveRef(sPendingStart, c);
                 MethodInfo start = Message(c, "Start");
                 if (start != null)
                 {
@@ -574,7 +597,7 @@ namespace UnityEngine
             Transform parent = go.transform.parent;
             if (parent != null)
             {
-                parent.mChildren.Remove(go.transform);
+                RemoveRef(parent.mChildren, go.transform);
             }
             DestroyTree(go);
         }
@@ -590,7 +613,7 @@ namespace UnityEngine
                 FinishComponent(c);
             }
             go.mDestroyed = true;
-            sObjects.Remove(go);
+            RemoveRef(sObjects, go);
         }
 
         private static void FinishComponent(Component c)
@@ -624,7 +647,7 @@ namespace UnityEngine
             FinishComponent(c);
             if (c.mGameObject != null)
             {
-                c.mGameObject.mComponents.Remove(c);
+                RemoveRef(c.mGameObject.mComponents, c);
             }
         }
 

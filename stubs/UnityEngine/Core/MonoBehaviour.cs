@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.MonoBehaviour: coroutines and Invoke on top of the engine loop's lifecycle messages.
+// Stand-in for UnityEngine.MonoBehaviour (coroutines and Invoke on top of the engine loop), ScriptableObject and TextAsset.
 using System.Collections;
 using System.Reflection;
 

@@ -123,7 +123,7 @@ namespace UnityEngine
             foreach (Object asset in sCache.Values)
             {
                 Object typed = AssetFiles.AsType(asset, type);
-                if (typed != null && !list.Contains(typed))
+                if (typed != null && EngineLoop.IndexOfRef(list, typed) < 0)
                 {
                     list.Add(typed);
                 }

@@ -52,7 +52,7 @@ namespace UnityEngine
             bool wasLive = gameObject.IsLive;
             if (mParent != null)
             {
-                mParent.mChildren.Remove(this);
+                EngineLoop.RemoveRef(mParent.mChildren, this);
             }
             mParent = newParent;
             if (newParent != null)
@@ -99,14 +99,14 @@ namespace UnityEngine
 
         public int GetSiblingIndex()
         {
-            return mParent == null ? 0 : mParent.mChildren.IndexOf(this);
+            return mParent == null ? 0 : EngineLoop.IndexOfRef(mParent.mChildren, this);
         }
 
         public void SetSiblingIndex(int index)
         {
             if (mParent != null)
             {
-                mParent.mChildren.Remove(this);
+                EngineLoop.RemoveRef(mParent.mChildren, this);
                 mParent.mChildren.Insert(Mathf.Clamp(index, 0, mParent.mChildren.Count), this);
             }
         }
