@@ -95,7 +95,6 @@ public class CombatController
 	private bool mTimedOut;
 	private bool mReviveOffered;
 	private bool mEnemyDeathPending;
-	private bool mShowReviveWhenTimerEnds;
 	private float mCombatTimer;
 	private float mComboValue;
 	private float mStateTimer;
@@ -349,7 +348,6 @@ public class CombatController
 		mTimedOut = false;
 		mTagQueued = false;
 		mEnemyDeathPending = false;
-		mShowReviveWhenTimerEnds = false;
 		mCombatTime.Paused = false;
 		mCombatTimer = mBattleData.TotalMissionTime;
 		mCombatStats.Reset();
@@ -620,6 +618,11 @@ public class CombatController
 
 	private void OnPreFightCinematics(GameObject cameraPath, bool blend, uint enemyId)
 	{
+		FollowCameraPath(cameraPath, blend);
+	}
+
+	private void FollowCameraPath(GameObject cameraPath, bool blend)
+	{
 		CameraController camera = Main.Instance.CameraController;
 		if (camera == null || cameraPath == null)
 		{
@@ -843,19 +846,22 @@ public class CombatController
 		}
 	}
 
+	// A blocked hit shakes the camera like a landed one.
 	public void OnBlocked()
 	{
-		mCombatStats.UpdateMissionStat(CombatStatTracker.StatType.BlockSuccess, 1);
+		OnPlayerAttackLanded();
 	}
 
+	// The camera follows the dodge along its side's path, and blends back to the fight's view after.
 	public void OnDodgeStarted(CombatEnums.DodgeDirection direction)
 	{
-		Time.timeScale = 1f;
+		string path = direction == CombatEnums.DodgeDirection.Left ? CameraController.DodgeLeftCameraPath : CameraController.DodgeRightCameraPath;
+		FollowCameraPath(Resources.Load(path) as GameObject, false);
 	}
 
 	public void OnDodgeEnded()
 	{
-		Time.timeScale = 1f;
+		FollowCameraPath(mCombatPosition.mPrefightCameraPath, true);
 	}
 
 	// Every hero of the team has fallen (a live hero is tagged in instead).

@@ -41,12 +41,18 @@ public class GestureTests
         return sink.Swipes.Count == 0 ? (CombatEnums.Direction?)null : sink.Swipes[0].direction;
     }
 
-    [Fact]
-    public void SwipesAreReadAsOneDirectionOnceLongEnough()
+    static GestureController Load()
     {
         Resources.RootPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
         GestureController controller = new GestureController(null);
         controller.OnDataLoaded(Resources.Load("BundleData/Config/ConfigCore/GestureData"), "GestureData.xml", null);
+        return controller;
+    }
+
+    [Fact]
+    public void SwipesAreReadAsOneDirectionOnceLongEnough()
+    {
+        GestureController controller = Load();
         Assert.Equal(40f, controller.MinimumAmplitude);
 
         Vector2 o = new Vector2(100f, 100f);
@@ -54,12 +60,36 @@ public class GestureTests
         // Too short, then long enough: only the first long move counts, a later turn is ignored.
         Assert.Equal(CombatEnums.Direction.UpLeft, Swipe(controller, o, o + new Vector2(-20f, 20f), o + new Vector2(-50f, 50f), o + new Vector2(0f, -200f)));
         Assert.Null(Swipe(controller, o, o + new Vector2(30f, 0f)));
-        // Down wraps across +-180 degrees; a bound belongs to the direction below it.
+        // Down wraps across +-180 degrees; the other directions end at the data's bounds.
         Assert.Equal(CombatEnums.Direction.Down, Swipe(controller, o, o + new Vector2(10f, -100f)));
         Assert.Equal(CombatEnums.Direction.Down, Swipe(controller, o, o + new Vector2(-10f, -100f)));
         float bound = 22.5f * Mathf.Deg2Rad;
         Assert.Equal(CombatEnums.Direction.Up, Swipe(controller, o, o + new Vector2(Mathf.Sin(bound - 0.001f), Mathf.Cos(bound - 0.001f)) * 100f));
         Assert.Equal(CombatEnums.Direction.UpRight, Swipe(controller, o, o + new Vector2(Mathf.Sin(bound + 0.001f), Mathf.Cos(bound + 0.001f)) * 100f));
         Assert.Equal(CombatEnums.Direction.Left, Swipe(controller, o, o + new Vector2(-100f, 0f)));
+    }
+
+    [Fact]
+    public void PatternSwipesListEachDirectionHeldLongEnough()
+    {
+        InProcessGame.Boot();
+        GestureController controller = Load();
+        Gesture gesture = new Gesture(controller);
+        Sink sink = new Sink();
+        gesture.SetInputInterface(sink);
+        gesture.Start(Vector2.zero);
+        Vector2 at = Vector2.zero;
+        foreach (Vector2 step in new[] { new Vector2(20f, 0f), new Vector2(0f, -20f), new Vector2(-20f, 0f) })
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                at += step;
+                gesture.Process(at, true);
+            }
+        }
+        GesturePattern drawn = sink.Patterns[sink.Patterns.Count - 1];
+        Assert.Equal(controller.GetGesturePatternById("RightDownLeft", GesturePattern.eDifficulty.Hard).Directions, drawn.Directions);
+        Assert.Equal(3, drawn.Quadrants.Length);
+        Assert.Empty(sink.Swipes);
     }
 }
