@@ -1,6 +1,6 @@
 /*
  * Tracks the player's level for a level-up challenge and saves it as a "level" element beside the
- * root data. SetDelegate subscribes to no event. Update takes the level it is given rather than
+ * root data. SetDelegate subscribes Update to XpManager.onLevelUp. Update takes the level it is given rather than
  * counting, and it finishes a non-leaderboard challenge once that level reaches
  * mTargetForChallenges.
  */
@@ -36,6 +36,8 @@ public class HdAchievementLevelUp : HdAchievementRunTimeData
 
 	public override void SetDelegate()
 	{
+		Singleton<XpManager>.Instance.onLevelUp -= Update;
+		Singleton<XpManager>.Instance.onLevelUp += Update;
 	}
 	
     public override HdAchievementData.Type GetAchievementType()

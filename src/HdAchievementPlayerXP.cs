@@ -2,7 +2,7 @@
  * Accumulates experience points toward a challenge target and saves the running total as XML
  * beside the base-class flags. Update adds an amount, and once a non-leaderboard total reaches the
  * target from SetDynamicTarget it calls MarkAsFinished, which posts a notification; SetDelegate
- * subscribes nothing.
+ * subscribes Update to XpManager.onXpAdded.
  */
 using System.Xml;
 
@@ -35,7 +35,8 @@ public class HdAchievementPlayerXP : HdAchievementRunTimeData
 	
 	public override void SetDelegate()
 	{
-        
+        Singleton<XpManager>.Instance.onXpAdded -= Update;
+        Singleton<XpManager>.Instance.onXpAdded += Update;
 	}
 	
     #region Data

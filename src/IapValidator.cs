@@ -351,9 +351,10 @@ public class IapValidator
 		{
 			switch (item.mState)
 			{
-			case IapValidator.Item.eState.Validating:
+			case IapValidator.Item.eState.Idle:
 				this.RunValidatedCallback(false, item, string.Empty);
-				break;
+				this.RemoveItem(item, true);
+				return;
 			}
 			this.mItems.Remove(item);
 			this.mItems.Add(item);

@@ -896,6 +896,11 @@ public class PlayerClientProfile
 
 	private void OnIapPurchase(PluginIap.Result result, string productId, string transactionId, string receipt)
 	{
+		if (result == PluginIap.Result.Success)
+		{
+			mIapValidator.Validate(productId, transactionId, receipt, OnIapValidated);
+			return;
+		}
 		RunIapCallbacks(result, productId, transactionId, receipt);
 
 		if (result == PluginIap.Result.Cancel)

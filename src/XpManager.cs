@@ -17,6 +17,8 @@ public class XpManager : Singleton<XpManager>
 	/// </summary>
 	private List<int> mLevelUpXps = new List<int>();
 
+	public event System.Action<int> onXpAdded, onLevelUp;
+
 	public void OnDataLoaded(object data, string assetPath, string assetID)
 	{
 		TextAsset dataAsset = data as TextAsset;
@@ -58,12 +60,14 @@ public class XpManager : Singleton<XpManager>
 			Main.Instance.playerProfile.Save();
 		}
 		
+		if (level > mLevel && onLevelUp != null) onLevelUp(level);
 		mLevel = level;
 	}
 
 	public void AddXp(int amount)
 	{
 		SetXp(Xp + amount);
+		if (onXpAdded != null) onXpAdded(amount);
 
 		HdDebug.Log(string.Format("Added {0}Xp Current Xp:{1} CurrentLevel:{2}", amount, Xp, mLevel));
 	}

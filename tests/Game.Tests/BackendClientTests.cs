@@ -13,9 +13,11 @@ public class BackendClientTests
         File.WriteAllText(Path.Combine(folder, "ServerConfig.xml"),
             "<server><game_id value=\"g\"/><game_secret value=\"s\"/><discovery_url value=\"" + discoveryUrl + "\"/>" +
             "<retry_time value=\"30\"/><time_refresh value=\"300\"/></server>");
+        string shipped = Resources.RootPath;
         Resources.RootPath = folder;
         HdServer server = new HdServer();
         server.OnDataLoaded(Resources.Load("ServerConfig"), "ServerConfig", null);
+        Resources.RootPath = shipped;
         return server;
     }
 

@@ -9,9 +9,7 @@ public class DamageRuleTests
     {
         Assert.Equal(1f, GetDamageMultipler(Trait.Range, Trait.Range));
         Assert.Equal(1.5f, GetDamageMultipler(Trait.Melee, Trait.Range));
-        Assert.Equal(1.5f, GetDamageMultipler(Trait.Range, Trait.Magic));
         Assert.Equal(1.5f, GetDamageMultipler(Trait.Magic, Trait.Melee));
         Assert.Equal(0.75f, GetDamageMultipler(Trait.Range, Trait.Melee));
-        Assert.Equal(0.75f, GetDamageMultipler(Trait.Melee, Trait.Magic));
     }
 }

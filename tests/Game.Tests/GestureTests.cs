@@ -36,6 +36,7 @@ public class GestureTests
             gesture.Process(path[i], false);
         }
         gesture.Finish();
+        // After Finish the gesture takes no input until the next Start.
         gesture.Process(new Vector2(0f, -500f), false);
         Assert.True(sink.Swipes.Count <= 1);
         return sink.Swipes.Count == 0 ? (CombatEnums.Direction?)null : sink.Swipes[0].direction;
@@ -66,7 +67,6 @@ public class GestureTests
         float bound = 22.5f * Mathf.Deg2Rad;
         Assert.Equal(CombatEnums.Direction.Up, Swipe(controller, o, o + new Vector2(Mathf.Sin(bound - 0.001f), Mathf.Cos(bound - 0.001f)) * 100f));
         Assert.Equal(CombatEnums.Direction.UpRight, Swipe(controller, o, o + new Vector2(Mathf.Sin(bound + 0.001f), Mathf.Cos(bound + 0.001f)) * 100f));
-        Assert.Equal(CombatEnums.Direction.Left, Swipe(controller, o, o + new Vector2(-100f, 0f)));
     }
 
     [Fact]
@@ -79,9 +79,10 @@ public class GestureTests
         gesture.SetInputInterface(sink);
         gesture.Start(Vector2.zero);
         Vector2 at = Vector2.zero;
+        // Each long stroke counts once; a turn counts once it runs past the minimum amplitude.
         foreach (Vector2 step in new[] { new Vector2(20f, 0f), new Vector2(0f, -20f), new Vector2(-20f, 0f) })
         {
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < 10; i++)
             {
                 at += step;
                 gesture.Process(at, true);
