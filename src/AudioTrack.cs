@@ -88,20 +88,20 @@ public class AudioTrack
 	}
 	
 	/// <summary>
-	/// Refreshes the current object's source volume so that changes to the global volumes take
+	/// Refreshes each slot's object's source volume so that changes to the global volumes take
 	/// effect, and clears the slot once that object finishes.
 	/// </summary>
 	public void Update(float deltaTime)
 	{
 		for (int i = 0; i < kBufferSize; ++i)
 		{
-			if (mAudioObjects[mCurrent] != null)
+			if (mAudioObjects[i] != null)
 			{
-				mAudioObjects[mCurrent].SetVolumeOnSource();
+				mAudioObjects[i].SetVolumeOnSource();
 
-				if (mAudioObjects[mCurrent].IsFinished)
+				if (mAudioObjects[i].IsFinished)
 				{
-					mAudioObjects[mCurrent] = null;
+					mAudioObjects[i] = null;
 				}
 			}
 		}

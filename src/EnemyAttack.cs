@@ -138,6 +138,7 @@ public class EnemyAttackData {
 			
 			AttackLinkDataList.Add(animLinkData);
 		}
+		AttackLinkData = AttackLinkDataList.ToArray();
 	
 	}
 	

@@ -928,7 +928,7 @@ public class EnemyController : CharacterBase, IEnemyController
         this._currentStage = 0;
         this._effectsController = CombatController.Instance.GeneralEffectsController;
         this._leftWeaponTrail = fightScene.LeftWeaponTrail;
-        this._rightWeaponTrail = fightScene.LeftWeaponTrail;
+        this._rightWeaponTrail = fightScene.RightWeaponTrail;
         this._modelSpawner.InitEnemy(this._enemyData.FightStyle, this._enemyData.EnemyVisual, new ModelSpawner.OnInitialized(this.OnModelInitialized), this._enemyData.Type == EnemyData.eType.Boss);
         this._modelSpawner.SetParent(this.mGameObject.transform);
     }

@@ -62,6 +62,8 @@ public class FreeGoldPanelUI : MonoBehaviour
 		switch(userData)
 		{
 			case "FreeGold":
+				if (!Singleton<PluginManager>.Instance.VideoAds.ShowVideo())
+					DisplayNoVideoPopup();
 				break;
 			
 			case "MoreGold":

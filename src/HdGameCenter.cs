@@ -857,7 +857,7 @@ public class HdGameCenter : Singleton<HdGameCenter> {
 		// Set before the startup score jobs are queued so their results do not raise
 		// onScoreRetrieved.
 		mCacheScoresFromStarting = true;
-		string[] allLbs = { "HERCULES_TOP_FIGHTERS1", 
+		string[] allLbs = { "HERCULES_TOP_FIGHTERS", 
 						    "HERCULES_FIGHTING_PIT_1", 
 						    "HERCULES_FIGHTING_PIT_2",
 						    "HERCULES_FIGHTING_PIT_3",

@@ -96,6 +96,8 @@ public class HdServer : Singleton<HdServer>
 		mGameId = HdXmlUtils.GetString(root, "game_id", "");
 		mGameSecret = HdXmlUtils.GetString(root, "game_secret", "");
 		mDiscoveryUrl = HdXmlUtils.GetString(root, "discovery_url", "");
+		string discoveryOverride = Singleton<DebugSettings>.Instance.Settings.GetString("server_discovery_url").Value;
+		mDiscoveryUrl = string.IsNullOrEmpty(discoveryOverride) ? mDiscoveryUrl : discoveryOverride;
 		mRetryTime = HdXmlUtils.GetFloat(root, "retry_time", mRetryTime);
 		mTimeRefresh = HdXmlUtils.GetFloat(root, "time_refresh", mTimeRefresh);
 		mState = eState.Discovery;
@@ -148,6 +150,23 @@ public class HdServer : Singleton<HdServer>
 				}
 				break;
 		}
+	}
+
+	// An HdAnalytics logger: pushes each event to the backend while logged in.
+	public void Log(string st1, string st2, string st3, string name, int? val, int? level, Dictionary<string, object> data)
+	{
+		if (mState != eState.LoggedIn)
+		{
+			return;
+		}
+		Dictionary<string, object> entry = data != null ? new Dictionary<string, object>(data) : new Dictionary<string, object>();
+		entry["st1"] = st1;
+		entry["st2"] = st2;
+		entry["st3"] = st3;
+		entry["name"] = name;
+		entry["value"] = val;
+		entry["level"] = level;
+		ServerMessageApi.AnalyticsEvent(mGameId, mSessionId, new List<object> { entry }, mServiceUrl, delegate(bool success, int status, string error) { });
 	}
 
 	public void ConsumeRefund(int refundId, ServerMessageApi.OnRefundConsumeTransaction callback)

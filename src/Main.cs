@@ -1562,6 +1562,7 @@ public class Main : MonoBehaviour
 		PluginGoAnalytics goAnalytics = Singleton<PluginManager>.Instance.GoAnalytics;
 		Singleton<HdAnalytics>.Instance.AddLogger(new HdAnalytics.LogDelegate(kontagent.Log));
 		Singleton<HdAnalytics>.Instance.AddLogger(new HdAnalytics.LogDelegate(goAnalytics.Log));
+		Singleton<HdAnalytics>.Instance.AddLogger(new HdAnalytics.LogDelegate(Singleton<HdServer>.Instance.Log));
 
 		Analytics.Initialise();
 

@@ -632,7 +632,7 @@ public class MainUITopBar : MonoBehaviour
     private static void OnIAPCompleted(string packIAPId, PluginIap.Result result)
     {
         int energyCost = Main.Instance.Settings.GetInt("EnergyCostHardCurrency").Value;
-        if (energyCost < Main.Instance.playerProfile.CurrentHardCurrency)
+        if (energyCost <= Main.Instance.playerProfile.CurrentHardCurrency)
         {
             CompleteEnergyPurchase(energyCost);
         }

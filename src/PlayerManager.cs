@@ -94,7 +94,7 @@ public class PlayerManager
             return false;
         }
 
-        if( index >= mPlayerList.Count)
+        if( index >= mSelectedPlayerList.Count)
         {
             return false;
         }

@@ -470,6 +470,8 @@ public class PlayerServerProfile
         addMessage(string.Format("Current Version: {0}.{1}.{2}", 1, 0, 2));
 
         mPlayerName = HdXmlUtils.GetString(xmlDoc[ "profile" ], "name", string.Empty );
+        mPlayerFacebookName = HdXmlUtils.GetString(xmlDoc[ "profile" ], "fb_name", string.Empty );
+        mFacebookID = HdXmlUtils.GetString(xmlDoc[ "profile" ], "facebookid", string.Empty );
         mGender = HdXmlUtils.GetString(xmlDoc[ "profile" ], "gender", "male" );
         mLocation = HdXmlUtils.GetString(xmlDoc[ "profile" ], "location", "India" );
         mDescription = HdXmlUtils.GetString(xmlDoc[ "profile" ], "description", "Missing" );
@@ -488,7 +490,7 @@ public class PlayerServerProfile
                 AchievementInfo info = new AchievementInfo();
 
                 info.Name = HdXmlUtils.GetString( child, "name", string.Empty );
-                info.IsCompleted = HdXmlUtils.GetBool( child, "completed", false);
+                info.IsCompleted = HdXmlUtils.GetBool( child, "is_completed", false);
 
                 mAchievementList.Add( info );
             }
@@ -563,7 +565,7 @@ public class PlayerServerProfile
     }
 
     private const string kOldFileName = "PlayerServerProfile.xml";
-    private const string kFileName = "auto.bin";
+    private const string kFileName = "PlayerServerProfile.xml";
 
     // need to know the version of the out going xml data
     private const int kVersionMajor = 1;

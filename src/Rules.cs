@@ -235,7 +235,7 @@ public class Rule : BasicTree<Rule>
 
         if (PropertyType == RuleProperty.Hero)
         {
-            if (!string.IsNullOrEmpty(TargetData))
+            if (string.IsNullOrEmpty(TargetData))
             {
                 result = true;
             }
@@ -246,7 +246,7 @@ public class Rule : BasicTree<Rule>
         }
         else if (PropertyType == RuleProperty.Item)
         {
-            if (!string.IsNullOrEmpty(TargetData))
+            if (string.IsNullOrEmpty(TargetData))
             {
                 result = true;
             }

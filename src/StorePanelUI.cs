@@ -306,10 +306,12 @@ using UnityEngine;
                     if (Main.Instance.CurrentGameMode.Mode == GameMode.eMode.WorldMap)
                     {
                         FrontEndWorldMap fend = Main.Instance.CurrentGameMode as FrontEndWorldMap;
+                        fend.WorldMapUIManager.InitializeFreeGoldPanel();
                         Zenmetor.Plugins.AAds.Advertising.LaunchGetFreeCredits();
                     }
                     else if (Main.Instance.CurrentGameMode.Mode == GameMode.eMode.FightScene)
                     {
+                        Main.Instance.GamePlayUIManager.InitializeFreeGoldPanel();
                         Zenmetor.Plugins.AAds.Advertising.LaunchGetFreeCredits();
                     }
                     break;

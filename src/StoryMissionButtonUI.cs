@@ -149,7 +149,7 @@ public class StoryMissionButtonUI : MonoBehaviour
         bool isLocked = true;
         for (int i = 0; i < mBattles.Count; i++)
         {
-            isLocked |= mBattles[i].IsLocked;
+            isLocked &= mBattles[i].IsLocked;
         }
 
         return isLocked;

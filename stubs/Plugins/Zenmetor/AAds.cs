@@ -73,11 +73,12 @@ namespace Zenmetor.Plugins.AAds
 	{
 		public static event EventHandler<RewardsReceivedEventArgs> RewardsReceived;
 
-		public static bool Supported { get { return false; } }
+		// Gifting is an Android service: the button is offered there, but Launch shows nothing.
+		public static bool Supported { get { return UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android; } }
 
 		public static void Init()
 		{
-			AdsLog.Log("Gifting", "Init (not supported)");
+			AdsLog.Log("Gifting", Supported ? "Init" : "Init (not supported)");
 		}
 
 		public static void Launch()

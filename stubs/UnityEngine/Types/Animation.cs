@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine: the legacy Animation component with its AnimationStates and clips.
 // Nothing is sampled or drawn; each state keeps the time the game reads back, advancing with the
 // engine's Time.time times its speed while it plays, and a Once clip stops after its length.
+// A clip's events (set from its .anim placeholder description, mEvents="time:Function:arg;...") are sent to the
+// Animation's GameObject by SendMessage each frame as the playing state's time passes them.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -25,6 +27,9 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         private float mLength = 1f;
+        // The clip's events as the placeholder describes them: "time:Function:stringArgument" parts split by ';'.
+        private string mEvents;
+        private List<KeyValuePair<float, string[]>> mParsedEvents;
 
         public AnimationClip()
         {
@@ -34,6 +39,30 @@ namespace UnityEngine
         // A blank placeholder clip lasts one second unless its asset or the loader says otherwise.
         public float length { get { return mLength; } set { mLength = value; } }
         public WrapMode wrapMode { get; set; }
+
+        // Each event as (time, {function, argument}), read once from the description.
+        internal List<KeyValuePair<float, string[]>> Events
+        {
+            get
+            {
+                if (mParsedEvents == null)
+                {
+                    mParsedEvents = new List<KeyValuePair<float, string[]>>();
+                    foreach (string part in (mEvents ?? "").Split(';'))
+                    {
+                        string[] words = part.Split(new[] { ':' }, 3);
+                        float at;
+                        if (words.Length >= 2 && float.TryParse(words[0], System.Globalization.NumberStyles.Float,
+                            System.Globalization.CultureInfo.InvariantCulture, out at))
+                        {
+                            mParsedEvents.Add(new KeyValuePair<float, string[]>(at,
+                                new[] { words[1].Trim(), words.Length > 2 ? words[2] : "" }));
+                        }
+                    }
+                }
+                return mParsedEvents;
+            }
+        }
     }
 
     public sealed class AnimationState
@@ -44,6 +73,9 @@ namespace UnityEngine
         private float mClock;
         private float mSpeed = 1f;
         private float mStopAt = -1f;
+        // The clip time up to which events were sent, and whether a Once clip reached its end unseen.
+        private float mEventsDoneTo;
+        private bool mEndedUnseen;
 
         internal AnimationState(Animation owner, AnimationClip clip, string name)
         {
@@ -107,12 +139,14 @@ namespace UnityEngine
                 if ((mSpeed >= 0f && t >= length) || (mSpeed < 0f && t <= 0f))
                 {
                     Disable();
+                    mEndedUnseen = true;
                 }
             }
         }
 
         private void Disable()
         {
+            mEndedUnseen = false;
             mEnabled = false;
             mTime = 0f;
             mClock = Now;
@@ -202,6 +236,59 @@ namespace UnityEngine
             mClock = Now;
             mEnabled = true;
             mStopAt = -1f;
+            mEndedUnseen = false;
+            mEventsDoneTo = mTime > 0f ? mTime : -1f;
+        }
+
+        // Sends the clip's events whose time the state passed since the last call (a looping clip's on each lap).
+        internal void SendEvents(GameObject target)
+        {
+            if (clip == null || clip.Events.Count == 0)
+            {
+                return;
+            }
+            float to;
+            if (enabled)
+            {
+                to = time;
+            }
+            else if (mEndedUnseen)
+            {
+                mEndedUnseen = false;
+                to = length;
+            }
+            else
+            {
+                return;
+            }
+            float from = mEventsDoneTo;
+            mEventsDoneTo = to;
+            WrapMode wrap = EffectiveWrapMode;
+            bool loops = (wrap == WrapMode.Loop || wrap == WrapMode.PingPong) && length > 0f;
+            if (!loops)
+            {
+                to = Mathf.Min(to, length);
+            }
+            for (int lap = loops ? Mathf.FloorToInt(Mathf.Max(from, 0f) / length) : 0; ; lap++)
+            {
+                float offset = loops ? lap * length : 0f;
+                if (offset > to)
+                {
+                    break;
+                }
+                foreach (KeyValuePair<float, string[]> e in clip.Events)
+                {
+                    float at = offset + e.Key;
+                    if (at > from && at <= to)
+                    {
+                        target.SendMessage(e.Value[0], e.Value[1], SendMessageOptions.DontRequireReceiver);
+                    }
+                }
+                if (!loops)
+                {
+                    break;
+                }
+            }
         }
 
         internal void Stop()
@@ -251,6 +338,15 @@ namespace UnityEngine
             if (playAutomatically && mClip != null)
             {
                 Play();
+            }
+        }
+
+        // The engine's animation step, after the scripts' Update: passed clip events go to this object's scripts.
+        private void LateUpdate()
+        {
+            foreach (AnimationState state in States.ToArray())
+            {
+                state.SendEvents(gameObject);
             }
         }
 
