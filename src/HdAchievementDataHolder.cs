@@ -498,10 +498,10 @@ public class HdAchievementPlayerBlock : HdAchievementRunTimeData
 
 public class HdAchievementPlayerDodge : HdAchievementRunTimeData
 {
-    private HdAchievementPlayerBlockData mData;
+    private HdAchievementPlayerDodgeData mData;
     private int mCurrentCount;
 
-    public HdAchievementPlayerDodge(HdAchievementPlayerBlockData data)
+    public HdAchievementPlayerDodge(HdAchievementPlayerDodgeData data)
     {
         mData = data;
     }
@@ -530,7 +530,7 @@ public class HdAchievementPlayerDodge : HdAchievementRunTimeData
         {
             PlayerController player = CombatController.Instance.PlayerControllerWrapper;
             // Every time this event fires, Update adds one to the count.
-            player.onPlayerBlock += Update;
+            player.onPlayerDodge += Update;
         }
     }
 
@@ -613,7 +613,7 @@ public class HdAchievementPlayerDodge : HdAchievementRunTimeData
         {
             PlayerController player = CombatController.Instance.PlayerControllerWrapper;
             // Removes the same handler that SetDelegate attached.
-            player.onPlayerBlock -= Update;
+            player.onPlayerDodge -= Update;
         }
     }
 }
