@@ -67,7 +67,7 @@ public static class Program
                 Frames((int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / FrameTime));
                 break;
             case "click":
-                GameObject target = GameObject.Find(arg);
+                GameObject target = Find(arg);
                 if (target == null)
                 {
                     Console.WriteLine("! no active object " + arg);
@@ -80,10 +80,10 @@ public static class Program
                 Swipe(arg);
                 break;
             case "tap":
-                Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), Vector2.zero, 0f);
+                Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), new Vector2[0], 0f);
                 break;
             case "hold":
-                Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), Vector2.zero,
+                Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), new Vector2[0],
                     float.Parse(arg, CultureInfo.InvariantCulture));
                 break;
             case "key":
@@ -111,6 +111,31 @@ public static class Program
         return true;
     }
 
+    // NAME or PATH is GameObject.Find's; NAME#N is the Nth active object (from 1) whose name or path ends with NAME.
+    static GameObject Find(string arg)
+    {
+        int hash = arg.LastIndexOf('#');
+        if (hash < 0)
+        {
+            return GameObject.Find(arg);
+        }
+        string name = arg.Substring(0, hash);
+        int count = int.Parse(arg.Substring(hash + 1));
+        foreach (GameObject go in (GameObject[])UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+        {
+            string path = go.name;
+            for (Transform t = go.transform.parent; t != null; t = t.parent)
+            {
+                path = t.name + "/" + path;
+            }
+            if (go.activeInHierarchy && (path == name || path.EndsWith("/" + name)) && --count == 0)
+            {
+                return go;
+            }
+        }
+        return null;
+    }
+
     static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
@@ -119,8 +144,15 @@ public static class Program
         }
     }
 
-    // A swipe of a third of the screen's height in a compass direction (up, upright, right, ... or ne, e, ...).
-    static void Swipe(string direction)
+    // A swipe of a third of the screen's height in a compass direction (up, upright, right, ... or ne, e, ...), or one
+    // stroke through several directions in turn ("up,down" for a combo pattern).
+    static void Swipe(string directions)
+    {
+        Vector2[] legs = Array.ConvertAll(directions.Split(','), d => Direction(d.Trim()) * (Screen.height / 3f));
+        Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), legs, 0f);
+    }
+
+    static Vector2 Direction(string direction)
     {
         Vector2 delta = Vector2.zero;
         string d = direction.ToLowerInvariant().Replace("-", "");
@@ -128,22 +160,25 @@ public static class Program
         if (d.Contains("down") || d.StartsWith("s")) delta.y -= 1f;
         if (d.Contains("right") || d.EndsWith("e")) delta.x += 1f;
         if (d.Contains("left") || d.EndsWith("w")) delta.x -= 1f;
-        Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), delta.normalized * (Screen.height / 3f), 0f);
+        return delta.normalized;
     }
 
-    // One finger: down at start, moved by delta over four frames, held for the given seconds, then lifted.
-    static void Touch(Vector2 start, Vector2 delta, float hold)
+    // One finger: down at start, moved by each delta over four frames, held for the given seconds, then lifted.
+    static void Touch(Vector2 start, Vector2[] deltas, float hold)
     {
         Input.SetTouches(new Touch(0, start, Vector2.zero, TouchPhase.Began));
         Frames(1);
         const int steps = 4;
         Vector2 position = start;
-        for (int i = 0; i < steps && delta != Vector2.zero; i++)
+        foreach (Vector2 delta in deltas)
         {
-            Vector2 step = delta / steps;
-            position += step;
-            Input.SetTouches(new Touch(0, position, step, TouchPhase.Moved));
-            Frames(1);
+            for (int i = 0; i < steps && delta != Vector2.zero; i++)
+            {
+                Vector2 step = delta / steps;
+                position += step;
+                Input.SetTouches(new Touch(0, position, step, TouchPhase.Moved));
+                Frames(1);
+            }
         }
         for (float t = 0f; t < hold; t += FrameTime)
         {

@@ -555,6 +555,10 @@ public class Main : MonoBehaviour
 		}
 
 		ren.ConvertInputToScreenCoords(ref screenPosition);
+		if (inputDown)
+		{
+			debugMenu.UpdateInput(screenPosition, true);
+		}
 
 		Singleton<AssetValidator>.Instance.Update(mDeltaTime / Time.timeScale);
 		UpdateLoadingScreen();
@@ -1770,6 +1774,11 @@ public class Main : MonoBehaviour
 
 	void OnDebugMenuCommand(string command)
 	{
+		// A command that names a scene of SceneData (the debug modes' scenes) loads it.
+		if (Singleton<HdSceneDataManager>.Instance.GetDataById(command) != null)
+		{
+			LoadScene(command);
+		}
 	}
 
 	private void DebugPrintInfo(string buildType)

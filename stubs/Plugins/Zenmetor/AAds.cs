@@ -83,7 +83,7 @@ namespace Zenmetor.Plugins.AAds
 
 		public static void Launch()
 		{
-			AdsLog.Log("Gifting", "Launch: not supported, nothing shown");
+			AdsLog.Log("Gifting", "Launch: no gifting service here, nothing shown");
 		}
 	}
 

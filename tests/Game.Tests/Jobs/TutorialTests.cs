@@ -17,7 +17,7 @@ public class TutorialTests
             Assert.Contains("PROG.TUTORIAL_COMPLETED", afterHint);
             Assert.Contains("TUTORIAL_STEP_COMPLETED. First_Fight_Tutorial", afterHint);
 
-            string second = game.Play("frames 120;screen;click NextButton;click HeroSelection;click Tap;click Fight;" +
+            string second = game.Play("frames 200;screen;click NextButton;click HeroSelection;click Tap;click Fight;" +
                 "click SkipButton;wait 2;screen");
             Assert.DoesNotContain("TutorialHint", second);
             Assert.DoesNotContain("TUTORIAL_STEP_COMPLETED", second);
