@@ -1,5 +1,11 @@
-// Job 3: the first story battle fought from the Runner: a held block, pause, resume and quit; a defeat at time-out
-// with its consolation. Job 19: the fight's camera, effects and sounds run without an error in the log.
+// Job 3: the first story battle fought from the Runner: won by blocks, swipes and a combo whose gestures are read
+// from the game's log as a player reads them from the screen; a held block, pause, resume and quit; a defeat at
+// time-out with its consolation. Job 19: the fight's camera, effects and sounds run without an error in the log.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -11,6 +17,93 @@ public class FightTests
     static string Timer(string screen)
     {
         return Regex.Match(screen, "TimeText text \"(\\d+)\"").Groups[1].Value;
+    }
+
+    // The Runner played command by command: Send returns what the commands printed ("frames 0" marks the end).
+    sealed class LiveRun : IDisposable
+    {
+        readonly GameRun mGame = new GameRun();
+        readonly Process mProcess;
+        public readonly StringBuilder Log = new StringBuilder();
+
+        public LiveRun()
+        {
+            mProcess = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --data \"{1}\"",
+                Path.Combine(AppContext.BaseDirectory, "Runner.dll"), mGame.DataPath))
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false,
+                WorkingDirectory = AppContext.BaseDirectory
+            });
+        }
+
+        public string Send(string commands)
+        {
+            mProcess.StandardInput.Write(commands.Replace(';', '\n') + "\nframes 0\n");
+            mProcess.StandardInput.Flush();
+            StringBuilder output = new StringBuilder();
+            string line;
+            while ((line = mProcess.StandardOutput.ReadLine()) != null && line != "> frames 0")
+            {
+                output.Append(line).Append('\n');
+            }
+            Log.Append(output);
+            return output.ToString();
+        }
+
+        public void Dispose()
+        {
+            mProcess.StandardInput.Write("quit\n");
+            mProcess.StandardInput.Close();
+            if (!mProcess.WaitForExit(30000))
+            {
+                mProcess.Kill();
+            }
+            mGame.Dispose();
+        }
+    }
+
+    [Fact]
+    public void BlocksSwipesAndAComboWinTheBattleAndPayItsReward()
+    {
+        using (LiveRun game = new LiveRun())
+        {
+            game.Send(ToFight);
+            string screen = "";
+            for (int round = 0; round < 40 && !screen.Contains("ResultScreen"); round++)
+            {
+                screen = game.Send("screen");
+                if (!screen.Contains("ComboButton/ComboButton [button]\n"))
+                {
+                    game.Send("click BlockButton;hold 1.5;swipe up;swipe left;swipe up");
+                    continue;
+                }
+                game.Send("click AnchorBottomRight/ComboButton/ComboButton;tap");
+                for (int i = 0; i < 450; i++)
+                {
+                    string frames = game.Send("frames 2");
+                    Match gesture = Regex.Match(frames, "^(Up|Down|Left|Right)+$", RegexOptions.Multiline);
+                    if (gesture.Success)
+                    {
+                        // a diagonal is one stroke (DownRight); a pattern strokes through each direction (LeftRight)
+                        string id = gesture.Value;
+                        bool diagonal = Regex.IsMatch(id, "^(Up|Down)(Left|Right)$");
+                        game.Send("swipe " + (diagonal ? id : string.Join(",", Regex.Matches(id, "[A-Z][a-z]+").Select(m => m.Value))).ToLowerInvariant());
+                    }
+                    if (frames.Contains("Wrong Gesture") || frames.Contains("MISSION_COMPLETED"))
+                    {
+                        break;
+                    }
+                }
+            }
+            string result = game.Send("wait 8;screen");
+            string log = game.Log.ToString();
+            Assert.Contains("Combo: Correct Gesture", log);
+            Assert.Contains("Apply damage to enemy in Player Combo", log);
+            Assert.Contains("PROG.MISSION_COMPLETED. story", log);
+            Assert.Contains("ResultScreenVictory(Clone)/Right/Reward/SC/Amount text \"100\"", result);
+            Assert.Contains("ResultScreenVictory(Clone)/Right/Reward/UnlockedHero/Name text \"Tydeus\"", result);
+            Assert.DoesNotContain("Exception", log.Substring(log.IndexOf("> click FightButton")));
+        }
     }
 
     [Fact]

@@ -20,4 +20,17 @@ public class StoreTests
             Assert.Contains("Right/Upgrade/Name text \"Upgrade 3/5\"", second);
         }
     }
+
+    [Fact]
+    public void BuyingAnItemSpendsItsPriceAndEquipsIt()
+    {
+        using (GameRun game = new GameRun())
+        {
+            string output = game.Play("frames 200;click NextButton;frames 30;click UpgradeHero;frames 60;"
+                + "click ItemButton(Clone)/Button#2;frames 30;click SCBuyButton;frames 30;click Yes;frames 60;screen");
+            Assert.Contains("AnchorTopRight/ValueSC text \"200\"", output);
+            Assert.Contains("Top/Banner text \"Equipped\"", output);
+            Assert.Contains("Right/ItemTitle text \"armor_hercules_bronze\"", output);
+        }
+    }
 }
