@@ -1,5 +1,5 @@
-// Job 18: the debug menu (drawn by DebugRenderer, clicked with the mouse) opens each debug mode's scene; Level Select
-// lists the SceneData scenes, Battle Select the story and generic battles.
+// Job 18: the debug menu (drawn by DebugRenderer, clicked with the mouse at its rows) opens the debug modes' scenes: Level
+// Select lists the SceneData scenes, Battle Select the story and generic battles, Profile Select the debug profiles.
 using UnityEngine;
 using Xunit;
 
@@ -33,14 +33,15 @@ public class DebugModeTests
         try
         {
             string level = Open(0);
-            System.Console.WriteLine(level);
+            Assert.StartsWith("LevelSelect", level);
+            Assert.Contains("label \"Labour1_Arena   FightScene\"", level);
+            Assert.Contains("label \"Debug_BattleSelect   BattleSelect\"", level);
             string battle = Open(1);
-            System.Console.WriteLine(battle);
-            foreach (int row in new[] { 2, 3, 4, 5 })
-            {
-                System.Console.WriteLine(Open(row));
-            }
-            Assert.True(false);
+            Assert.StartsWith("BattleSelect", battle);
+            Assert.Contains("label \"story_gate   Labour1_Arena\"", battle);
+            string profile = Open(2);
+            Assert.StartsWith("DebugProfileSelect", profile);
+            Assert.Contains("label \"NewPlayer   A fresh profile\"", profile);
         }
         finally
         {

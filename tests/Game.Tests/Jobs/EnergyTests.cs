@@ -1,5 +1,5 @@
-// Job 6: energy in the top bar: a battle after the tutorial spends one, hard currency refills it, and the refill
-// interval (set short through the user settings overlay) gives it back on the next start.
+// Job 6: energy in the top bar: a battle after the tutorial spends one, hard currency refills it, and on the next start
+// the time passed since the last spend gives it back (the refill interval set short through the user settings overlay).
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -23,8 +23,6 @@ namespace Jobs
         {
             using (GameRun game = new GameRun())
             {
-                File.WriteAllText(Path.Combine(game.DataPath, "user_settings.xml"),
-                    "<settings><item><id>EnergyReplenishIntervalSeconds</id><value>6</value></item></settings>");
                 string output = game.Play("frames 200;click NextButton;" + Battle + "screen;" + Battle + "screen;" +
                     "click ButtonEnergy;frames 10;click Yes;frames 10;click Yes;frames 10;screen;" + Battle + "screen");
                 Assert.Equal(10, Energy(Screens.At(output, 1)));
@@ -36,7 +34,9 @@ namespace Jobs
                 Assert.Contains("ValueHC text \"10\"", bought);
                 Assert.Equal(9, Energy(Screens.At(output, 4)));
 
-                Thread.Sleep(7000);
+                File.WriteAllText(Path.Combine(game.DataPath, "user_settings.xml"),
+                    "<settings><item><id>EnergyReplenishIntervalSeconds</id><value>2</value></item></settings>");
+                Thread.Sleep(3000);
                 Assert.Equal(10, Energy(Screens.At(game.Play("frames 200;click NextButton;frames 30;screen"), 1)));
             }
         }

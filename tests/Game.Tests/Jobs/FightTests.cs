@@ -103,6 +103,9 @@ public class FightTests
             Assert.Contains("ResultScreenVictory(Clone)/Right/Reward/SC/Amount text \"100\"", result);
             Assert.Contains("ResultScreenVictory(Clone)/Right/Reward/UnlockedHero/Name text \"Tydeus\"", result);
             Assert.DoesNotContain("Exception", log.Substring(log.IndexOf("> click FightButton")));
+            // job 19: the combo's and the victory's camera paths each play through once
+            Assert.Contains("Starting camera animation BundleData/Animations/Camera/Combos/Sword/c_cb@Combo1_Exec", log);
+            Assert.Single(Regex.Matches(log, "Starting camera animation BundleData/Animations/Camera/Victory/c_ws@VictoryLoop\n"));
         }
     }
 
