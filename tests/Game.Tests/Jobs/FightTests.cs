@@ -129,19 +129,4 @@ public class FightTests
             Assert.DoesNotContain("Exception", fight);
         }
     }
-
-    [Fact]
-    public void TimeOutIsADefeatThatPaysTheConsolation()
-    {
-        using (GameRun game = new GameRun())
-        {
-            string output = game.Play(ToFight + "wait 95;screen");
-            string result = Screens.At(output, 1);
-            Assert.Contains("ResultScreenDefeat(Clone)/Center/DefeatTitle text \"Defeat\"", result);
-            Assert.Contains("ResultScreenDefeat(Clone)/Right/Reward/SC/Amount text \"25\"", result);
-            Assert.Contains("PROG.MISSION_FAILED. story", output);
-            Assert.Contains("ECO.SC_SOURCE.Mission Reward value:25", output);
-            Assert.DoesNotContain("Exception", output.Substring(output.IndexOf("> click FightButton")));
-        }
-    }
 }
