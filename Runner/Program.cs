@@ -86,6 +86,14 @@ public static class Program
                 Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), new Vector2[0],
                     float.Parse(arg, CultureInfo.InvariantCulture));
                 break;
+            case "mouse":
+                string[] xy = arg.Split(' ');
+                Vector3 at = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f);
+                Input.SetMouse(at, true);
+                Frames(1);
+                Input.SetMouse(at, false);
+                Frames(1);
+                break;
             case "key":
                 Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
                 Frames(1);
