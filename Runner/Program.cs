@@ -94,6 +94,18 @@ public static class Program
                 Input.SetMouse(at, false);
                 Frames(1);
                 break;
+            case "drag":
+                string[] d = arg.Split(' ');
+                float x0 = float.Parse(d[0], CultureInfo.InvariantCulture), y0 = float.Parse(d[1], CultureInfo.InvariantCulture);
+                float x1 = float.Parse(d[2], CultureInfo.InvariantCulture);
+                for (int k = 0; k <= 8; k++)
+                {
+                    Input.SetMouse(new Vector3(x0 + (x1 - x0) * k / 8f, y0, 0f), true);
+                    Frames(1);
+                }
+                Input.SetMouse(new Vector3(x1, y0, 0f), false);
+                Frames(1);
+                break;
             case "key":
                 Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
                 Frames(1);

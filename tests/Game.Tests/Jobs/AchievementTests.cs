@@ -1,18 +1,27 @@
+// Job 7: the challenge screen lists the set with its progress and rewards; a won story battle completes the kill
+// challenge, which posts its notification and shows ticked off on the challenge screen after the fight.
 using Xunit;
 
 public class AchievementTests
 {
     [Fact]
-    public void ChallengeScreenListsTheChallengesWithTheirProgressAndRewards()
+    public void AWonBattleCompletesTheKillChallengeWithANotification()
     {
-        using (GameRun game = new GameRun())
+        using (FightTests.LiveRun game = new FightTests.LiveRun())
         {
-            string screen = game.Play("frames 200;click NextButton;frames 30;click ChallengeButton;frames 30;screen");
-            Assert.Contains("Top/HardCurrency/Text text \"Complete all 3 challenges to win 1 gold\"", screen);
-            Assert.Contains("Old/Old0/data text \"Defeat 2 swordsmen\"", screen);
-            Assert.Contains("Old/Old0/auxData text \"0/2\"", screen);
-            Assert.Contains("Old/Old1/auxData text \"0/10\"", screen);
-            Assert.Contains("Old/Old2/RewardText text \"100\"", screen);
+            string before = game.Send("frames 200;click NextButton;frames 30;click ChallengeButton;frames 30;screen;click Close;" +
+                "frames 30;click HeroSelection;click Tap;click Fight;frames 150;click SkipButton;frames 100;click FightButton;frames 30");
+            Assert.Contains("Top/HardCurrency/Text text \"Complete all 3 challenges to win 1 gold\"", before);
+            Assert.Contains("Old/Old0/data text \"Defeat 1 swordsmen\"", before);
+            Assert.Contains("Old/Old0/auxData text \"0/1\"", before);
+            Assert.Contains("Old/Old1/auxData text \"0/10\"", before);
+            Assert.Contains("Old/Old2/RewardText text \"100\"", before);
+            game.Win();
+            string after = game.Send("wait 2;screen");
+            Assert.Contains("NotificationPanel(Clone)/Text text \"Defeat 1 swordsmen\"", game.Log.ToString());
+            Assert.Contains("PreResultChallengeScreen(Clone)/Center/Old/Old0/auxData text \"1/1\"", after);
+            Assert.Contains("PreResultChallengeScreen(Clone)/Center/Old/Old0/status sprite", after);
+            Assert.DoesNotContain("Old/Old1/status", after);
         }
     }
 }

@@ -11,7 +11,7 @@ using Xunit;
 
 public class FightTests
 {
-    const string ToFight = "frames 200;click NextButton;click HeroSelection;click Tap;click Fight;frames 150;" +
+    internal const string ToFight = "frames 200;click NextButton;click HeroSelection;click Tap;click Fight;frames 150;" +
         "click SkipButton;frames 100;click FightButton;frames 30;";
 
     static string Timer(string screen)
@@ -20,16 +20,20 @@ public class FightTests
     }
 
     // The Runner played command by command: Send returns what the commands printed ("frames 0" marks the end).
-    sealed class LiveRun : IDisposable
+    // A run made on another run's GameRun starts the game again on its saved data.
+    internal sealed class LiveRun : IDisposable
     {
-        readonly GameRun mGame = new GameRun();
+        readonly GameRun mGame;
+        readonly bool mOwnsGame;
         readonly Process mProcess;
         public readonly StringBuilder Log = new StringBuilder();
 
-        public LiveRun()
+        public LiveRun(GameRun game = null, string platform = "Android")
         {
-            mProcess = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --data \"{1}\"",
-                Path.Combine(AppContext.BaseDirectory, "Runner.dll"), mGame.DataPath))
+            mOwnsGame = game == null;
+            mGame = game ?? new GameRun();
+            mProcess = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --platform {1} --data \"{2}\"",
+                Path.Combine(AppContext.BaseDirectory, "Runner.dll"), platform, mGame.DataPath))
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false,
                 WorkingDirectory = AppContext.BaseDirectory
@@ -58,7 +62,42 @@ public class FightTests
             {
                 mProcess.Kill();
             }
-            mGame.Dispose();
+            if (mOwnsGame)
+            {
+                mGame.Dispose();
+            }
+        }
+
+        // Fights until a result screen shows: blocks and swipes, and each combo's gestures answered as the log prints them.
+        public void Win()
+        {
+            string screen = "";
+            for (int round = 0; round < 40 && !screen.Contains("ResultScreen"); round++)
+            {
+                screen = Send("screen");
+                if (!screen.Contains("ComboButton/ComboButton [button]\n"))
+                {
+                    Send("click BlockButton;hold 1.5;swipe up;swipe left;swipe up");
+                    continue;
+                }
+                Send("click AnchorBottomRight/ComboButton/ComboButton;tap");
+                for (int i = 0; i < 450; i++)
+                {
+                    string frames = Send("frames 2");
+                    Match gesture = Regex.Match(frames, "^(Up|Down|Left|Right)+$", RegexOptions.Multiline);
+                    if (gesture.Success)
+                    {
+                        // a diagonal is one stroke (DownRight); a pattern strokes through each direction (LeftRight)
+                        string id = gesture.Value;
+                        bool diagonal = Regex.IsMatch(id, "^(Up|Down)(Left|Right)$");
+                        Send("swipe " + (diagonal ? id : string.Join(",", Regex.Matches(id, "[A-Z][a-z]+").Select(m => m.Value))).ToLowerInvariant());
+                    }
+                    if (frames.Contains("Wrong Gesture") || frames.Contains("MISSION_COMPLETED"))
+                    {
+                        break;
+                    }
+                }
+            }
         }
     }
 
@@ -68,34 +107,8 @@ public class FightTests
         using (LiveRun game = new LiveRun())
         {
             game.Send(ToFight);
-            string screen = "";
-            for (int round = 0; round < 40 && !screen.Contains("ResultScreen"); round++)
-            {
-                screen = game.Send("screen");
-                if (!screen.Contains("ComboButton/ComboButton [button]\n"))
-                {
-                    game.Send("click BlockButton;hold 1.5;swipe up;swipe left;swipe up");
-                    continue;
-                }
-                game.Send("click AnchorBottomRight/ComboButton/ComboButton;tap");
-                for (int i = 0; i < 450; i++)
-                {
-                    string frames = game.Send("frames 2");
-                    Match gesture = Regex.Match(frames, "^(Up|Down|Left|Right)+$", RegexOptions.Multiline);
-                    if (gesture.Success)
-                    {
-                        // a diagonal is one stroke (DownRight); a pattern strokes through each direction (LeftRight)
-                        string id = gesture.Value;
-                        bool diagonal = Regex.IsMatch(id, "^(Up|Down)(Left|Right)$");
-                        game.Send("swipe " + (diagonal ? id : string.Join(",", Regex.Matches(id, "[A-Z][a-z]+").Select(m => m.Value))).ToLowerInvariant());
-                    }
-                    if (frames.Contains("Wrong Gesture") || frames.Contains("MISSION_COMPLETED"))
-                    {
-                        break;
-                    }
-                }
-            }
-            string result = game.Send("wait 8;screen");
+            game.Win();
+            string result = game.Send("wait 8;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;screen");
             string log = game.Log.ToString();
             Assert.Contains("Combo: Correct Gesture", log);
             Assert.Contains("Apply damage to enemy in Player Combo", log);

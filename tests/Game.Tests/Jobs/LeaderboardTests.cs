@@ -1,0 +1,35 @@
+// Job 8: after a fighting-pit win on iOS (Game Center signed in on a start after the tutorial), the pit's score is
+// reported to the Game Center stand-in, and the pre-result leaderboard screen shows the player's world rank from it.
+using Xunit;
+
+public class LeaderboardTests
+{
+    [Fact]
+    public void APitWinIsReportedToGameCenterAndRanksThePlayerFirst()
+    {
+        using (GameRun data = new GameRun())
+        {
+            using (FightTests.LiveRun story = new FightTests.LiveRun(data))
+            {
+                story.Send(FightTests.ToFight);
+                story.Win();
+                story.Send("wait 8");
+            }
+            using (FightTests.LiveRun pit = new FightTests.LiveRun(data, "IPhonePlayer"))
+            {
+                pit.Send("frames 200;click NextButton;frames 30;click FightingPitButton;frames 30;click HeroSelection;frames 30;" +
+                    "click Fight;frames 60;click Fight;frames 60;click FightingPitPopUpCostConfirm(Clone)/Yes;frames 150;" +
+                    "click FightButton;frames 30");
+                pit.Win();
+                string screen = pit.Send("wait 2;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 60;" +
+                    "click FPResultScreenVictory(Clone)/BottomRight/RestartButton;frames 30;click PopUpTwoButton(Clone)/Yes;frames 60;wait 3;screen");
+                string log = pit.Log.ToString();
+                Assert.Contains("[GameCenter] local player authenticated", log);
+                Assert.Contains("PROG.MISSION_COMPLETED. endless", log);
+                Assert.Matches("Current score of HERCULES_FIGHTING_PIT_1 is [1-9]", log);
+                Assert.Contains("PreResultLeaderboardScreen(Clone)/Left/PlayerRank/Rank text \"1\"", screen);
+                Assert.Contains("PreResultLeaderboardScreen(Clone)/Right/NextStreak text \"Next Streak: 2\"", screen);
+            }
+        }
+    }
+}
