@@ -940,6 +940,7 @@ public class CombatController
 		stats.CurrentHp = stats.TotalHp;
 		PlayerHitPointsChanged(stats.CurrentHp, healed, stats.TotalHp, null);
 		ResumePlayerEnemyControllers();
+		SetGuiVisible(true);
 	}
 
 	private void OnTimeOut()

@@ -2,7 +2,8 @@
 // line for each active object that shows a widget or is a button, in hierarchy order, with its
 // path, what each enabled and visible widget on it shows (label/text/sprite/texture), and
 // "[button]" ("[button off]" while its collider is switched off). A button is an object with a
-// UIButton* or UIImageButton component, or with a collider under a UI anchor, panel or camera.
+// UIButton* or UIImageButton component, or with a collider under a UI anchor, panel or camera. A turned
+// widget adds "rotation N" (its z angle in degrees, counter-clockwise).
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -54,6 +55,10 @@ public static class UIScreenPrinter
 			foreach (string s in shown)
 			{
 				sb.Append(' ').Append(s);
+			}
+			if (shown.Count > 0 && Mathf.RoundToInt(t.localEulerAngles.z) % 360 != 0)
+			{
+				sb.Append(" rotation ").Append(Mathf.RoundToInt(t.localEulerAngles.z) % 360);
 			}
 			if (button)
 			{

@@ -1,6 +1,7 @@
 // Job 3: the first story battle fought from the Runner: won by blocks, swipes and a combo whose gestures are read
 // from the game's log as a player reads them from the screen; a held block, pause, resume and quit; a defeat at
-// time-out with its consolation. Job 19: the fight's camera, effects and sounds run without an error in the log.
+// time-out with its consolation; a parry answered along the hint's arrow, after a wrong one. Job 19: the fight's
+// camera, effects and sounds run without an error in the log.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -119,6 +120,29 @@ public class FightTests
             // job 19: the combo's and the victory's camera paths each play through once
             Assert.Contains("Starting camera animation BundleData/Animations/Camera/Combos/Sword/c_cb@Combo1_Exec", log);
             Assert.Single(Regex.Matches(log, "Starting camera animation BundleData/Animations/Camera/Victory/c_ws@VictoryLoop\n"));
+        }
+    }
+
+    [Fact]
+    public void ASwipeAlongTheParryHintParriesAndAnOppositeSwipeFails()
+    {
+        using (LiveRun game = new LiveRun())
+        {
+            game.Send(ToFight);
+            // the hint arrow's turn, counter-clockwise from up: 0, 90, 180, 270 degrees
+            string[] swipes = { "up", "left", "down", "right" };
+            string answers = "";
+            for (int i = 0; i < 300 && !answers.Contains("Parried!"); i++)
+            {
+                Match hint = Regex.Match(game.Send("frames 2;screen"), "ParryHintArrow sprite \"[^\"]*\"(?: rotation (\\d+))?\n");
+                if (hint.Success)
+                {
+                    int along = (hint.Groups[1].Success ? int.Parse(hint.Groups[1].Value) : 0) / 90;
+                    answers += game.Send("frames 20;swipe " + swipes[answers.Length == 0 ? (along + 2) % 4 : along] + ";frames 20;screen") + "|";
+                }
+            }
+            Assert.Contains("feedbackParryFail/Label text \"Parry failed\"", answers.Substring(0, answers.IndexOf('|')));
+            Assert.Contains("feedbackParrySucessful/Label text \"Parried!\"", answers);
         }
     }
 
