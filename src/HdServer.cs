@@ -42,7 +42,6 @@ public class HdServer : Singleton<HdServer>
 	private DateTime mServerTime;
 	private float mTimeReceivedAt;
 	private float mTimeRefreshTimer;
-	private GameObject mDispatcher;
 	private Dictionary<ServerNotificationBase.eType, Action<ServerNotificationBase>> mHandlers = new Dictionary<ServerNotificationBase.eType, Action<ServerNotificationBase>>();
 
 	public string PlayerId
@@ -78,9 +77,9 @@ public class HdServer : Singleton<HdServer>
 		return mTimeValid;
 	}
 
+	// Replies are polled in Update, so no dispatcher object is needed.
 	public void SetDispatcherObject(GameObject dispatcher)
 	{
-		mDispatcher = dispatcher;
 	}
 
 	public void SetNotificationHandler(ServerNotificationBase.eType type, Action<ServerNotificationBase> handler)

@@ -1,19 +1,14 @@
 /*
- * One in-app purchase item: its id and the title, description and price the store reports for it.
+ * One in-app purchase item: the price the store reports for it.
  */
 public class IapItem
 {
-	public IapItem(string id)
+	public IapItem()
 	{
-		Id = id;
 		Price = "";
 	}
 
-	public string Id { get; private set; }
-	public string Title { get; private set; }
-	public string Description { get; private set; }
 	public string Price { get; private set; }
-	public string CurrencyCode { get; private set; }
 
 	public int PriceInCents
 	{
@@ -25,11 +20,9 @@ public class IapItem
 		}
 	}
 
+	// The store's title, description and currency code are not shown anywhere; only the price is kept.
 	public void SetProductInfo(string title, string description, string price, string currencyCode)
 	{
-		Title = title;
-		Description = description;
 		Price = price;
-		CurrencyCode = currencyCode;
 	}
 }

@@ -3,8 +3,6 @@
  */
 public class PluginAppirater : PluginBase
 {
-	private string[] mTexts;
-
 	public PluginAppirater()
 		: base(DebugLog.Type.Advertizing, "Appirater")
 	{
@@ -12,7 +10,6 @@ public class PluginAppirater : PluginBase
 
 	public void SetReady(string title, string message, string yes, string no, string later)
 	{
-		mTexts = new string[] { title, message, yes, no, later };
 		AddMessage("Ready: " + title);
 	}
 }

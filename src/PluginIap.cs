@@ -27,7 +27,7 @@ public class PluginIap : PluginBase
 		IapItem item;
 		if (iapId == null || !mItems.TryGetValue(iapId, out item))
 		{
-			item = new IapItem(iapId);
+			item = new IapItem();
 			if (iapId != null)
 			{
 				mItems[iapId] = item;
