@@ -17,11 +17,16 @@ public abstract class ServerMessage
 	private static List<ServerMessage> sPending = new List<ServerMessage>();
 
 	private string mUrl;
+	private string mGameId;
+	private string mSessionId;
 	private WWW mRequest;
 
-	protected ServerMessage(string url)
+	// Every request names the game; all but discovery and login also name the session (null for those two).
+	protected ServerMessage(string url, string gameId, string sessionId)
 	{
 		mUrl = url;
+		mGameId = gameId;
+		mSessionId = sessionId;
 	}
 
 	protected abstract Dictionary<string, object> GetBody();
@@ -30,8 +35,14 @@ public abstract class ServerMessage
 
 	public void Send()
 	{
+		Dictionary<string, object> body = GetBody();
+		body["gameId"] = mGameId;
+		if (mSessionId != null)
+		{
+			body["sessionId"] = mSessionId;
+		}
 		StringWriter text = new StringWriter();
-		new JsonWriter(text).Write(GetBody());
+		new JsonWriter(text).Write(body);
 		Hashtable headers = new Hashtable();
 		headers["Content-Type"] = "application/json";
 		mRequest = new WWW(mUrl, Encoding.UTF8.GetBytes(text.ToString()), headers);

@@ -5,16 +5,12 @@ using System.Collections.Generic;
  */
 public class ServerMessageAnalyticsEvent : ServerMessage
 {
-	private string mGameId;
-	private string mSessionId;
 	private List<object> mEvents;
 	private ServerMessageApi.OnAnalyticsEvent mDelegate;
 
 	public ServerMessageAnalyticsEvent(string gameId, string sessionId, List<object> events, string url, ServerMessageApi.OnAnalyticsEvent del)
-		: base(url)
+		: base(url, gameId, sessionId)
 	{
-		mGameId = gameId;
-		mSessionId = sessionId;
 		mEvents = events;
 		mDelegate = del;
 	}
@@ -22,8 +18,6 @@ public class ServerMessageAnalyticsEvent : ServerMessage
 	protected override Dictionary<string, object> GetBody()
 	{
 		Dictionary<string, object> body = new Dictionary<string, object>();
-		body["gameId"] = mGameId;
-		body["sessionId"] = mSessionId;
 		body["events"] = mEvents;
 		return body;
 	}

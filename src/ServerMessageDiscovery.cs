@@ -6,14 +6,12 @@ using System.Collections.Generic;
  */
 public class ServerMessageDiscovery : ServerMessage
 {
-	private string mGameId;
 	private string mGameSecret;
 	private ServerMessageApi.OnDiscovery mDelegate;
 
 	public ServerMessageDiscovery(string gameId, string gameSecret, string url, ServerMessageApi.OnDiscovery del)
-		: base(url)
+		: base(url, gameId, null)
 	{
-		mGameId = gameId;
 		mGameSecret = gameSecret;
 		mDelegate = del;
 	}
@@ -21,7 +19,6 @@ public class ServerMessageDiscovery : ServerMessage
 	protected override Dictionary<string, object> GetBody()
 	{
 		Dictionary<string, object> body = new Dictionary<string, object>();
-		body["gameId"] = mGameId;
 		body["gameSecret"] = mGameSecret;
 		return body;
 	}

@@ -5,16 +5,12 @@ using System.Collections.Generic;
  */
 public class ServerMessageIapConsumeTransaction : ServerMessage
 {
-	private string mGameId;
-	private string mSessionId;
 	private string mTransactionId;
 	private ServerMessageApi.OnIapConsumeTransaction mDelegate;
 
 	public ServerMessageIapConsumeTransaction(string gameId, string sessionId, string transactionId, string url, ServerMessageApi.OnIapConsumeTransaction del)
-		: base(url)
+		: base(url, gameId, sessionId)
 	{
-		mGameId = gameId;
-		mSessionId = sessionId;
 		mTransactionId = transactionId;
 		mDelegate = del;
 	}
@@ -22,8 +18,6 @@ public class ServerMessageIapConsumeTransaction : ServerMessage
 	protected override Dictionary<string, object> GetBody()
 	{
 		Dictionary<string, object> body = new Dictionary<string, object>();
-		body["gameId"] = mGameId;
-		body["sessionId"] = mSessionId;
 		body["transactionId"] = mTransactionId;
 		return body;
 	}

@@ -5,16 +5,12 @@ using System.Collections.Generic;
  */
 public class ServerMessageIapValidateReceipt : ServerMessage
 {
-	private string mGameId;
-	private string mSessionId;
 	private string mReceipt;
 	private ServerMessageApi.OnIapValidateReceipt mDelegate;
 
 	public ServerMessageIapValidateReceipt(string gameId, string sessionId, string receipt, string url, ServerMessageApi.OnIapValidateReceipt del)
-		: base(url)
+		: base(url, gameId, sessionId)
 	{
-		mGameId = gameId;
-		mSessionId = sessionId;
 		mReceipt = receipt;
 		mDelegate = del;
 	}
@@ -22,8 +18,6 @@ public class ServerMessageIapValidateReceipt : ServerMessage
 	protected override Dictionary<string, object> GetBody()
 	{
 		Dictionary<string, object> body = new Dictionary<string, object>();
-		body["gameId"] = mGameId;
-		body["sessionId"] = mSessionId;
 		body["receipt"] = mReceipt;
 		return body;
 	}

@@ -5,15 +5,13 @@ using System.Collections.Generic;
  */
 public class ServerMessageLogin : ServerMessage
 {
-	private string mGameId;
 	private string mSecretKey;
 	private string mPlayerId;
 	private ServerMessageApi.OnLogin mDelegate;
 
 	public ServerMessageLogin(string gameId, string secretKey, string playerId, string url, ServerMessageApi.OnLogin del)
-		: base(url)
+		: base(url, gameId, null)
 	{
-		mGameId = gameId;
 		mSecretKey = secretKey;
 		mPlayerId = playerId;
 		mDelegate = del;
@@ -22,7 +20,6 @@ public class ServerMessageLogin : ServerMessage
 	protected override Dictionary<string, object> GetBody()
 	{
 		Dictionary<string, object> body = new Dictionary<string, object>();
-		body["gameId"] = mGameId;
 		body["secretKey"] = mSecretKey;
 		body["playerId"] = mPlayerId;
 		return body;

@@ -5,17 +5,13 @@ using System.Collections.Generic;
  */
 public class ServerMessageRefundConsumeTransaction : ServerMessage
 {
-	private string mGameId;
-	private string mSessionId;
 	private string mPlayerId;
 	private int mRefundId;
 	private ServerMessageApi.OnRefundConsumeTransaction mDelegate;
 
 	public ServerMessageRefundConsumeTransaction(string gameId, string sessionId, string playerId, int refundId, string url, ServerMessageApi.OnRefundConsumeTransaction del)
-		: base(url)
+		: base(url, gameId, sessionId)
 	{
-		mGameId = gameId;
-		mSessionId = sessionId;
 		mPlayerId = playerId;
 		mRefundId = refundId;
 		mDelegate = del;
@@ -24,8 +20,6 @@ public class ServerMessageRefundConsumeTransaction : ServerMessage
 	protected override Dictionary<string, object> GetBody()
 	{
 		Dictionary<string, object> body = new Dictionary<string, object>();
-		body["gameId"] = mGameId;
-		body["sessionId"] = mSessionId;
 		body["playerId"] = mPlayerId;
 		body["refundId"] = mRefundId;
 		return body;

@@ -7,23 +7,17 @@ using System.Globalization;
  */
 public class ServerMessageTime : ServerMessage
 {
-	private string mGameId;
-	private string mSessionId;
 	private ServerMessageApi.OnTime mDelegate;
 
 	public ServerMessageTime(string gameId, string sessionId, string url, ServerMessageApi.OnTime del)
-		: base(url)
+		: base(url, gameId, sessionId)
 	{
-		mGameId = gameId;
-		mSessionId = sessionId;
 		mDelegate = del;
 	}
 
 	protected override Dictionary<string, object> GetBody()
 	{
 		Dictionary<string, object> body = new Dictionary<string, object>();
-		body["gameId"] = mGameId;
-		body["sessionId"] = mSessionId;
 		return body;
 	}
 
