@@ -28,6 +28,8 @@ public class Hud
     private UIImageButton mButtonBlock;
     private UIImageButton mButtonPause;
     private UIImageButton mButtonSkip;
+    private UIImageButton mButtonDodgeLeft;
+    private UIImageButton mButtonDodgeRight;
     private UISlider mPlayerHealthBar;
     private UISysFontLabel mPlayerHealthValue;
     private UISprite mPlayerHealthBarAnimatedSprite;
@@ -373,6 +375,8 @@ public class Hud
             mComboRoot = mCombatHudPanelObject.transform.Find("AnchorBottomRight/ComboButton").gameObject;
             mComboSlider = mCombatHudPanelObject.transform.Find("AnchorBottomRight/ComboButton/Slider").GetComponent<UISlider>();
             mComboButton = mCombatHudPanelObject.transform.Find("AnchorBottomRight/ComboButton/ComboButton").GetComponent<UIImageButton>();
+            mButtonDodgeLeft = mCombatHudPanelObject.transform.Find("AnchorBottomLeft/DodgeButtonLeft").GetComponent<UIImageButton>();
+            mButtonDodgeRight = mCombatHudPanelObject.transform.Find("AnchorBottomRight/DodgeButtonRight").GetComponent<UIImageButton>();
             mComboText = mCombatHudPanelObject.transform.Find("AnchorBottomRight/ComboButton/Text").GetComponent<UISysFontLabel>();
             mComboBg = mCombatHudPanelObject.transform.Find("AnchorBottomRight/ComboButton/Background").GetComponent<UISprite>();
             mComboSword = mCombatHudPanelObject.transform.Find("AnchorBottomRight/ComboButton/Sword").GetComponent<UISprite>();
@@ -412,7 +416,7 @@ public class Hud
 
             mAllTexts.Clear();
 
-            mInputController.SetupHudInput(null, null, mButtonBlock, mButtonPause, mButtonSkip, mComboButton);
+            mInputController.SetupHudInput(mButtonDodgeLeft, mButtonDodgeRight, mButtonBlock, mButtonPause, mButtonSkip, mComboButton);
 
             mEnemyComboStarted.gameObject.SetActive(false);
 
@@ -1095,6 +1099,8 @@ public class Hud
 
     public void SetDodgeButtonVisibility(bool visible)
     {
+        mButtonDodgeLeft.gameObject.SetActive(visible);
+        mButtonDodgeRight.gameObject.SetActive(visible);
     }
 
     private void SetCinematicHUDVisibility(bool cinemaScopeVisible, bool skipbuttonVisible, CinematicsBarAnimFinished eventAnim)

@@ -113,6 +113,11 @@ public class InputController : IInputInterface {
 
         // Each button's transform name is the message that the handler switches match, so renaming
         // a button object changes which case runs.
+        leftButton.SetOnPressed(this.HUDButtonPressInputHandler, leftButton.transform.name);
+        leftButton.SetOnReleased(this.HUDButtonReleaseInputHandler, leftButton.transform.name);
+        rightButton.SetOnPressed(this.HUDButtonPressInputHandler, rightButton.transform.name);
+        rightButton.SetOnReleased(this.HUDButtonReleaseInputHandler, rightButton.transform.name);
+
         blockButton.SetOnPressed(this.HUDButtonPressInputHandler, blockButton.transform.name);
         blockButton.SetOnReleased(this.HUDButtonReleaseInputHandler, blockButton.transform.name);
 

@@ -1,6 +1,6 @@
 // Job 3: the first story battle fought from the Runner: won by blocks, swipes and a combo whose gestures are read
 // from the game's log as a player reads them from the screen; a held block, pause, resume and quit; a defeat at
-// time-out with its consolation; a parry answered along the hint's arrow, after a wrong one. Job 19: the fight's
+// time-out with its consolation; dodges with the dodge buttons; a parry answered along the hint's arrow, after a wrong one. Job 19: the fight's
 // camera, effects and sounds run without an error in the log.
 using System;
 using System.Diagnostics;
@@ -143,6 +143,21 @@ public class FightTests
             }
             Assert.Contains("feedbackParryFail/Label text \"Parry failed\"", answers.Substring(0, answers.IndexOf('|')));
             Assert.Contains("feedbackParrySucessful/Label text \"Parried!\"", answers);
+        }
+    }
+
+    [Fact]
+    public void TheDodgeButtonsDodgeTheEnemysAttack()
+    {
+        using (LiveRun game = new LiveRun())
+        {
+            game.Send(ToFight);
+            string screens = "";
+            for (int i = 0; i < 24 && !screens.Contains("Dodged!"); i++)
+            {
+                screens += game.Send("click DodgeButton" + (i % 2 == 0 ? "Left" : "Right") + ";hold 1;frames 20;screen");
+            }
+            Assert.Contains("feedbackDodgeSucessful/Label text \"Dodged!\"", screens);
         }
     }
 
