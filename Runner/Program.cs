@@ -76,6 +76,14 @@ public static class Program
                 UICamera.SimulateClick(target);
                 Frames(1);
                 break;
+            case "drop":
+                string[] pair = arg.Split(' ');
+                if (Find(pair[0]) == null || Find(pair[1]) == null || !UICamera.SimulateDrop(Find(pair[0]), Find(pair[1])))
+                {
+                    Console.WriteLine("! no active object " + arg);
+                }
+                Frames(1);
+                break;
             case "swipe":
                 Swipe(arg);
                 break;

@@ -1240,6 +1240,7 @@ public class CombatController
 		mProfile.LabourManager.MarkBattleAsCompletedAndGiveReward(won);
 		Main.Instance.PreResultScreenUIManager.CreateResultScreen(result);
 		Main.Instance.PreResultScreenUIManager.CreateChallengeScreen();
+		Main.Instance.PreResultScreenUIManager.CreateLevelUpPopUp();
 	}
 
 	// The result screen's retry: the same enemies again from their intro.

@@ -1,5 +1,5 @@
 // Stand-in for NGUI (customised 2.x): the camera that turns touches into UI events. Here the
-// events come from the stand-in-only entries SimulateClick/SimulatePress, which send to the
+// events come from the stand-in-only entries SimulateClick/SimulatePress/SimulateDrop, which send to the
 // touched object what NGUI sends: OnPress(true), OnPress(false), the maker's OnRelease(true),
 // then OnClick. An object whose collider is switched off takes no touch, as in NGUI.
 using UnityEngine;
@@ -17,6 +17,20 @@ public class UICamera : MonoBehaviour
 			return false;
 		}
 		SimulatePress(go, false);
+		return true;
+	}
+
+	// Stand-in-only: a drag of the object ended over the target: OnPress(true), OnDrag, the target's
+	// OnDrop(object), then OnPress(false) on the object.
+	public static bool SimulateDrop(GameObject go, GameObject target)
+	{
+		if (!SimulatePress(go, true))
+		{
+			return false;
+		}
+		go.SendMessage("OnDrag", new Vector2(1f, 1f), SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnDrop", go, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		return true;
 	}
 

@@ -1,5 +1,6 @@
 // Job 3: the first story battle fought from the Runner: won by blocks, swipes and a combo whose gestures are read
-// from the game's log as a player reads them from the screen; a held block, pause, resume and quit; a defeat at
+// from the game's log as a player reads them from the screen; the second won by a team of two, tagged in the fight,
+// with the level-up it brings (job 4); a held block, pause, resume and quit; a defeat at
 // time-out with its consolation; dodges with the dodge buttons; a parry answered along the hint's arrow, after a wrong one. Job 19: the fight's
 // camera, effects and sounds run without an error in the log.
 using System;
@@ -103,7 +104,7 @@ public class FightTests
     }
 
     [Fact]
-    public void BlocksSwipesAndAComboWinTheBattleAndPayItsReward()
+    public void BlocksSwipesAndAComboWinTheBattleThenTheNextIsWonByATaggedTeamAndLevelsUp()
     {
         using (LiveRun game = new LiveRun())
         {
@@ -120,6 +121,20 @@ public class FightTests
             // job 19: the combo's and the victory's camera paths each play through once
             Assert.Contains("Starting camera animation BundleData/Animations/Camera/Combos/Sword/c_cb@Combo1_Exec", log);
             Assert.Single(Regex.Matches(log, "Starting camera animation BundleData/Animations/Camera/Victory/c_ws@VictoryLoop\n"));
+
+            // Tydeus joins the team; the second battle is fought by both, tagging from Hercules to Tydeus, and its XP
+            // levels the player up
+            string tagged = game.Send("click ResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;click PopUpSingleButton(Clone)/Yes;" +
+                "frames 30;click CutSceneRoot(Clone)/BottomRight/NextButton;frames 60;click HeroSelection;frames 30;click Tap;frames 30;" +
+                "click Fight;frames 150;click FightButton;frames 60;screen;click hero_tydeus_button;frames 90;screen");
+            Assert.Contains("AnchorTop/PlayerName text \"Hercules\"", Screens.At(tagged, 1));
+            Assert.Contains("AnchorLeft/hero_tydeus_button [button]", Screens.At(tagged, 1));
+            Assert.Contains("AnchorTop/PlayerName text \"Tydeus\"", Screens.At(tagged, 2));
+            game.Win();
+            string levelUp = game.Send("wait 8;screen;click LevelUpPopUp(Clone)/Buttons/Yes;click ResultScreenVictory(Clone)/BottomRight/NextButton;" +
+                "frames 200;screen");
+            Assert.Contains("LevelUpPopUp(Clone)/Level text \"2\"", Screens.At(levelUp, 1));
+            Assert.Contains("MainUITopBar(Clone)/AnchorTopLeft/Level text \"2\"", Screens.At(levelUp, 2));
         }
     }
 
