@@ -26,6 +26,7 @@ public class HdContractFightEventDataManager : Singleton<HdContractFightEventDat
     private List<ContractFightData> mContractFights;
     private List<Stage> mStages;
     private int mCurrentFight;
+    private int mFoughtStage;
     private float mCommonComboProbability = 0.6f;
     private float mUnCommonComboProbability = 0.3f;
     private float mRareComboProbability = 0.1f;
@@ -131,6 +132,7 @@ public class HdContractFightEventDataManager : Singleton<HdContractFightEventDat
 
     public List<string> PickEnemies()
     {
+        mFoughtStage = CurrentFight.CurrentStage;
         return CurrentFight.PickEnemies();
     }
 
@@ -149,12 +151,12 @@ public class HdContractFightEventDataManager : Singleton<HdContractFightEventDat
 
     public int GetRewardSC()
     {
-        return CurrentStageData.RewardSC;
+        return FoughtStageData.RewardSC;
     }
 
     public int GetRewardXP()
     {
-        return CurrentStageData.RewardXP;
+        return FoughtStageData.RewardXP;
     }
 
     public int GetNextStageRewardSC()
@@ -210,5 +212,11 @@ public class HdContractFightEventDataManager : Singleton<HdContractFightEventDat
     private Stage CurrentStageData
     {
         get { return mStages[Mathf.Min(CurrentFight.CurrentStage, mStages.Count - 1)]; }
+    }
+
+    // The stage whose enemies were last picked: the fight's reward stays its own after StageCleared moves on.
+    private Stage FoughtStageData
+    {
+        get { return mStages[Mathf.Min(mFoughtStage, mStages.Count - 1)]; }
     }
 }

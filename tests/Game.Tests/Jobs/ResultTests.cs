@@ -1,5 +1,6 @@
 // Job 4: the results of a lost story battle reach the player: the consolation is added to the soft currency shown on
-// the world map and saved in the profile, and the battle stays the open one.
+// the world map and saved in the profile, and the battle stays the open one. A won contract-fight stage pays that
+// stage's reward and offers the next stage; its hero was swapped into the team on the selection screen (job 2).
 using System.IO;
 using System.Text;
 using Xunit;
@@ -21,6 +22,27 @@ public class ResultTests
             byte[] saved = File.ReadAllBytes(Path.Combine(game.DataPath, "auto.bin"));
             HdSwizzle.decode(saved, saved.Length);
             Assert.Contains("<SoftCurrency>525</SoftCurrency>", Encoding.UTF8.GetString(saved));
+        }
+    }
+
+    [Fact]
+    public void AWonContractStagePaysItsRewardAndTheNextStageIsOffered()
+    {
+        using (FightTests.LiveRun game = new FightTests.LiveRun())
+        {
+            game.Send(FightTests.ToFight);
+            game.Win();
+            string team = game.Send("wait 8;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" +
+                "click ResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;click PopUpSingleButton(Clone)/Yes;frames 30;" +
+                "click CutSceneRoot(Clone)/BottomRight/NextButton;frames 60;click ContractFightButton;frames 10;click HeroSelection;" +
+                "frames 30;drop unlocked_hero_button_0 Team/TeamPoint0;frames 10;screen;click Fight;frames 150;click FightButton;frames 60");
+            Assert.Contains("Team/TeamPoint0/unlocked_hero_button_0/NameLabel text \"Tydeus\"", team);
+            game.Win();
+            string result = game.Send("wait 8;screen;click ResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;" +
+                "click ContractFightButton;frames 10;click HeroSelection;frames 30;click Fight;frames 150;screen");
+            Assert.Contains("Reward value:80", game.Log.ToString());
+            Assert.Contains("ResultScreenVictory(Clone)/Right/Reward/SC/Amount text \"80\"", Screens.At(result, 1));
+            Assert.Contains("CombatPrepareUI(Clone)/BottomLeft/Reward/SC/Amount text \"120\"", Screens.At(result, 2));
         }
     }
 }
