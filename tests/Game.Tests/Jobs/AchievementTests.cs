@@ -1,5 +1,8 @@
 // Job 7: the challenge screen lists the set with its progress and rewards; a won story battle completes the kill
-// challenge, which posts its notification and shows ticked off on the challenge screen after the fight.
+// challenge, which posts its notification and shows ticked off on the challenge screen after the fight. Once the set's
+// time runs out (a one-second window in the user settings, the clock from the server stand-in), the completed
+// challenge's reward is collected and a new set is dealt.
+using System.IO;
 using Xunit;
 
 public class AchievementTests
@@ -22,6 +25,28 @@ public class AchievementTests
             Assert.Contains("PreResultChallengeScreen(Clone)/Center/Old/Old0/auxData text \"1/1\"", after);
             Assert.Contains("PreResultChallengeScreen(Clone)/Center/Old/Old0/status sprite", after);
             Assert.DoesNotContain("Old/Old1/status", after);
+        }
+    }
+
+    [Fact]
+    public void WhenTheSetsTimeRunsOutTheCompletedChallengesRewardIsCollected()
+    {
+        using (ServerStandIn server = new ServerStandIn())
+        using (GameRun data = new GameRun())
+        {
+            File.WriteAllText(Path.Combine(data.DataPath, "user_debugsettings.xml"), "<settings><item><id>server_discovery_url</id><value>" +
+                server.Url("/discovery") + "</value></item></settings>");
+            File.WriteAllText(Path.Combine(data.DataPath, "user_settings.xml"), "<settings><item><id>ResetChallengeHr</id><value>0</value>" +
+                "</item><item><id>ResetChallengeSec</id><value>1</value></item></settings>");
+            using (FightTests.LiveRun game = new FightTests.LiveRun(data))
+            {
+                game.Send(FightTests.ToFight);
+                game.Win();
+                string collected = game.Send("wait 4;click PreResultChallengeScreen(Clone)/Bottom/Collect;frames 120;screen");
+                Assert.Contains("ECO.SC_SOURCE.Mission Reward value:50", collected);
+                Assert.Contains("NotificationPanel(Clone)/Text text \"New challenges are available!\"", collected);
+                Assert.DoesNotContain("Center/New/New0/data text \"\"", collected);
+            }
         }
     }
 }
