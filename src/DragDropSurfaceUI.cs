@@ -4,7 +4,7 @@
  * another already sits here, the other moves to the dropped hero's previous surface. A surface
  * inside the SelectedPlayersPanelUI is a team slot: a hero moved onto one joins the selected team
  * in the PlayerManager, and a hero moved off one leaves it (the last hero of the team can only be
- * swapped, not moved off).
+ * swapped, not moved off). A locked hero's button is switched off and its surface takes no drop.
  */
 using UnityEngine;
 
@@ -41,6 +41,11 @@ public class DragDropSurfaceUI : MonoBehaviour
 		if (current == dragDropObject)
 		{
 			current = null;
+		}
+		if (current != null && !current.enabled)
+		{
+			// A locked hero's place takes no hero; the dragged one goes back where the drag began.
+			return;
 		}
 
 		SelectedPlayersPanelUI team = FindTeamPanel(transform);
