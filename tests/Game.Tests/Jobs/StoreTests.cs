@@ -22,15 +22,21 @@ public class StoreTests
     }
 
     [Fact]
-    public void BuyingAnItemSpendsItsPriceAndEquipsIt()
+    public void BuyingAWeaponSpendsItsPriceAndEquipsItThenTooLittleCurrencyBuysNoArmor()
     {
         using (GameRun game = new GameRun())
         {
-            string output = game.Play("frames 200;click NextButton;frames 30;click UpgradeHero;frames 60;"
-                + "click ItemButton(Clone)/Button#2;frames 30;click SCBuyButton;frames 30;click Yes;frames 60;screen");
-            Assert.Contains("AnchorTopRight/ValueSC text \"200\"", output);
-            Assert.Contains("Top/Banner text \"Equipped\"", output);
-            Assert.Contains("Right/ItemTitle text \"armor_hercules_bronze\"", output);
+            string output = game.Play("frames 200;click NextButton;frames 30;click UpgradeHero;frames 60;click Weapon;frames 20;"
+                + "click ItemButton(Clone)/Button#2;frames 30;click SCBuyButton;frames 30;click Yes;frames 60;screen;"
+                + "click Armor;frames 20;click ItemButton(Clone)/Button#2;frames 30;click SCBuyButton;frames 30;screen");
+            string bought = Screens.At(output, 1);
+            Assert.Contains("AnchorTopRight/ValueSC text \"250\"", bought);
+            Assert.Contains("Top/Banner text \"Equipped\"", bought);
+            Assert.Contains("ECO.SC_SINK.Weapon Weapon value:250", output);
+            string refused = Screens.At(output, 2);
+            Assert.Contains("PopUpTwoButton(Clone)/UserText text \"You don't have enough currency. Visit the bank?\"", refused);
+            Assert.Contains("AnchorTopRight/ValueSC text \"250\"", refused);
+            Assert.DoesNotContain("Exception", output.Substring(output.IndexOf("> click Weapon")));
         }
     }
 }
