@@ -40,6 +40,7 @@ public class AchievementTests
                 "</item><item><id>ResetChallengeSec</id><value>1</value></item></settings>");
             using (FightTests.LiveRun game = new FightTests.LiveRun(data))
             {
+                game.SendUntil("frames 30", "HdServer: server time");
                 game.Send(FightTests.ToFight);
                 game.Win();
                 string collected = game.Send("wait 4;click PreResultChallengeScreen(Clone)/Bottom/Collect;frames 120;screen");

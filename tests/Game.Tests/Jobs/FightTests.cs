@@ -56,6 +56,19 @@ public class FightTests
             return output.ToString();
         }
 
+        // For replies that come in real time (the server stand-in) while frames run faster: the commands are sent again,
+        // a quarter second apart, until the log holds the text (at most ten seconds).
+        public string SendUntil(string commands, string expected)
+        {
+            string output = "";
+            for (int i = 0; i < 40 && !Log.ToString().Contains(expected); i++)
+            {
+                output = Send(commands);
+                System.Threading.Thread.Sleep(250);
+            }
+            return output;
+        }
+
         public void Dispose()
         {
             mProcess.StandardInput.Write("quit\n");

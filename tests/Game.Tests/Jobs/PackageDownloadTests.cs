@@ -32,7 +32,14 @@ public class PackageDownloadTests
             File.WriteAllText(Path.Combine(game.DataPath, "user_debugsettings.xml"),
                 "<settings><item><id>content_server_url</id><value>" + server.Url("") + "</value></item></settings>");
 
-            string output = game.Play("frames 200;click NextButton;frames 10;drag 600 400 450;frames 60;screen;click DownloadLabor;wait 3;screen");
+            string output;
+            using (FightTests.LiveRun run = new FightTests.LiveRun(game))
+            {
+                run.Send("frames 200;click NextButton;frames 10;drag 600 400 450;frames 60;screen;click DownloadLabor");
+                run.SendUntil("wait 1", " Downloaded Package ");
+                run.Send("wait 1;screen");
+                output = run.Log.ToString();
+            }
 
             string before = output.Substring(0, output.IndexOf("> click DownloadLabor"));
             string after = output.Substring(output.IndexOf("> click DownloadLabor"));

@@ -1,3 +1,5 @@
+// Job 5: the store: an armour upgrade saved, an unpaid bank purchase, a weapon bought and equipped, too little
+// currency for armour, and the second hero's own page (his defender) once he has joined.
 using Xunit;
 
 public class StoreTests
@@ -37,6 +39,26 @@ public class StoreTests
             Assert.Contains("PopUpTwoButton(Clone)/UserText text \"You don't have enough currency. Visit the bank?\"", refused);
             Assert.Contains("AnchorTopRight/ValueSC text \"250\"", refused);
             Assert.DoesNotContain("Exception", output.Substring(output.IndexOf("> click Weapon")));
+        }
+    }
+
+    [Fact]
+    public void TydeusOnceUnlockedBuysADefenderOnHisBlockPage()
+    {
+        using (FightTests.LiveRun game = new FightTests.LiveRun())
+        {
+            game.Send(FightTests.ToFight);
+            game.Win();
+            string store = game.Send("wait 8;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" +
+                "click ResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;click PopUpSingleButton(Clone)/Yes;frames 30;" +
+                "click CutSceneRoot(Clone)/BottomRight/NextButton;frames 60;click UpgradeHero;frames 60;click HeroButton;frames 60;" +
+                "click hero_tydeus;frames 60;click Block;frames 30;" +
+                "click ItemButton(Clone)/Button#2;frames 20;click SCBuyButton;frames 30;click Yes;frames 60;screen");
+            Assert.Contains("PlayerItemStore(Clone)/Top/Name text \"Tydeus\"", store);
+            Assert.Contains("ECO.SC_SINK.Defender Defender value:250", store);
+            Assert.Contains("AnchorTopRight/ValueSC text \"350\"", store);
+            Assert.Contains("Top/Banner text \"Equipped\"", store);
+            Assert.DoesNotContain("Exception", store);
         }
     }
 }
