@@ -1286,6 +1286,8 @@ public class CombatController
 
 	private void OnNextStageEnemiesLoaded()
 	{
+		// The new enemies look up the combo panel's parts, which the last stage may have left hidden: the effects start afresh.
+		mGeneralEffects.Restart();
 		CreateEnemies();
 		mPlayerController.EnemyTagged(mEnemies[0], mEnemies[0].GetEnemyFightStyle());
 		mPlayerController.ForceIdle();

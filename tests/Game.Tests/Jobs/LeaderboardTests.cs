@@ -1,4 +1,4 @@
-// Job 8: after a fighting-pit win on iOS (Game Center signed in on a start after the tutorial), the pit's score is
+// Job 8: after two fighting-pit stages won on iOS (Game Center signed in on a start after the tutorial), the pit's score is
 // reported to the Game Center stand-in, and the pre-result leaderboard screen shows the player's world rank from it.
 using Xunit;
 
@@ -21,6 +21,9 @@ public class LeaderboardTests
                     "click Fight;frames 60;click Fight;frames 60;click FightingPitPopUpCostConfirm(Clone)/Yes;frames 150;" +
                     "click FightButton;frames 30");
                 pit.Win();
+                pit.Send("wait 2;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 60;" +
+                    "click FPResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;click FightButton;frames 30");
+                pit.Win();
                 string screen = pit.Send("wait 2;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 60;" +
                     "click FPResultScreenVictory(Clone)/BottomRight/RestartButton;frames 30;click PopUpTwoButton(Clone)/Yes;frames 60;wait 3;screen");
                 string log = pit.Log.ToString();
@@ -28,7 +31,8 @@ public class LeaderboardTests
                 Assert.Contains("PROG.MISSION_COMPLETED. endless", log);
                 Assert.Matches("Current score of HERCULES_FIGHTING_PIT_1 is [1-9]", log);
                 Assert.Contains("PreResultLeaderboardScreen(Clone)/Left/PlayerRank/Rank text \"1\"", screen);
-                Assert.Contains("PreResultLeaderboardScreen(Clone)/Right/NextStreak text \"Next Streak: 2\"", screen);
+                Assert.Matches("Fighting pit stage 2 won: [0-9]+ points, total [0-9]+", log);
+                Assert.Contains("PreResultLeaderboardScreen(Clone)/Right/NextStreak text \"Next Streak: 3\"", screen);
             }
         }
     }
