@@ -674,12 +674,13 @@ public class CombatController
 		return mEnemies[index];
 	}
 
-	// No enemy other than the current one is still standing.
+	// Asked once an enemy has fallen: no enemy is still standing. The next enemy may already have been brought in
+	// (a combo's end brings it before the player's combo state asks), so the current index is not what counts.
 	public bool IsLastEnemy()
 	{
 		for (int i = 0; i < mEnemies.Count; i++)
 		{
-			if (i != mCurrentEnemy && mEnemies[i].IsEnemyAlive())
+			if (mEnemies[i].IsEnemyAlive())
 			{
 				return false;
 			}

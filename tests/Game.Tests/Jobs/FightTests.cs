@@ -1,6 +1,6 @@
 // Job 3: the first story battle fought from the Runner: won by blocks, swipes and a combo whose gestures are read
 // from the game's log as a player reads them from the screen; the second won by a team of two, tagged in the fight,
-// with the level-up it brings (job 4); a held block, pause, resume and quit; a defeat at
+// with the level-up it brings (job 4); the boss battle's second enemy brought in when the first falls; a held block, pause, resume and quit; a defeat at
 // time-out with its consolation; dodges with the dodge buttons; a parry answered along the hint's arrow, after a wrong one. Job 19: the fight's
 // camera, effects and sounds run without an error in the log.
 using System;
@@ -148,6 +148,31 @@ public class FightTests
                 "frames 200;screen");
             Assert.Contains("LevelUpPopUp(Clone)/Level text \"2\"", Screens.At(levelUp, 1));
             Assert.Contains("MainUITopBar(Clone)/AnchorTopLeft/Level text \"2\"", Screens.At(levelUp, 2));
+        }
+    }
+
+    [Fact]
+    public void TheBossBattlesSecondEnemyComesInWhenTheFirstFalls()
+    {
+        using (GameRun data = new GameRun())
+        {
+            // the debug menu's battle select opens the boss battle (the third story battle) straight away; the game's
+            // god-mode setting keeps the new profile's hero standing through both enemies
+            File.WriteAllText(Path.Combine(data.DataPath, "user_settings.xml"),
+                "<settings><item><id>PlayerGodMode</id><value>True</value></item></settings>");
+            using (LiveRun game = new LiveRun(data))
+            {
+                game.Send("frames 200;mouse 10 10;mouse 40 40;mouse 70 48;frames 120;click BattleSelectButton(Clone)#3;frames 200;" +
+                    "click FightButton;frames 60");
+                game.Win();
+                string log = game.Log.ToString();
+                int second = log.IndexOf("AnchorTop/EnemyName text \"Spearman\"");
+                Assert.True(log.IndexOf("AnchorTop/EnemyName text \"Swordsman\"") < second);
+                // the first enemy's fall did not end the battle: it goes on (won or timed out) against the second
+                int won = log.IndexOf("PROG.MISSION_COMPLETED. story");
+                Assert.True(won < 0 || second < won);
+                Assert.Contains("feedbackScratch", log.Substring(second));
+            }
         }
     }
 
