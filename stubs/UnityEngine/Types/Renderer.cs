@@ -94,7 +94,8 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
         public bool updateWhenOffscreen { get; set; }
-        public Transform[] bones { get; set; }
+        // As in Unity, a renderer with no bones gives an empty array.
+        public Transform[] bones { get; set; } = new Transform[0];
         public Transform rootBone { get; set; }
     }
 
