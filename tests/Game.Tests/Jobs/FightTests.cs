@@ -48,9 +48,13 @@ public class FightTests
             mProcess.StandardInput.Flush();
             StringBuilder output = new StringBuilder();
             string line;
-            while ((line = mProcess.StandardOutput.ReadLine()) != null && line != "> frames 0")
+            // a game stuck in a frame is stopped after three minutes, so the test fails instead of hanging
+            using (new System.Threading.Timer(_ => { try { mProcess.Kill(); } catch (InvalidOperationException) { } }, null, 180000, -1))
             {
-                output.Append(line).Append('\n');
+                while ((line = mProcess.StandardOutput.ReadLine()) != null && line != "> frames 0")
+                {
+                    output.Append(line).Append('\n');
+                }
             }
             Log.Append(output);
             return output.ToString();
