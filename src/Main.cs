@@ -1779,6 +1779,12 @@ public class Main : MonoBehaviour
 		{
 			LoadScene(command);
 		}
+		// DebugMenu.KillAll's command: the enemy on stage falls as if struck, and the fight goes on as after any death.
+		else if (command == "KillAllEnemies" && CombatController.Instance != null)
+		{
+			EnemyController enemy = CombatController.Instance.EnemyControllerWrapper;
+			enemy.ReduceHitPoints(enemy.CurrentHitPoints, true);
+		}
 	}
 
 	private void DebugPrintInfo(string buildType)

@@ -1,5 +1,6 @@
 // Job 18: the debug menu (drawn by DebugRenderer, clicked with the mouse at its rows) opens the debug modes' scenes: Level
-// Select lists the SceneData scenes, Battle Select the story and generic battles, Profile Select the debug profiles.
+// Select lists the SceneData scenes, Battle Select the story and generic battles, Profile Select the debug profiles;
+// the Combat menu's kill fells the enemy on stage.
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +51,18 @@ public class DebugModeTests
             {
                 EngineLoop.Step(1f / 30f);
             }
+        }
+    }
+
+    [Fact]
+    public void TheCombatMenusKillEndsTheFightWithTheEnemyOnStage()
+    {
+        using (GameRun game = new GameRun())
+        {
+            string output = game.Play(FightTests.ToFight + "frames 30;mouse 10 10;mouse 40 8;mouse 70 16;frames 300");
+            string killed = output.Substring(output.IndexOf("> mouse 70 16"));
+            Assert.Contains("PROG.MISSION_COMPLETED. story", killed);
+            Assert.DoesNotContain("Exception", killed);
         }
     }
 }
