@@ -16,6 +16,10 @@ public class FightTests
     internal const string ToFight = "frames 200;click NextButton;click HeroSelection;click Tap;click Fight;frames 150;" +
         "click SkipButton;frames 100;click FightButton;frames 30;";
 
+    // From the first battle's victory screen to the world map: Tydeus's joining popup and cut scene answered.
+    internal const string ToMapWithTydeus = "click ResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;" +
+        "click PopUpSingleButton(Clone)/Yes;frames 30;click CutSceneRoot(Clone)/BottomRight/NextButton;frames 60;";
+
     static string Timer(string screen)
     {
         return Regex.Match(screen, "TimeText text \"(\\d+)\"").Groups[1].Value;
@@ -141,8 +145,7 @@ public class FightTests
 
             // Tydeus joins the team; the second battle is fought by both, tagging from Hercules to Tydeus, and its XP
             // levels the player up
-            string tagged = game.Send("click ResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;click PopUpSingleButton(Clone)/Yes;" +
-                "frames 30;click CutSceneRoot(Clone)/BottomRight/NextButton;frames 60;click HeroSelection;frames 30;click Tap;frames 30;" +
+            string tagged = game.Send(ToMapWithTydeus + "click HeroSelection;frames 30;click Tap;frames 30;" +
                 "click Fight;frames 150;click FightButton;frames 60;screen;click hero_tydeus_button;frames 90;screen");
             Assert.Contains("AnchorTop/PlayerName text \"Hercules\"", Screens.At(tagged, 1));
             Assert.Contains("AnchorLeft/hero_tydeus_button [button]", Screens.At(tagged, 1));

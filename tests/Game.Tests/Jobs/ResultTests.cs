@@ -32,9 +32,8 @@ public class ResultTests
         {
             game.Send(FightTests.ToFight);
             game.Win();
-            string team = game.Send("wait 8;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" +
-                "click ResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;click PopUpSingleButton(Clone)/Yes;frames 30;" +
-                "click CutSceneRoot(Clone)/BottomRight/NextButton;frames 60;click ContractFightButton;frames 10;click HeroSelection;" +
+            string team = game.Send("wait 8;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" + FightTests.ToMapWithTydeus +
+                "click ContractFightButton;frames 10;click HeroSelection;" +
                 "frames 30;drop unlocked_hero_button_0 Team/TeamPoint0;frames 10;screen;click Fight;frames 150;click FightButton;frames 60");
             Assert.Contains("Team/TeamPoint0/unlocked_hero_button_0/NameLabel text \"Tydeus\"", team);
             game.Win();

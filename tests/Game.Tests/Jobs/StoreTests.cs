@@ -49,9 +49,8 @@ public class StoreTests
         {
             game.Send(FightTests.ToFight);
             game.Win();
-            string store = game.Send("wait 8;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" +
-                "click ResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;click PopUpSingleButton(Clone)/Yes;frames 30;" +
-                "click CutSceneRoot(Clone)/BottomRight/NextButton;frames 60;click UpgradeHero;frames 60;click HeroButton;frames 60;" +
+            string store = game.Send("wait 8;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" + FightTests.ToMapWithTydeus +
+                "click UpgradeHero;frames 60;click HeroButton;frames 60;" +
                 "click hero_tydeus;frames 60;click Block;frames 30;" +
                 "click ItemButton(Clone)/Button#2;frames 20;click SCBuyButton;frames 30;click Yes;frames 60;screen");
             Assert.Contains("PlayerItemStore(Clone)/Top/Name text \"Tydeus\"", store);
