@@ -211,12 +211,18 @@ public class HdContractFightEventDataManager : Singleton<HdContractFightEventDat
 
     private Stage CurrentStageData
     {
-        get { return mStages[Mathf.Min(CurrentFight.CurrentStage, mStages.Count - 1)]; }
+        get { return StageAt(CurrentFight.CurrentStage); }
     }
 
     // The stage whose enemies were last picked: the fight's reward stays its own after StageCleared moves on.
     private Stage FoughtStageData
     {
-        get { return mStages[Mathf.Min(mFoughtStage, mStages.Count - 1)]; }
+        get { return StageAt(mFoughtStage); }
+    }
+
+    // The last stage repeats once the ladder runs out.
+    private Stage StageAt(int stage)
+    {
+        return mStages[Mathf.Min(stage, mStages.Count - 1)];
     }
 }
