@@ -1247,6 +1247,11 @@ public class CombatController
 	// The result screen's retry: the same enemies again from their intro.
 	public void RestartFromResult()
 	{
+		// A time-out left the fighters paused (OnTimeOut); they start again as on the first start.
+		if (mControllersPaused)
+		{
+			ResumePlayerEnemyControllers();
+		}
 		mEnemyTeamSize = 0;
 		mCurrentEnemy = 0;
 		for (int i = 0; i < mEnemies.Count; i++)
@@ -1264,7 +1269,13 @@ public class CombatController
 				enemy.HideEnemy();
 			}
 		}
+		// The team's first hero fights first, as on the first start (PlayerManager.CreatePlayersForFight); the Hud names him.
+		bool heroChanged = mProfile.SetCurrentPlayer(0);
 		mPlayerController.Restart();
+		if (heroChanged && mPlayerChangeStart != null)
+		{
+			mPlayerChangeStart();
+		}
 		ResetFight();
 		ResetComboStats();
 		if (mStaminaAndHealthResetForPlayer != null)

@@ -1,6 +1,7 @@
 // Job 4: the results of a lost story battle reach the player: the consolation is added to the soft currency shown on
 // the world map and saved in the profile, and the battle stays the open one. A won contract-fight stage pays that
-// stage's reward and offers the next stage; its hero was swapped into the team on the selection screen (job 2).
+// stage's reward and offers the next stage; its hero was swapped into the team on the selection screen (job 2). A
+// battle lost at time-out by a tagged team of two is restarted from the defeat screen and fought again, first hero first.
 using System.IO;
 using System.Text;
 using Xunit;
@@ -22,6 +23,28 @@ public class ResultTests
             byte[] saved = File.ReadAllBytes(Path.Combine(game.DataPath, "auto.bin"));
             HdSwizzle.decode(saved, saved.Length);
             Assert.Contains("<SoftCurrency>525</SoftCurrency>", Encoding.UTF8.GetString(saved));
+        }
+    }
+
+    [Fact]
+    public void ARestartAfterATimeOutBeginsTheBattleAgainWithTheTeamsFirstHero()
+    {
+        using (GameRun game = new GameRun())
+        {
+            // god mode keeps the team standing until the clock runs out; the debug menu's kill wins the first battle
+            File.WriteAllText(Path.Combine(game.DataPath, "user_settings.xml"),
+                "<settings><item><id>PlayerGodMode</id><value>True</value></item></settings>");
+            string output = game.Play(FightTests.ToFight + "mouse 10 10;mouse 40 8;mouse 70 16;frames 300;wait 8;" +
+                "click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" + FightTests.ToMapWithTydeus +
+                "click HeroSelection;frames 30;click Tap;frames 30;click Fight;frames 150;click FightButton;frames 60;" +
+                "click hero_tydeus_button;frames 90;wait 92;click Die;frames 200;" +
+                "click ResultScreenDefeat(Clone)/BottomRight/RestartButton;frames 150;click FightButton;frames 60;screen;wait 3;screen");
+            string restarted = Screens.At(output, 1);
+            Assert.Contains("AnchorTop/PlayerName text \"Hercules\"", restarted);
+            Assert.Contains("hero_hercules_button/Foreground sprite \"frame_silver_2\"", restarted);
+            Assert.Contains("TimeText text \"88\"", restarted);
+            Assert.Contains("TimeText text \"85\"", Screens.At(output, 2));
+            Assert.DoesNotContain("Exception", output.Substring(output.IndexOf("> click Die")));
         }
     }
 
