@@ -1240,6 +1240,11 @@ public class CombatController
 		ResultData result = new ResultData(won, mTimedOut && !won);
 		mProfile.LabourManager.MarkBattleAsCompletedAndGiveReward(won);
 		Main.Instance.PreResultScreenUIManager.CreateResultScreen(result);
+		// A won pit stage shows the pre-result leaderboard over the result: its Next fights the next stage, its CashOut pays.
+		if (won && mission.IsFightingPit)
+		{
+			Main.Instance.PreResultScreenUIManager.CreateFriendsLeaderboard();
+		}
 		Main.Instance.PreResultScreenUIManager.CreateChallengeScreen();
 		Main.Instance.PreResultScreenUIManager.CreateLevelUpPopUp();
 	}
