@@ -43,7 +43,7 @@ public static class Program
             Console.WriteLine("> " + line.Trim());
             try
             {
-                if (!Run(words[0], arg))
+                if (!Run(words[0], arg) || Application.QuitRequested)
                 {
                     break;
                 }
@@ -120,6 +120,18 @@ public static class Program
                 break;
             case "screen":
                 Console.Write(UIScreenPrinter.Print());
+                AJavaTools.UI.Alert alert = AJavaTools.UI.PendingAlert;
+                if (alert != null)
+                {
+                    Console.WriteLine("alert \"{0}\" \"{1}\" [{2}|{3}|{4}]", alert.Title, alert.Message, alert.Positive, alert.Negative, alert.Neutral);
+                }
+                break;
+            case "alert":
+                // a button of the pending native alert: yes, no or neutral (AndroidUtils.ButtonCodes)
+                AndroidUtils.ButtonCodes button = arg == "yes" ? AndroidUtils.ButtonCodes.BUTTON_POSITIVE
+                    : arg == "no" ? AndroidUtils.ButtonCodes.BUTTON_NEGATIVE : AndroidUtils.ButtonCodes.BUTTON_NEUTRAL;
+                AJavaTools.UI.AnswerAlert((int)button);
+                Frames(1);
                 break;
             case "pause":
                 Application.SimulatePause(true);
