@@ -11,24 +11,30 @@ public class PackageDownloadTests
         return path;
     }
 
+    // The server stand-in is given the repository's content (stubs/GameServer/content).
+    internal static void CopyContent(ServerStandIn server)
+    {
+        string content = SourceFile();
+        while (!Directory.Exists(Path.Combine(content, "stubs", "GameServer", "content")))
+        {
+            content = Path.GetDirectoryName(content.TrimEnd(Path.DirectorySeparatorChar));
+        }
+        content = Path.Combine(content, "stubs", "GameServer", "content");
+        foreach (string file in Directory.GetFiles(content, "*", SearchOption.AllDirectories))
+        {
+            string target = Path.Combine(server.ContentPath, Path.GetRelativePath(content, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target);
+        }
+    }
+
     [Fact]
     public void Labour2PackageIsDownloadedThroughTheCacheAndTheLabourIsNoLongerOfferedForDownload()
     {
         using (ServerStandIn server = new ServerStandIn())
         using (GameRun game = new GameRun())
         {
-            string content = SourceFile();
-            while (!Directory.Exists(Path.Combine(content, "stubs", "GameServer", "content")))
-            {
-                content = Path.GetDirectoryName(content.TrimEnd(Path.DirectorySeparatorChar));
-            }
-            content = Path.Combine(content, "stubs", "GameServer", "content");
-            foreach (string file in Directory.GetFiles(content, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(server.ContentPath, Path.GetRelativePath(content, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
+            CopyContent(server);
             File.WriteAllText(Path.Combine(game.DataPath, "user_debugsettings.xml"),
                 "<settings><item><id>content_server_url</id><value>" + server.Url("") + "</value></item></settings>");
 
