@@ -7,12 +7,6 @@ public class BetterList<T> : IEnumerable<T>
 	public T[] buffer = new T[0];
 	public int size = 0;
 
-	public T this[int i]
-	{
-		get { return buffer[i]; }
-		set { buffer[i] = value; }
-	}
-
 	public void Add(T item)
 	{
 		if (size == buffer.Length)
@@ -20,11 +14,6 @@ public class BetterList<T> : IEnumerable<T>
 			System.Array.Resize(ref buffer, System.Math.Max(8, buffer.Length * 2));
 		}
 		buffer[size++] = item;
-	}
-
-	public void Clear()
-	{
-		size = 0;
 	}
 
 	public IEnumerator<T> GetEnumerator()

@@ -1,8 +1,7 @@
 // Stand-in for NGUI: put on a panel's contents (with a collider) so dragging them scrolls the
-// enclosing draggable panel. Touch dragging is not simulated; it names the panel it drags.
+// enclosing draggable panel. Touch dragging is not simulated.
 using UnityEngine;
 
 public class UIDragPanelContents : MonoBehaviour
 {
-	public UIDraggablePanel draggablePanel;
 }

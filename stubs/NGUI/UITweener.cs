@@ -28,7 +28,6 @@ public abstract class UITweener : MonoBehaviour
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool ignoreTimeScale = true;
-	public int tweenGroup = 0;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	public OnFinished onFinished;
@@ -38,11 +37,6 @@ public abstract class UITweener : MonoBehaviour
 	float mLastRealTime;
 	float mFactor;
 	float mDirection = 1f;
-
-	public float factor
-	{
-		get { return mFactor; }
-	}
 
 	public bool forward
 	{

@@ -16,25 +16,16 @@ namespace JsonFx.Json
 	public class JsonReader
 	{
 		private readonly string mText;
-		private readonly JsonReaderSettings mSettings;
 
 		public JsonReader(string input, JsonReaderSettings settings)
 		{
 			mText = input;
-			mSettings = settings ?? new JsonReaderSettings();
 		}
 
 		public JsonReader(string input)
 			: this(input, null)
 		{
 		}
-
-		public JsonReader(TextReader input, JsonReaderSettings settings)
-			: this(input.ReadToEnd(), settings)
-		{
-		}
-
-		public JsonReaderSettings Settings { get { return mSettings; } }
 
 		// Returns null when the text is empty.
 		public object Deserialize()

@@ -13,7 +13,6 @@ public class GameCenterPlayer
 {
 	public string playerId;
 	public string alias;
-	public bool isFriend;
 }
 
 public class GameCenterScore
@@ -125,7 +124,6 @@ public static class GameCenterBinding
 	private static bool sAuthenticated;
 	private static readonly List<string> sLeaderboardIds = new List<string>();
 	private static readonly Dictionary<string, List<Entry>> sScores = new Dictionary<string, List<Entry>>();
-	private static readonly Dictionary<string, float> sAchievements = new Dictionary<string, float>();
 
 	private static void Log(string text)
 	{
@@ -308,23 +306,10 @@ public static class GameCenterBinding
 
 	public static void reportAchievement(string achievementId, float percentComplete)
 	{
-		float previous;
-		if (!sAchievements.TryGetValue(achievementId, out previous) || percentComplete > previous)
-		{
-			sAchievements[achievementId] = percentComplete;
-		}
 		Log("reportAchievement " + achievementId + " " + percentComplete + "%");
 	}
 
 	public static void resetAchievements()
 	{
-		sAchievements.Clear();
-	}
-
-	// Stand-in only: the achievement progress reported so far.
-	public static float GetAchievementPercent(string achievementId)
-	{
-		float percent;
-		return sAchievements.TryGetValue(achievementId, out percent) ? percent : 0f;
 	}
 }

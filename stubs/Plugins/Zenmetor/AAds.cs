@@ -19,12 +19,6 @@ namespace Zenmetor.Plugins.AAds
 		private readonly List<IReward> mRewards;
 		private readonly bool mSuccessful;
 
-		public RewardsReceivedEventArgs(IEnumerable<IReward> rewards, bool successful)
-		{
-			mRewards = new List<IReward>(rewards ?? new IReward[0]);
-			mSuccessful = successful;
-		}
-
 		public IEnumerable<IReward> Rewards { get { return mRewards; } }
 		public bool Successful { get { return mSuccessful; } }
 	}

@@ -10,12 +10,6 @@ namespace Zenmetor.Plugins.ASocial
 		private readonly byte[] mData;
 		private readonly string mDescriptor;
 
-		public CloudDataLoadedEventArgs(byte[] data, string descriptor)
-		{
-			mData = data;
-			mDescriptor = descriptor;
-		}
-
 		public byte[] GetRawSaveData()
 		{
 			return mData;
@@ -30,11 +24,6 @@ namespace Zenmetor.Plugins.ASocial
 	public class CloudConflictEventArgs : EventArgs
 	{
 		private readonly string mCloudData;
-
-		public CloudConflictEventArgs(string cloudData)
-		{
-			mCloudData = cloudData;
-		}
 
 		public string GetCloudData()
 		{

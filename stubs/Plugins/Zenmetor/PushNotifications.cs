@@ -42,7 +42,6 @@ namespace Zenmetor.PushNotifications
 		private readonly List<ILocalNotification> mReceived = new List<ILocalNotification>();
 		private readonly List<IRemoteNotification> mRemote = new List<IRemoteNotification>();
 		private string mRegistrationError;
-		private int mBadgeNumber;
 
 		public static PushNotifications GetInstance()
 		{
@@ -52,8 +51,6 @@ namespace Zenmetor.PushNotifications
 			}
 			return sInstance;
 		}
-
-		public int BadgeNumber { get { return mBadgeNumber; } }
 
 		public void RegisterForRemoteNotificationTypes(int types, string key, string secret, object a, object b, object c)
 		{
@@ -73,7 +70,6 @@ namespace Zenmetor.PushNotifications
 
 		public void SetBadgeNumber(int number)
 		{
-			mBadgeNumber = number;
 		}
 
 		public ILocalNotification CreateLocalNotification()

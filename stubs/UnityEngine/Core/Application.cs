@@ -28,7 +28,6 @@ namespace UnityEngine
         private static RuntimePlatform sPlatform = RuntimePlatform.Android;
         private static string sPersistentDataPath;
         private static string sLoadedLevelName = string.Empty;
-        private static int sLoadedLevel;
 
         // Stand-in only: the platform the game believes it runs on (default Android).
         public static void SetPlatform(RuntimePlatform platform)
@@ -67,14 +66,12 @@ namespace UnityEngine
         internal static void ResetState()
         {
             sLoadedLevelName = string.Empty;
-            sLoadedLevel = 0;
             QuitRequested = false;
         }
 
-        internal static void SetLoadedLevel(string name, int index)
+        internal static void SetLoadedLevel(string name)
         {
             sLoadedLevelName = name;
-            sLoadedLevel = index;
         }
 
         public static RuntimePlatform platform
@@ -87,29 +84,12 @@ namespace UnityEngine
             get { return false; }
         }
 
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
         public static bool isWebPlayer
         {
             get { return false; }
         }
 
-        public static bool isMobilePlatform
-        {
-            get { return sPlatform == RuntimePlatform.Android || sPlatform == RuntimePlatform.IPhonePlayer; }
-        }
-
-        public static bool runInBackground { get; set; }
-
         public static int targetFrameRate { get; set; } = -1;
-
-        public static string unityVersion
-        {
-            get { return "4.6.0f1"; }
-        }
 
         public static string dataPath
         {
@@ -156,24 +136,9 @@ namespace UnityEngine
             get { return sLoadedLevelName; }
         }
 
-        public static int loadedLevel
-        {
-            get { return sLoadedLevel; }
-        }
-
-        public static bool isLoadingLevel
-        {
-            get { return EngineLoop.IsLoadingLevel; }
-        }
-
         public static void LoadLevel(string name)
         {
             EngineLoop.QueueLevelLoad(name, false, false);
-        }
-
-        public static void LoadLevelAdditive(string name)
-        {
-            EngineLoop.QueueLevelLoad(name, true, false);
         }
 
         public static AsyncOperation LoadLevelAsync(string name)
@@ -196,11 +161,6 @@ namespace UnityEngine
         public static void OpenURL(string url)
         {
             Debug.Log("Application.OpenURL: " + url);
-        }
-
-        public static void CancelQuit()
-        {
-            QuitRequested = false;
         }
     }
 }

@@ -36,14 +36,6 @@ namespace UnityEngine
             return CreateFromBytes(File.ReadAllBytes(path), path);
         }
 
-        public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
-        {
-            AssetBundleCreateRequest request = new AssetBundleCreateRequest();
-            request.mAssetBundle = CreateFromBytes(binary, "memory");
-            request.Complete();
-            return request;
-        }
-
         internal static AssetBundle CreateFromBytes(byte[] data, string source)
         {
             AssetBundle bundle = new AssetBundle();
@@ -107,32 +99,6 @@ namespace UnityEngine
             return asset == null ? null : AssetFiles.AsType(asset, type);
         }
 
-        public bool Contains(string name)
-        {
-            foreach (string key in Match(name))
-            {
-                return true;
-            }
-            return false;
-        }
-
-        public Object mainAsset
-        {
-            get
-            {
-                foreach (string key in mFiles.Keys)
-                {
-                    return LoadKey(key, typeof(Object));
-                }
-                return null;
-            }
-        }
-
-        public Object Load(string name)
-        {
-            return Load(name, typeof(Object));
-        }
-
         public Object Load(string name, Type type)
         {
             foreach (string key in new List<string>(Match(name)))
@@ -144,16 +110,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public T Load<T>(string name) where T : Object
-        {
-            return Load(name, typeof(T)) as T;
-        }
-
-        public Object LoadAsset(string name, Type type)
-        {
-            return Load(name, type);
         }
 
         public AssetBundleRequest LoadAsync(string name, Type type)
@@ -183,11 +139,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public string[] GetAllAssetNames()
-        {
-            return new List<string>(mFiles.Keys).ToArray();
-        }
-
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects)
@@ -205,10 +156,5 @@ namespace UnityEngine
     public sealed class AssetBundleCreateRequest : AsyncOperation
     {
         internal AssetBundle mAssetBundle;
-
-        public AssetBundle assetBundle
-        {
-            get { return mAssetBundle; }
-        }
     }
 }

@@ -11,28 +11,15 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static bool developerConsoleVisible { get; set; }
-
         private static void Write(string prefix, object message)
         {
             Console.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
         }
 
         public static void Log(object message) { Write(string.Empty, message); }
-        public static void Log(object message, Object context) { Write(string.Empty, message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
-        public static void LogException(Exception exception, Object context) { Write("Exception: ", exception); }
         public static void Break() { }
-        public static void ClearDeveloperConsole() { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
     }
 }

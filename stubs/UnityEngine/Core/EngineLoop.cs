@@ -502,24 +502,9 @@ namespace UnityEngine
 
         // Invoke
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
-        {
-            InvokeEntry e = new InvokeEntry();
-            e.mOwner = owner;
-            e.mMethod = method;
-            e.mTime = Time.time + delay;
-            e.mRepeat = repeat;
-            sInvokes.Add(e);
-        }
-
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             sInvokes.RemoveAll(e => ReferenceEquals(e.mOwner, owner) && (method == null || e.mMethod == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return sInvokes.Exists(e => ReferenceEquals(e.mOwner, owner) && (method == null || e.mMethod == method));
         }
 
         private static void RunInvokes()
@@ -666,11 +651,6 @@ namespace UnityEngine
             return load.mOperation;
         }
 
-        internal static bool IsLoadingLevel
-        {
-            get { return sLevelLoads.Count > 0; }
-        }
-
         private static void RunLevelLoads()
         {
             foreach (LevelLoad load in sLevelLoads.ToArray())
@@ -711,8 +691,7 @@ namespace UnityEngine
                         go.DestroyNow();
                     }
                 }
-                Application.SetLoadedLevel(name, index);
-                Time.LevelLoadTime = Time.time;
+                Application.SetLoadedLevel(name);
             }
             new GameObject(name + "_Root");
             if (!additive)

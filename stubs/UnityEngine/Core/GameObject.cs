@@ -93,12 +93,6 @@ namespace UnityEngine
             }
         }
 
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
-        }
-
         // A live object is in the scene (not a prefab template) and active in its hierarchy: it gets the messages.
         internal bool IsLive
         {
@@ -114,22 +108,6 @@ namespace UnityEngine
             bool wasLive = IsLive;
             mActiveSelf = value;
             EngineLoop.OnLiveChanged(this, wasLive);
-        }
-
-        public void SetActiveRecursively(bool state)
-        {
-            bool wasLive = IsLive;
-            SetActiveTree(this, state);
-            EngineLoop.OnLiveChanged(this, wasLive);
-        }
-
-        private static void SetActiveTree(GameObject go, bool state)
-        {
-            go.mActiveSelf = state;
-            foreach (Transform child in go.transform)
-            {
-                SetActiveTree(child.gameObject, state);
-            }
         }
 
         // Components
@@ -173,12 +151,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
-        }
-
-        public Component AddComponent(string className)
-        {
-            Type t = TypeFinder.Find(className);
-            return t == null ? null : AddComponent(t);
         }
 
         internal static bool Matches(Component c, Type type)
@@ -554,11 +526,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in EngineLoop.SceneGameObjects())
@@ -569,19 +536,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.SceneGameObjects())
-            {
-                if (go.mTag == tag && go.activeInHierarchy)
-                {
-                    list.Add(go);
-                }
-            }
-            return list.ToArray();
         }
 
         internal override void DestroyNow()

@@ -27,7 +27,6 @@ namespace UnityEngine
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -96,12 +95,6 @@ namespace UnityEngine
             sLastMousePosition = sMousePosition;
         }
 
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; }
-        public static Vector3 acceleration { get; set; } = new Vector3(0f, 0f, -1f);
-        public static bool compensateSensors { get; set; }
-        public static string inputString { get { return string.Empty; } }
-
         public static int touchCount
         {
             get { return sTouches.Length; }
@@ -132,21 +125,6 @@ namespace UnityEngine
             return sUp.Contains(key);
         }
 
-        public static bool GetKey(string name)
-        {
-            return GetKey(KeyFromName(name));
-        }
-
-        public static bool GetKeyDown(string name)
-        {
-            return GetKeyDown(KeyFromName(name));
-        }
-
-        public static bool GetKeyUp(string name)
-        {
-            return GetKeyUp(KeyFromName(name));
-        }
-
         private static KeyCode KeyFromName(string name)
         {
             KeyCode key;
@@ -161,24 +139,9 @@ namespace UnityEngine
             return KeyCode.None;
         }
 
-        public static bool anyKey
-        {
-            get { return sDown.Count > 0 || sMouseHeld; }
-        }
-
-        public static bool anyKeyDown
-        {
-            get { return sDown.Count > 0 || sMouseDown; }
-        }
-
         public static Vector3 mousePosition
         {
             get { return sMousePosition; }
-        }
-
-        public static bool mousePresent
-        {
-            get { return true; }
         }
 
         public static bool GetMouseButton(int button)
@@ -189,11 +152,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button)
         {
             return button == 0 && sMouseDown;
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button == 0 && sMouseUp;
         }
 
         public static float GetAxis(string axisName)
@@ -211,30 +169,6 @@ namespace UnityEngine
                 default:
                     return 0f;
             }
-        }
-
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
-        }
-
-        public static bool GetButton(string buttonName)
-        {
-            return buttonName == "Fire1" && sMouseHeld;
-        }
-
-        public static bool GetButtonDown(string buttonName)
-        {
-            return buttonName == "Fire1" && sMouseDown;
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            return buttonName == "Fire1" && sMouseUp;
-        }
-
-        public static void ResetInputAxes()
-        {
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.MonoBehaviour (coroutines and Invoke on top of the engine loop), ScriptableObject and TextAsset.
+// Stand-in for UnityEngine.MonoBehaviour (coroutines on top of the engine loop), ScriptableObject and TextAsset.
 using System.Collections;
 using System.Reflection;
 
@@ -6,13 +6,6 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         // Coroutines
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -27,11 +20,6 @@ namespace UnityEngine
                 return null;
             }
             return EngineLoop.StartCoroutine(this, routine, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
         }
 
         public Coroutine StartCoroutine(string methodName, object value)
@@ -50,69 +38,6 @@ namespace UnityEngine
             }
             return EngineLoop.StartCoroutine(this, routine, methodName);
         }
-
-        public Coroutine StartCoroutine_Auto(IEnumerator routine)
-        {
-            return StartCoroutine(routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            EngineLoop.StopCoroutines(this, methodName, null, null);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routine != null)
-            {
-                EngineLoop.StopCoroutines(this, null, routine, null);
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                EngineLoop.StopCoroutines(this, null, null, routine);
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineLoop.StopCoroutines(this, null, null, null);
-        }
-
-        // Invoke
-
-        public void Invoke(string methodName, float time)
-        {
-            EngineLoop.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            EngineLoop.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            EngineLoop.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return EngineLoop.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineLoop.IsInvoking(this, methodName);
-        }
     }
 
     public class ScriptableObject : Object
@@ -126,17 +51,6 @@ namespace UnityEngine
                 EngineLoop.SafeInvoke(so, awake, null);
             }
             return so;
-        }
-
-        public static ScriptableObject CreateInstance(string className)
-        {
-            System.Type t = TypeFinder.Find(className);
-            return t == null ? null : CreateInstance(t);
-        }
-
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
         }
     }
 

@@ -156,11 +156,6 @@ namespace UnityEngine
             Destroy(obj, 0f);
         }
 
-        public static void DestroyObject(Object obj, float t)
-        {
-            Destroy(obj, t);
-        }
-
         public static void DestroyImmediate(Object obj)
         {
             DestroyImmediate(obj, false);
@@ -204,11 +199,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
         public static Object[] FindObjectsOfType(Type type)
         {
             List<Object> found = new List<Object>(EngineLoop.EnumerateSceneObjects(type, false));
@@ -218,16 +208,6 @@ namespace UnityEngine
                 result.SetValue(found[i], i);
             }
             return (Object[])result;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return (T[])FindObjectsOfType(typeof(T));
-        }
-
-        public static Object[] FindSceneObjectsOfType(Type type)
-        {
-            return FindObjectsOfType(type);
         }
     }
 }

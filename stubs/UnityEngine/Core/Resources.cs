@@ -33,11 +33,6 @@ namespace UnityEngine
             return Load(path, typeof(Object));
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path, typeof(T)) as T;
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (string.IsNullOrEmpty(path))
@@ -110,11 +105,6 @@ namespace UnityEngine
                 result.SetValue(list[i], i);
             }
             return (Object[])result;
-        }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            return (T[])LoadAll(path, typeof(T));
         }
 
         public static Object[] FindObjectsOfTypeAll(Type type)

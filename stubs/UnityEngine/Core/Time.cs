@@ -10,14 +10,7 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - LevelLoadTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float fixedTime { get { return time; } }
-        public static int captureFramerate { get; set; }
-        internal static float LevelLoadTime;
 
         public static float timeScale
         {
@@ -34,7 +27,6 @@ namespace UnityEngine
             unscaledDeltaTime = 0f;
             realtimeSinceStartup = 0f;
             frameCount = 0;
-            LevelLoadTime = 0f;
         }
 
         internal static void Advance(float dt)

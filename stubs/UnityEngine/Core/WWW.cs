@@ -28,19 +28,7 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-        {
-        }
-
-        public WWW(string url, byte[] postData) : this(url, postData, (IDictionary)null)
-        {
-        }
-
         public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, (IDictionary)headers)
-        {
-        }
-
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, (IDictionary)headers)
         {
         }
 
@@ -56,11 +44,6 @@ namespace UnityEngine
                 }
             }
             mTask = Task.Run(() => Fetch(url, postData, copy));
-        }
-
-        public static WWW LoadFromCacheOrDownload(string url, int version)
-        {
-            return new WWW(url);
         }
 
         private async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
@@ -139,11 +122,6 @@ namespace UnityEngine
             }
         }
 
-        public string url
-        {
-            get { return mUrl; }
-        }
-
         public bool isDone
         {
             get { return mTask.IsCompleted; }
@@ -154,19 +132,9 @@ namespace UnityEngine
             get { return mTask.IsCompleted ? 1f : 0f; }
         }
 
-        public float uploadProgress
-        {
-            get { return mTask.IsCompleted ? 1f : 0f; }
-        }
-
         public int bytesDownloaded
         {
             get { return isDone ? mBytes.Length : 0; }
-        }
-
-        public int size
-        {
-            get { return bytesDownloaded; }
         }
 
         public string error
@@ -200,15 +168,6 @@ namespace UnityEngine
             }
         }
 
-        public Dictionary<string, string> responseHeaders
-        {
-            get
-            {
-                Wait();
-                return mResponseHeaders;
-            }
-        }
-
         public AssetBundle assetBundle
         {
             get
@@ -235,16 +194,6 @@ namespace UnityEngine
             }
         }
 
-        public Texture2D textureNonReadable
-        {
-            get { return texture; }
-        }
-
-        public void LoadImageIntoTexture(Texture2D tex)
-        {
-            Wait();
-        }
-
         public void Dispose()
         {
         }
@@ -254,19 +203,9 @@ namespace UnityEngine
             return Uri.EscapeDataString(s).Replace("%20", "+");
         }
 
-        public static string EscapeURL(string s, Encoding e)
-        {
-            return EscapeURL(s);
-        }
-
         public static string UnEscapeURL(string s)
         {
             return Uri.UnescapeDataString(s.Replace("+", " "));
-        }
-
-        public static string UnEscapeURL(string s, Encoding e)
-        {
-            return UnEscapeURL(s);
         }
     }
 
@@ -292,21 +231,6 @@ namespace UnityEngine
         public void AddField(string fieldName, string value, Encoding e)
         {
             mFields.Add(new Field { mName = fieldName, mData = e.GetBytes(value ?? string.Empty) });
-        }
-
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents)
-        {
-            AddBinaryData(fieldName, contents, null, null);
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
-        {
-            AddBinaryData(fieldName, contents, fileName, null);
         }
 
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)

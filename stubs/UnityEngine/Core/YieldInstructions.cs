@@ -37,10 +37,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool mIsDone;
@@ -60,8 +56,6 @@ namespace UnityEngine
             get { return mIsDone ? 1f : mProgress; }
         }
 
-        public int priority { get; set; }
-
         public bool allowSceneActivation { get; set; } = true;
 
         internal void Complete()
@@ -79,11 +73,6 @@ namespace UnityEngine
         public Object asset
         {
             get { return mAsset; }
-        }
-
-        public Object[] allAssets
-        {
-            get { return mAllAssets ?? (mAsset == null ? new Object[0] : new Object[] { mAsset }); }
         }
     }
 }

@@ -464,15 +464,6 @@ namespace UnityEngine
             }
         }
 
-        public void RemoveClip(string clipName)
-        {
-            mStates.RemoveAll(s => s.name == clipName);
-            if (mClip != null && mClip.name == clipName)
-            {
-                mClip = null;
-            }
-        }
-
         public bool Play()
         {
             return Play(PlayMode.StopSameLayer);
@@ -511,11 +502,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string animation)
-        {
-            CrossFade(animation, 0.3f, PlayMode.StopSameLayer);
-        }
-
         public void CrossFade(string animation, float fadeLength)
         {
             CrossFade(animation, fadeLength, PlayMode.StopSameLayer);
@@ -539,11 +525,6 @@ namespace UnityEngine
             }
             target.weight = 1f;
             target.Start(target.IsFadingOut);
-        }
-
-        public void Blend(string animation)
-        {
-            Blend(animation, 1f, 0.3f);
         }
 
         public void Blend(string animation, float targetWeight)

@@ -178,15 +178,6 @@ namespace UnityEngine
             mPaused = false;
             mStartPosition = 0f;
         }
-
-        public void Pause()
-        {
-            if (mPlaying && !mPaused)
-            {
-                Rebase();
-                mPaused = true;
-            }
-        }
     }
 
     public sealed class AudioEchoFilter : Behaviour

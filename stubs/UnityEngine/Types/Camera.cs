@@ -253,11 +253,6 @@ namespace UnityEngine
             transform.rotation = other.transform.rotation;
         }
 
-        // Nothing is drawn.
-        public void Render()
-        {
-        }
-
         public void RenderWithShader(Shader shader, string replacementTag)
         {
         }

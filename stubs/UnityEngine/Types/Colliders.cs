@@ -17,21 +17,6 @@ namespace UnityEngine
         {
             get { return TransformMath.WorldBounds(transform, Vector3.zero, Vector3.zero); }
         }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-        {
-            hitInfo = new RaycastHit();
-            float enter;
-            if (!bounds.IntersectRay(ray, out enter) || enter > distance)
-            {
-                return false;
-            }
-            hitInfo.collider = this;
-            hitInfo.distance = enter;
-            hitInfo.point = ray.GetPoint(enter);
-            hitInfo.normal = -ray.direction;
-            return true;
-        }
     }
 
     public class BoxCollider : Collider

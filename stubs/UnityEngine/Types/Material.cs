@@ -95,12 +95,6 @@ namespace UnityEngine
         public void SetMatrix(string propertyName, Matrix4x4 matrix) { mMatrices[propertyName] = matrix; }
         public void SetTextureScale(string propertyName, Vector2 scale) { mTextureScales[propertyName] = scale; }
 
-        public float GetFloat(string propertyName)
-        {
-            float value;
-            return mFloats.TryGetValue(propertyName, out value) ? value : 0f;
-        }
-
         public Texture GetTexture(string propertyName)
         {
             Texture value;

@@ -93,16 +93,6 @@ namespace UnityEngine
 
         public Matrix4x4 inverse { get { return Inverse(this); } }
 
-        public float determinant
-        {
-            get
-            {
-                float[] a = ToArray(this);
-                float[] inv = Cofactors(a);
-                return a[0] * inv[0] + a[1] * inv[4] + a[2] * inv[8] + a[3] * inv[12];
-            }
-        }
-
         public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
 
         public Vector3 MultiplyPoint(Vector3 v)
@@ -125,14 +115,6 @@ namespace UnityEngine
                 m00 * v.x + m01 * v.y + m02 * v.z + m03,
                 m10 * v.x + m11 * v.y + m12 * v.z + m13,
                 m20 * v.x + m21 * v.y + m22 * v.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
         }
 
         // Row-major copy, a[row * 4 + col].
@@ -206,15 +188,6 @@ namespace UnityEngine
             return r;
         }
 
-        public static Matrix4x4 Translate(Vector3 v)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = v.x;
-            m.m13 = v.y;
-            m.m23 = v.z;
-            return m;
-        }
-
         public static Matrix4x4 Scale(Vector3 v)
         {
             Matrix4x4 m = identity;
@@ -222,11 +195,6 @@ namespace UnityEngine
             m.m11 = v.y;
             m.m22 = v.z;
             return m;
-        }
-
-        public static Matrix4x4 Rotate(Quaternion q)
-        {
-            return TRS(Vector3.zero, q, Vector3.one);
         }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)

@@ -27,17 +27,6 @@ namespace UnityEngine
         public Color startColor { get; set; }
         public float startLifetime { get; set; }
 
-        public float playbackSpeed
-        {
-            get { return mPlaybackSpeed; }
-            set
-            {
-                mElapsed = Elapsed;
-                mClock = Time.time;
-                mPlaybackSpeed = value;
-            }
-        }
-
         // Seconds of play since Play, scaled by the playback speed.
         private float Elapsed
         {
@@ -116,18 +105,6 @@ namespace UnityEngine
             }
         }
 
-        public void Pause()
-        {
-            foreach (ParticleSystem ps in Targets(true))
-            {
-                if (ps.mPlaying && !ps.mPaused)
-                {
-                    ps.mElapsed = ps.Elapsed;
-                    ps.mPaused = true;
-                }
-            }
-        }
-
         // No particles are kept, so there are none to remove.
         public void Clear()
         {
@@ -136,14 +113,6 @@ namespace UnityEngine
 
     public sealed class ParticleEmitter : Component
     {
-        private bool mEnabled = true;
-
-        public bool enabled
-        {
-            get { return mEnabled; }
-            set { mEnabled = value; }
-        }
-
         // No particles are kept: a burst leaves nothing to read back.
         public void Emit()
         {

@@ -35,7 +35,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public struct Plane
@@ -54,9 +53,6 @@ namespace UnityEngine
             mNormal = inNormal.normalized;
             mDistance = -Vector3.Dot(mNormal, inPoint);
         }
-
-        public Vector3 normal { get { return mNormal; } set { mNormal = value; } }
-        public float distance { get { return mDistance; } set { mDistance = value; } }
 
         public float GetDistanceToPoint(Vector3 inPt)
         {

@@ -4,17 +4,6 @@ namespace UnityEngine
     public sealed class Random
     {
         private static System.Random msRandom = new System.Random();
-        private static int msSeed;
-
-        public static int seed
-        {
-            get { return msSeed; }
-            set
-            {
-                msSeed = value;
-                msRandom = new System.Random(value);
-            }
-        }
 
         // A float in [0, 1], both ends included.
         public static float value
@@ -52,21 +41,6 @@ namespace UnityEngine
         public static Vector3 insideUnitSphere
         {
             get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, 2f * Mathf.PI);
-                float r = Mathf.Sqrt(value);
-                return new Vector2(r * Mathf.Cos(angle), r * Mathf.Sin(angle));
-            }
-        }
-
-        public static Quaternion rotation
-        {
-            get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
         }
     }
 }

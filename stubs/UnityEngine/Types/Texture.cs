@@ -185,14 +185,6 @@ namespace UnityEngine
         {
         }
 
-        public bool Resize(int width, int height)
-        {
-            mWidth = Math.Max(0, width);
-            mHeight = Math.Max(0, height);
-            mPixels = null;
-            return true;
-        }
-
         // Compression keeps the pixels here; only the format changes.
         public void Compress(bool highQuality)
         {
@@ -226,15 +218,10 @@ namespace UnityEngine
     {
         private static readonly List<RenderTexture> msFreeTemporaries = new List<RenderTexture>();
         private static RenderTexture msActive;
-        private bool mCreated;
 
         public RenderTexture()
         {
             format = RenderTextureFormat.ARGB32;
-        }
-
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
-        {
         }
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
@@ -256,23 +243,12 @@ namespace UnityEngine
 
         public bool Create()
         {
-            mCreated = true;
             return true;
-        }
-
-        public void Release()
-        {
-            mCreated = false;
         }
 
         public static RenderTexture GetTemporary(int width, int height)
         {
             return GetTemporary(width, height, 0, RenderTextureFormat.Default);
-        }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-        {
-            return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
         }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)

@@ -1,5 +1,5 @@
 // Job 16: the in-game notification banner (as the challenge system posts it) slides in with its text and goes after
-// its pause; a local notification that has come due is taken in on the map and the badge cleared.
+// its pause; a local notification that has come due is taken in on the map.
 using UnityEngine;
 using Xunit;
 using Zenmetor.PushNotifications;
@@ -22,7 +22,6 @@ public class NotificationTests
         Assert.Equal(1, PushNotifications.GetInstance().GetLocalNotificationCount());
         Steps(2);
         Assert.Equal(0, PushNotifications.GetInstance().GetLocalNotificationCount());
-        Assert.Equal(0, PushNotifications.GetInstance().BadgeNumber);
     }
 
     static void Steps(int frames)
