@@ -152,9 +152,4 @@ namespace UnityEngine
             mFiles.Clear();
         }
     }
-
-    public sealed class AssetBundleCreateRequest : AsyncOperation
-    {
-        internal AssetBundle mAssetBundle;
-    }
 }

@@ -43,7 +43,6 @@ namespace UnityEngine
         private static bool sMouseHeld;
         private static bool sNextMouseHeld;
         private static bool sMouseDown;
-        private static bool sMouseUp;
 
         // Stand-in only: the touches of the next frame (they last one frame; set them again for the next).
         public static void SetTouches(params Touch[] touches)
@@ -73,7 +72,7 @@ namespace UnityEngine
             sUp.Clear();
             sMousePosition = Vector3.zero;
             sLastMousePosition = Vector3.zero;
-            sMouseHeld = sNextMouseHeld = sMouseDown = sMouseUp = false;
+            sMouseHeld = sNextMouseHeld = sMouseDown = false;
         }
 
         internal static void BeginFrame()
@@ -86,7 +85,6 @@ namespace UnityEngine
             sDown.UnionWith(sPendingDown);
             sPendingDown.Clear();
             sMouseDown = sNextMouseHeld && !sMouseHeld;
-            sMouseUp = !sNextMouseHeld && sMouseHeld;
             sMouseHeld = sNextMouseHeld;
         }
 
@@ -115,28 +113,9 @@ namespace UnityEngine
             return sDown.Contains(key);
         }
 
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return sDown.Contains(key);
-        }
-
         public static bool GetKeyUp(KeyCode key)
         {
             return sUp.Contains(key);
-        }
-
-        private static KeyCode KeyFromName(string name)
-        {
-            KeyCode key;
-            if (name == "escape")
-            {
-                return KeyCode.Escape;
-            }
-            if (System.Enum.TryParse(name, true, out key))
-            {
-                return key;
-            }
-            return KeyCode.None;
         }
 
         public static Vector3 mousePosition

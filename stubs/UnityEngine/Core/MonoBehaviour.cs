@@ -21,37 +21,10 @@ namespace UnityEngine
             }
             return EngineLoop.StartCoroutine(this, routine, null);
         }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = MessageCache.FindMessage(GetType(), methodName, value);
-            if (m == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
-            IEnumerator routine = m.Invoke(this, args) as IEnumerator;
-            if (routine == null || mGameObject == null || !mGameObject.IsLive)
-            {
-                return null;
-            }
-            return EngineLoop.StartCoroutine(this, routine, methodName);
-        }
     }
 
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(System.Type type)
-        {
-            ScriptableObject so = (ScriptableObject)System.Activator.CreateInstance(type, true);
-            MethodInfo awake = MessageCache.FindMessage(type, "Awake", null);
-            if (awake != null)
-            {
-                EngineLoop.SafeInvoke(so, awake, null);
-            }
-            return so;
-        }
     }
 
     public sealed class TextAsset : Object

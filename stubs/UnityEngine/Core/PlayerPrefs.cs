@@ -116,18 +116,6 @@ namespace UnityEngine
             Values[key] = value;
         }
 
-        public static int GetInt(string key, int defaultValue)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-
         public static void SetString(string key, string value)
         {
             Values[key] = value ?? string.Empty;

@@ -22,11 +22,6 @@ namespace UnityEngine
         {
         }
 
-        internal List<Transform> Children
-        {
-            get { return mChildren; }
-        }
-
         // Hierarchy
 
         public Transform parent
@@ -90,15 +85,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return mChildren[index];
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (mParent != null)
-            {
-                EngineLoop.RemoveRef(mParent.mChildren, this);
-                mParent.mChildren.Insert(Mathf.Clamp(index, 0, mParent.mChildren.Count), this);
-            }
         }
 
         // Finds a descendant by a path of names separated by '/'.

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.WWW and WWWForm: file:// (or a plain path) is read from disk, http(s):// goes through
-// HttpClient (GET, or POST with a form or bytes and headers). The request runs in the background; isDone turns true
+// Stand-in for UnityEngine.WWW: file:// (or a plain path) is read from disk, http(s):// goes through
+// HttpClient (GET, or POST with bytes and headers). The request runs in the background; isDone turns true
 // when it has finished, and coroutines that yield the WWW resume on the first frame after that.
 using System;
 using System.Collections;
@@ -20,9 +20,7 @@ namespace UnityEngine
         private byte[] mBytes = new byte[0];
         private string mError;
         private string mText;
-        private Dictionary<string, string> mResponseHeaders = new Dictionary<string, string>();
         private AssetBundle mAssetBundle;
-        private Texture2D mTexture;
 
         public WWW(string url) : this(url, (byte[])null, (IDictionary)null)
         {
@@ -96,17 +94,6 @@ namespace UnityEngine
             using (HttpResponseMessage response = await sClient.SendAsync(request))
             {
                 mBytes = await response.Content.ReadAsByteArrayAsync();
-                Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
-                responseHeaders["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
-                foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-                {
-                    responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                }
-                foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-                {
-                    responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                }
-                mResponseHeaders = responseHeaders;
                 if (!response.IsSuccessStatusCode)
                 {
                     mError = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -130,11 +117,6 @@ namespace UnityEngine
         public float progress
         {
             get { return mTask.IsCompleted ? 1f : 0f; }
-        }
-
-        public int bytesDownloaded
-        {
-            get { return isDone ? mBytes.Length : 0; }
         }
 
         public string error
@@ -181,108 +163,8 @@ namespace UnityEngine
             }
         }
 
-        public Texture2D texture
-        {
-            get
-            {
-                Wait();
-                if (mTexture == null)
-                {
-                    mTexture = (Texture2D)AssetFiles.CreateAsset("download.png", mBytes);
-                }
-                return mTexture;
-            }
-        }
-
         public void Dispose()
         {
-        }
-
-        public static string EscapeURL(string s)
-        {
-            return Uri.EscapeDataString(s).Replace("%20", "+");
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            return Uri.UnescapeDataString(s.Replace("+", " "));
-        }
-    }
-
-    public sealed class WWWForm
-    {
-        private class Field
-        {
-            public string mName;
-            public byte[] mData;
-            public string mFileName;
-            public string mMimeType;
-        }
-
-        private readonly List<Field> mFields = new List<Field>();
-        private readonly string mBoundary = "----StandInBoundary" + Guid.NewGuid().ToString("N");
-        private bool mMultipart;
-
-        public void AddField(string fieldName, string value)
-        {
-            AddField(fieldName, value, Encoding.UTF8);
-        }
-
-        public void AddField(string fieldName, string value, Encoding e)
-        {
-            mFields.Add(new Field { mName = fieldName, mData = e.GetBytes(value ?? string.Empty) });
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            mMultipart = true;
-            mFields.Add(new Field { mName = fieldName, mData = contents, mFileName = fileName ?? fieldName + ".dat", mMimeType = mimeType ?? "application/octet-stream" });
-        }
-
-        public Hashtable headers
-        {
-            get
-            {
-                Hashtable h = new Hashtable();
-                h["Content-Type"] = mMultipart ? "multipart/form-data; boundary=" + mBoundary : "application/x-www-form-urlencoded";
-                return h;
-            }
-        }
-
-        public byte[] data
-        {
-            get
-            {
-                MemoryStream ms = new MemoryStream();
-                if (!mMultipart)
-                {
-                    for (int i = 0; i < mFields.Count; i++)
-                    {
-                        string pair = (i > 0 ? "&" : string.Empty) + Uri.EscapeDataString(mFields[i].mName) + "=" + Uri.EscapeDataString(Encoding.UTF8.GetString(mFields[i].mData));
-                        byte[] b = Encoding.UTF8.GetBytes(pair);
-                        ms.Write(b, 0, b.Length);
-                    }
-                    return ms.ToArray();
-                }
-                foreach (Field f in mFields)
-                {
-                    StringBuilder head = new StringBuilder();
-                    head.Append("--").Append(mBoundary).Append("\r\n");
-                    head.Append("Content-Disposition: form-data; name=\"").Append(f.mName).Append('"');
-                    if (f.mFileName != null)
-                    {
-                        head.Append("; filename=\"").Append(f.mFileName).Append("\"\r\nContent-Type: ").Append(f.mMimeType);
-                    }
-                    head.Append("\r\n\r\n");
-                    byte[] hb = Encoding.UTF8.GetBytes(head.ToString());
-                    ms.Write(hb, 0, hb.Length);
-                    ms.Write(f.mData, 0, f.mData.Length);
-                    ms.Write(Encoding.UTF8.GetBytes("\r\n"), 0, 2);
-                }
-                byte[] tail = Encoding.UTF8.GetBytes("--" + mBoundary + "--\r\n");
-                ms.Write(tail, 0, tail.Length);
-                return ms.ToArray();
-            }
         }
     }
 }

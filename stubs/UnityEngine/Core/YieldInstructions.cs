@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate)
+// Stand-in for UnityEngine's yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame)
 // and AsyncOperation / AssetBundleRequest, which the engine loop's coroutine runner waits on.
 using System.Collections;
 
@@ -68,7 +68,6 @@ namespace UnityEngine
     public class AssetBundleRequest : AsyncOperation
     {
         internal Object mAsset;
-        internal Object[] mAllAssets;
 
         public Object asset
         {

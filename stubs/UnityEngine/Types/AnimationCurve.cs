@@ -20,16 +20,6 @@ namespace UnityEngine
         {
         }
 
-        public Keyframe[] keys
-        {
-            get { return mKeys.ToArray(); }
-            set
-            {
-                mKeys = new List<Keyframe>(value ?? new Keyframe[0]);
-                mKeys.Sort((a, b) => a.time.CompareTo(b.time));
-            }
-        }
-
         public float Evaluate(float time)
         {
             int count = mKeys.Count;

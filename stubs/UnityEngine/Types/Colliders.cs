@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: Collider, BoxCollider and Rigidbody. No physics runs; colliders keep
+// Stand-in for UnityEngine: Collider and BoxCollider. No physics runs; colliders keep
 // their shape and give world bounds for Physics.Raycast.
 namespace UnityEngine
 {
@@ -33,10 +33,5 @@ namespace UnityEngine
         {
             get { return TransformMath.WorldBounds(transform, center, size); }
         }
-    }
-
-    // No physics runs here; the type is there for the component shortcut.
-    public class Rigidbody : Component
-    {
     }
 }

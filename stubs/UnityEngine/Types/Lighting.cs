@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: Light, LightmapSettings, LightmapData, RenderSettings and FogMode. Nothing
+// Stand-in for UnityEngine: LightmapSettings, LightmapData, RenderSettings and FogMode. Nothing
 // is lit; the settings keep the values the game sets and reads back.
 namespace UnityEngine
 {
@@ -7,11 +7,6 @@ namespace UnityEngine
         Linear = 1,
         Exponential = 2,
         ExponentialSquared = 3
-    }
-
-    // Nothing is lit here; the type is there for the component shortcut.
-    public sealed class Light : Behaviour
-    {
     }
 
     public sealed class LightmapData
