@@ -1,7 +1,7 @@
 /*
  * GameObject hierarchy helpers. findChildRecursively (also an extension: go.findChildRecursively)
- * searches all descendants depth first by name, the object itself excluded; findChild follows a
- * path such as "a/b" below the object. Each gives null when nothing matches.
+ * and findChild hand on to GameObjectUtils.FindChildRecursively (depth first by name) and FindChild
+ * (a path such as "a/b" below the object). Each gives null when nothing matches.
  */
 using UnityEngine;
 
@@ -9,23 +9,7 @@ public static class UnityUtils
 {
 	public static GameObject findChildRecursively(this GameObject root, string name)
 	{
-		if (root == null)
-		{
-			return null;
-		}
-		foreach (Transform child in root.transform)
-		{
-			if (child.name == name)
-			{
-				return child.gameObject;
-			}
-			GameObject found = findChildRecursively(child.gameObject, name);
-			if (found != null)
-			{
-				return found;
-			}
-		}
-		return null;
+		return root == null ? null : GameObjectUtils.FindChildRecursively(root, name);
 	}
 
 	public static GameObject getChildObjectByName(GameObject root, string name)
@@ -35,12 +19,7 @@ public static class UnityUtils
 
 	public static GameObject findChild(GameObject root, string path)
 	{
-		if (root == null)
-		{
-			return null;
-		}
-		Transform child = root.transform.Find(path);
-		return child != null ? child.gameObject : null;
+		return GameObjectUtils.FindChild(root, path);
 	}
 
 	public static GameObject getParent(GameObject obj)

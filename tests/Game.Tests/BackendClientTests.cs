@@ -1,5 +1,5 @@
-// The backend client (HdServer over ServerMessageApi) against the server stand-in: login, server time and a refund
-// notification; a refused receipt; and an unreachable server, which leaves the game offline.
+// The backend client (HdServer over ServerMessageApi) against the server stand-in: a refused receipt, and an unreachable
+// server, which leaves the game offline (login, server time and refunds are BackendTests').
 using System;
 using System.IO;
 using UnityEngine;
@@ -33,31 +33,17 @@ public class BackendClientTests
     }
 
     [Fact]
-    public void LogsInGetsTimeAndRefundAndTheReceiptIsRefused()
+    public void TheReceiptIsRefused()
     {
         using (ServerStandIn backend = new ServerStandIn())
         {
-            File.WriteAllText(Path.Combine(backend.ContentPath, "refunds.json"), "[{\"refundId\": 7, \"type\": \"CC_HC\", \"amount\": 50}]");
             HdServer server = Connect(backend.Url("/discovery"), backend.ContentPath);
-            ServerNotificationRefund refund = null;
-            server.SetNotificationHandler(ServerNotificationBase.eType.Refund, n => refund = (ServerNotificationRefund)n);
-
-            Pump(server, () => server.IsLoggedIn() && server.IsTimeValid());
-
-            Assert.True(server.IsLoggedIn());
-            Assert.InRange((server.ServerTime - DateTime.UtcNow).TotalSeconds, -5, 5);
-            Assert.Equal(7, refund.Id);
-            Assert.Equal(50, refund.Amount);
-            Assert.Equal(ServerNotificationRefund.eRefundType.CC_HC, refund.RefundType);
-
-            int consumedStatus = -99;
-            server.ConsumeRefund(7, (ok, status, error, id) => consumedStatus = status);
+            Pump(server, () => server.IsLoggedIn());
             bool? validated = null;
             int validateStatus = 0;
             server.IapValidateReceipt("tx1", "receipt", (ok, status, tx, receipt, error) => { validated = ok; validateStatus = status; });
-            Pump(server, () => consumedStatus != -99 && validated.HasValue);
+            Pump(server, () => validated.HasValue);
 
-            Assert.Equal(0, consumedStatus);
             Assert.False(validated.Value);
             Assert.NotEqual(0, validateStatus);
         }

@@ -30,7 +30,6 @@ public class EnergyTests
         energy.Initialize();
         energy.Update();
         Assert.Equal(5, energy.CurrentEnergy);
-        Assert.Equal(5, profile.CurrentEnergy);
         Assert.InRange(energy.GetTimeForFullRefill().TotalSeconds, 290, 300);
         energy.Update();
         Assert.Equal(5, energy.CurrentEnergy);

@@ -41,10 +41,20 @@ public static class AJavaTools
 			return Language().TwoLetterISOLanguageName;
 		}
 
-		// English name of the device language, e.g. "English", "French".
+		// The device language as the game reads it: "en" for English, "zhcn" or "zhhk" for Chinese, else the
+		// language's English name, e.g. "French".
 		public static string GetDeviceLocale()
 		{
-			return Language().EnglishName;
+			CultureInfo language = Language();
+			switch (language.TwoLetterISOLanguageName)
+			{
+				case "en":
+					return "en";
+				case "zh":
+					return CultureInfo.CurrentUICulture.Name.EndsWith("HK") ? "zhhk" : "zhcn";
+				default:
+					return language.EnglishName;
+			}
 		}
 	}
 

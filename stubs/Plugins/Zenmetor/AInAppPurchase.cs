@@ -20,21 +20,11 @@ namespace Zenmetor.Plugins.AInAppPurchase
 			UnityEngine.Debug.Log("[AInAppPurchase] Init (no store: unpaid)");
 		}
 
-		// Set only by tests: the store then takes payment. Otherwise there is no payment here.
-		public static bool Paid;
-
 		// Answers a purchase: (paid, transaction id, receipt). Unpaid, it has no transaction and no receipt.
 		public static void Purchase(string productId, Action<bool, string, string> onDone)
 		{
-			UnityEngine.Debug.Log("[AInAppPurchase] Purchase " + productId + (Paid ? ": paid" : ": no payment, cancelled"));
-			if (Paid)
-			{
-				onDone(true, Guid.NewGuid().ToString("N"), productId);
-			}
-			else
-			{
-				onDone(false, null, null);
-			}
+			UnityEngine.Debug.Log("[AInAppPurchase] Purchase " + productId + ": no payment, cancelled");
+			onDone(false, null, null);
 		}
 	}
 

@@ -1,11 +1,10 @@
-// Job 1: boot to the front end on a new profile, then start again on the profile the first start saved.
-using System.IO;
+// Job 1: boot to the front end on a new profile (the saved profile's next start is SaveTests').
 using Xunit;
 
 public class BootTests
 {
     [Fact]
-    public void NewProfileBootsToTheTopBarAndASecondStartLoadsTheSavedProfile()
+    public void NewProfileBootsToTheTopBarAndTheFrontEnd()
     {
         using (GameRun game = new GameRun())
         {
@@ -15,13 +14,6 @@ public class BootTests
             Assert.Contains("AnchorTopRight/ValueSC text \"500\"", first);
             Assert.Contains("BottomAnchorObjects/Next/NextButton [button]", first);
             Assert.Contains("Welcome_Tutorial", first);
-            Assert.True(File.Exists(Path.Combine(game.DataPath, "auto.bin")));
-
-            string second = game.Play("frames 200;screen");
-            Assert.DoesNotContain("auto.bin' not found", second);
-            Assert.DoesNotContain("Could not find file '" + Path.Combine(game.DataPath, "auto.bin"), second);
-            Assert.DoesNotContain("Welcome_Tutorial", second);
-            Assert.Contains("AnchorTopRight/ValueSC text \"500\"", second);
         }
     }
 }

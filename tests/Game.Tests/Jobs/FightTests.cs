@@ -1,7 +1,7 @@
 // Job 3: the first story battle fought from the Runner: won by blocks, swipes and a combo whose gestures are read
 // from the game's log as a player reads them from the screen; the second won by a team of two, tagged in the fight,
-// with the level-up it brings (job 4); the boss battle's second enemy brought in when the first falls; a held block, pause, resume and quit; a defeat at
-// time-out with its consolation; dodges with the dodge buttons; a parry answered along the hint's arrow, after a wrong one. Job 19: the fight's
+// with the level-up it brings (job 4); the boss battle's second enemy brought in when the first falls; a held block, pause, resume and quit;
+// dodges with the dodge buttons; a parry answered along the hint's arrow, after a wrong one. Job 19: the fight's
 // camera, effects and sounds run without an error in the log.
 using System;
 using System.Diagnostics;
