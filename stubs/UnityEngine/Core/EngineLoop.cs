@@ -1,5 +1,5 @@
 // Stand-in for the Unity player's main loop (stand-in-only entry points EngineLoop.Step and EngineLoop.Reset):
-// lifecycle messages, coroutines, Invoke, end-of-frame destroys and level loads.
+// lifecycle messages, coroutines, end-of-frame destroys and level loads.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,14 +9,6 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        private class InvokeEntry
-        {
-            public MonoBehaviour mOwner;
-            public string mMethod;
-            public float mTime;
-            public float mRepeat;
-        }
-
         private class DestroyEntry
         {
             public Object mTarget;
@@ -37,12 +29,11 @@ namespace UnityEngine
         private static readonly List<GameObject> sObjects = new List<GameObject>();
         private static readonly List<Component> sPendingStart = new List<Component>();
         private static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> sInvokes = new List<InvokeEntry>();
         private static readonly List<DestroyEntry> sDestroyQueue = new List<DestroyEntry>();
         private static readonly List<LevelLoad> sLevelLoads = new List<LevelLoad>();
         private static readonly List<string> sLevelNames = new List<string>();
 
-        // One frame: time advances, pending Starts run, then Update, Invoke, coroutines, LateUpdate, level loads,
+        // One frame: time advances, pending Starts run, then Update, coroutines, LateUpdate, level loads,
         // end-of-frame coroutines and the destroys queued during the frame.
         public static void Step(float dt)
         {
@@ -53,7 +44,6 @@ namespace UnityEngine
                 Input.BeginFrame();
                 RunPendingStarts();
                 CallOnLive("Update");
-                RunInvokes();
                 RunCoroutines(false);
                 CallOnLive("LateUpdate");
                 RunLevelLoads();
@@ -78,7 +68,6 @@ namespace UnityEngine
             sObjects.Clear();
             sPendingStart.Clear();
             sCoroutines.Clear();
-            sInvokes.Clear();
             sDestroyQueue.Clear();
             sLevelLoads.Clear();
             sLevelNames.Clear();
@@ -500,44 +489,6 @@ namespace UnityEngine
             }
         }
 
-        // Invoke
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            sInvokes.RemoveAll(e => ReferenceEquals(e.mOwner, owner) && (method == null || e.mMethod == method));
-        }
-
-        private static void RunInvokes()
-        {
-            foreach (InvokeEntry e in sInvokes.ToArray())
-            {
-                if (e.mOwner.mDestroyed)
-                {
-                    sInvokes.Remove(e);
-                    continue;
-                }
-                if (Time.time < e.mTime || !sInvokes.Contains(e))
-                {
-                    continue;
-                }
-                if (e.mRepeat > 0f)
-                {
-                    e.mTime += e.mRepeat;
-                }
-                else
-                {
-                    sInvokes.Remove(e);
-                }
-                MethodInfo m = MessageCache.FindMessage(e.mOwner.GetType(), e.mMethod, null);
-                if (m == null)
-                {
-                    Debug.LogError("Trying to Invoke method: " + e.mOwner.GetType().Name + "." + e.mMethod + " couldn't be called.");
-                    continue;
-                }
-                SafeInvoke(e.mOwner, m, null);
-            }
-        }
-
         // Destroy
 
         internal static void QueueDestroy(Object target, float delay)
@@ -613,7 +564,6 @@ namespace UnityEngine
             if (mb != null)
             {
                 StopCoroutines(mb, null, null, null);
-                CancelInvoke(mb, null);
             }
         }
 
