@@ -7,12 +7,9 @@ using Xunit;
 
 public class AlertTests
 {
-    const string Kill = "mouse 10 10;mouse 40 8;mouse 70 16;frames 300;wait 8;";
-
     // The first two story battles won with the debug menu's kill, then the screen with the rate prompt.
-    const string TwoWins = FightTests.ToFight + Kill + "click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" +
-        FightTests.ToMapWithTydeus + "click HeroSelection;frames 30;click Tap;frames 30;click Fight;frames 150;" +
-        "click FightButton;frames 30;" + Kill + "screen;";
+    const string TwoWins = FightTests.KilledToMapWithTydeus + "click HeroSelection;frames 30;click Tap;frames 30;click Fight;frames 150;" +
+        "click FightButton;frames 30;" + FightTests.DebugKill + "screen;";
 
     static bool Rated(GameRun game)
     {

@@ -20,6 +20,11 @@ public class FightTests
     internal const string ToMapWithTydeus = "click ResultScreenVictory(Clone)/BottomRight/NextButton;frames 200;" +
         "click PopUpSingleButton(Clone)/Yes;frames 30;click CutSceneRoot(Clone)/BottomRight/NextButton;frames 60;";
 
+    // The debug menu's kill (its Combat menu): the enemy on stage falls. The first battle won with it, then the world map.
+    internal const string DebugKill = "mouse 10 10;mouse 40 8;mouse 70 16;frames 300;wait 8;";
+    internal const string KilledToMapWithTydeus = ToFight + DebugKill + "click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" +
+        ToMapWithTydeus;
+
     static string Timer(string screen)
     {
         return Regex.Match(screen, "TimeText text \"(\\d+)\"").Groups[1].Value;

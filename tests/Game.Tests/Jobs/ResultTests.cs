@@ -34,9 +34,7 @@ public class ResultTests
             // god mode keeps the team standing until the clock runs out; the debug menu's kill wins the first battle
             File.WriteAllText(Path.Combine(game.DataPath, "user_settings.xml"),
                 "<settings><item><id>PlayerGodMode</id><value>True</value></item></settings>");
-            string output = game.Play(FightTests.ToFight + "mouse 10 10;mouse 40 8;mouse 70 16;frames 300;wait 8;" +
-                "click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" + FightTests.ToMapWithTydeus +
-                "click HeroSelection;frames 30;click Tap;frames 30;click Fight;frames 150;click FightButton;frames 60;" +
+            string output = game.Play(FightTests.KilledToMapWithTydeus + "click HeroSelection;frames 30;click Tap;frames 30;click Fight;frames 150;click FightButton;frames 60;" +
                 "click hero_tydeus_button;frames 90;wait 92;click Die;frames 200;" +
                 "click ResultScreenDefeat(Clone)/BottomRight/RestartButton;frames 150;click FightButton;frames 60;screen;wait 3;screen");
             string restarted = Screens.At(output, 1);

@@ -75,8 +75,7 @@ public class StoreTests
             string settings = Path.Combine(game.DataPath, "user_debugsettings.xml");
             File.WriteAllText(settings, "<settings><item><id>content_server_url</id><value>http://127.0.0.1:" +
                 ServerStandIn.FreePort() + "</value></item></settings>");
-            string offline = game.Play(FightTests.ToFight + "frames 30;mouse 10 10;mouse 40 8;mouse 70 16;frames 300;wait 8;" +
-                "click PreResultChallengeScreen(Clone)/Bottom/Next;frames 30;" + FightTests.ToMapWithTydeus + ToSpear + ";frames 30;screen");
+            string offline = game.Play(FightTests.KilledToMapWithTydeus + ToSpear + ";frames 30;screen");
             offline = offline.Substring(offline.IndexOf("> click Weapon"));
             Assert.Contains("DownloadInfoBar(Clone)/Title text \"No internet connection\"", Screens.At(offline, 2));
             Assert.Contains("AnchorTopRight/ValueSC text \"600\"", Screens.At(offline, 2));
