@@ -201,7 +201,7 @@ namespace UnityEngine
         {
             if (stopCoroutines && c is MonoBehaviour)
             {
-                StopCoroutines((MonoBehaviour)c, null, null, null);
+                StopCoroutines((MonoBehaviour)c);
             }
             if (c.mEnableCalled)
             {
@@ -282,7 +282,7 @@ namespace UnityEngine
                     IEnumerator routine = SafeInvoke(c, start, null) as IEnumerator;
                     if (routine != null && c is MonoBehaviour && c.mGameObject.IsLive)
                     {
-                        StartCoroutine((MonoBehaviour)c, routine, "Start");
+                        StartCoroutine((MonoBehaviour)c, routine);
                     }
                 }
             }
@@ -339,7 +339,7 @@ namespace UnityEngine
                 IEnumerator routine = result as IEnumerator;
                 if (routine != null && c is MonoBehaviour && c.mGameObject.IsLive)
                 {
-                    StartCoroutine((MonoBehaviour)c, routine, message);
+                    StartCoroutine((MonoBehaviour)c, routine);
                 }
             }
         }
@@ -364,12 +364,11 @@ namespace UnityEngine
 
         // Coroutines
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine co = new Coroutine();
             co.mOwner = owner;
             co.mRoutine = routine;
-            co.mMethodName = methodName;
             sCoroutines.Add(co);
             Advance(co);
             return co;
@@ -403,7 +402,7 @@ namespace UnityEngine
             IEnumerator nested = y as IEnumerator;
             if (nested != null)
             {
-                co.mWaitingOn = StartCoroutine(co.mOwner, nested, null);
+                co.mWaitingOn = StartCoroutine(co.mOwner, nested);
             }
         }
 
@@ -465,27 +464,15 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, string methodName, IEnumerator routine, Coroutine which)
+        // The coroutines of a destroyed or deactivated behaviour end.
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine co in sCoroutines)
             {
-                if (!ReferenceEquals(co.mOwner, owner))
+                if (ReferenceEquals(co.mOwner, owner))
                 {
-                    continue;
+                    co.mDone = true;
                 }
-                if (methodName != null && co.mMethodName != methodName)
-                {
-                    continue;
-                }
-                if (routine != null && !ReferenceEquals(co.mRoutine, routine))
-                {
-                    continue;
-                }
-                if (which != null && !ReferenceEquals(co, which))
-                {
-                    continue;
-                }
-                co.mDone = true;
             }
         }
 
@@ -563,7 +550,7 @@ namespace UnityEngine
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb != null)
             {
-                StopCoroutines(mb, null, null, null);
+                StopCoroutines(mb);
             }
         }
 

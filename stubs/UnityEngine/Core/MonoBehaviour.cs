@@ -19,7 +19,7 @@ namespace UnityEngine
                 Debug.LogWarning("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            return EngineLoop.StartCoroutine(this, routine, null);
+            return EngineLoop.StartCoroutine(this, routine);
         }
     }
 

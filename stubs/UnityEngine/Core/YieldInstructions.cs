@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour mOwner;
         internal IEnumerator mRoutine;
-        internal string mMethodName;
         internal object mWaitingOn;
         internal float mWaitUntil;
         internal int mYieldFrame;

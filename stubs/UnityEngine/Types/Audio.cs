@@ -24,7 +24,6 @@ namespace UnityEngine
     {
         private AudioClip mClip;
         private bool mPlaying;
-        private bool mPaused;
         private float mStartPosition;
         private float mStartClock;
         private float mPitch = 1f;
@@ -44,7 +43,6 @@ namespace UnityEngine
                 if (mClip != value)
                 {
                     mPlaying = false;
-                    mPaused = false;
                     mStartPosition = 0f;
                 }
                 mClip = value;
@@ -66,7 +64,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!mPlaying || mPaused)
+                if (!mPlaying)
                 {
                     return mStartPosition;
                 }
@@ -98,7 +96,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!mPlaying || mPaused || mClip == null)
+                if (!mPlaying || mClip == null)
                 {
                     return false;
                 }
@@ -120,7 +118,7 @@ namespace UnityEngine
         {
             get
             {
-                if (mPlaying && !mPaused && !isPlaying)
+                if (mPlaying && !isPlaying)
                 {
                     return 0f;
                 }
@@ -160,14 +158,7 @@ namespace UnityEngine
             {
                 return;
             }
-            if (mPaused)
-            {
-                mPaused = false;
-                mStartClock = Clock;
-                return;
-            }
             mPlaying = true;
-            mPaused = false;
             mStartPosition = 0f;
             mStartClock = Clock;
         }
@@ -175,7 +166,6 @@ namespace UnityEngine
         public void Stop()
         {
             mPlaying = false;
-            mPaused = false;
             mStartPosition = 0f;
         }
     }

@@ -1,15 +1,12 @@
 // Stand-in for UnityEngine: ParticleSystem (Shuriken) and the legacy ParticleEmitter. No particle is
 // simulated or drawn; a system knows when it was played and plays for its delay, duration and the
-// lifetime of its last particles (for ever when looping), at its playback speed.
+// lifetime of its last particles (for ever when looping).
 namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
     {
         private bool mPlaying;
-        private bool mPaused;
-        private float mElapsed;
         private float mClock;
-        private float mPlaybackSpeed = 1f;
 
         public ParticleSystem()
         {
@@ -27,22 +24,9 @@ namespace UnityEngine
         public Color startColor { get; set; }
         public float startLifetime { get; set; }
 
-        // Seconds of play since Play, scaled by the playback speed.
-        private float Elapsed
-        {
-            get
-            {
-                if (!mPlaying || mPaused)
-                {
-                    return mElapsed;
-                }
-                return mElapsed + (Time.time - mClock) * mPlaybackSpeed;
-            }
-        }
-
         public bool isPlaying
         {
-            get { return mPlaying && !mPaused && (loop || Elapsed < startDelay + duration + startLifetime); }
+            get { return mPlaying && (loop || Time.time - mClock < startDelay + duration + startLifetime); }
         }
 
         // The engine's messages: a system set to play on awake starts when its object becomes active,
@@ -70,21 +54,14 @@ namespace UnityEngine
             Play(true);
         }
 
-        // A paused system goes on; a stopped or finished one starts again.
+        // A playing system goes on; a stopped or finished one starts again.
         public void Play(bool withChildren)
         {
             foreach (ParticleSystem ps in Targets(withChildren))
             {
-                if (ps.mPlaying && ps.mPaused)
-                {
-                    ps.mPaused = false;
-                    ps.mClock = Time.time;
-                }
-                else if (!ps.isPlaying)
+                if (!ps.isPlaying)
                 {
                     ps.mPlaying = true;
-                    ps.mPaused = false;
-                    ps.mElapsed = 0f;
                     ps.mClock = Time.time;
                 }
             }
@@ -100,8 +77,6 @@ namespace UnityEngine
             foreach (ParticleSystem ps in Targets(withChildren))
             {
                 ps.mPlaying = false;
-                ps.mPaused = false;
-                ps.mElapsed = 0f;
             }
         }
 
