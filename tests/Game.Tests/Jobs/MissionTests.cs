@@ -17,6 +17,7 @@ public class MissionTests
             string refused = Screens.At(output, 1);
             Assert.Contains("PopUpUnlockHero(Clone)/UserText text \"Unlock this hero first.\"", refused);
             Assert.Contains("BottomAnchorObjects/HeroSelection [button off]", refused);
+            Assert.Contains("WorldMapPanel(Clone)/LabourDescription text \"THE LION'S LAIR\"", refused);
             string team = Screens.At(output, 2);
             Assert.Contains("Team/TeamPoint0/selected_hero_button/NameLabel text \"Hercules\"", team);
             Assert.Contains("locked_button/NameLabel text \"Tydeus\"", team);
