@@ -13,8 +13,7 @@ public class ResultTests
     {
         using (GameRun game = new GameRun())
         {
-            string output = game.Play("frames 200;click NextButton;click HeroSelection;click Tap;click Fight;frames 150;" +
-                "click SkipButton;frames 100;click FightButton;frames 30;wait 150;click NextButton;frames 100;" +
+            string output = game.Play(FightTests.ToFight + "wait 150;click NextButton;frames 100;" +
                 "click CutSceneRoot(Clone)/BottomRight/NextButton;frames 20;click CutSceneRoot(Clone)/BottomRight/NextButton;frames 20;screen");
             string map = Screens.At(output, 1);
             Assert.Contains("MainUITopBar(Clone)/AnchorTopRight/ValueSC text \"525\"", map);
