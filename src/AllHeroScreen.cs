@@ -87,7 +87,7 @@ public class AllHeroScreen : MonoBehaviour
 		for (int i = 0; i < Singleton<HdHeroDataManager>.Instance.DataList.Count; i++)
 		{
 			PlayerInfoData playerById = Main.Instance.playerProfile.PlayerManager.GetPlayerById(Singleton<HdHeroDataManager>.Instance.DataList[i].ObjectId);
-			if (playerById != null)
+			if (playerById != null && playerById.IsUnlocked)
 			{
 				if (playerById.IsUnlocked)
 				{
