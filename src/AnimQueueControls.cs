@@ -94,7 +94,7 @@ public class AnimQueueControls
         }
         else
         {
-            if (mAnimLooping)
+            if (mAnimLooping && mAnimQueueGrid.transform.childCount > 0)
             {
                 mNextAnimIndexInQueue = 0;
                 return GetAnimQueueEntryAt(mNextAnimIndexInQueue++);
@@ -125,6 +125,10 @@ public class AnimQueueControls
     private void OnAnimQueuePlay(UIImageButton button, string data)
     {
         QueuePlaying = true;
+        if (mNextAnimIndexInQueue > 0)
+        {
+            GetAnimQueueEntryAt(mNextAnimIndexInQueue - 1).color = Color.white;
+        }
         mNextAnimIndexInQueue = 0;
     }
 
