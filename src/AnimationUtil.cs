@@ -201,6 +201,7 @@ public class AnimationUtil : MonoBehaviour
 	public void CrossFade(string path, float animDuration_, float fadeDuration_)
 	{
 		AnimationClip anim = AddClip(path);
+		if (anim == null) { return; }
 		string clipName = anim.name;
 		
 		// figure out animation/fade durations (-1 means use clip length defaults)
@@ -241,6 +242,7 @@ public class AnimationUtil : MonoBehaviour
 		// targetWeight is in range of (0.0f, 1.0f)
 		// mixingMask = { node that defined the highest mixing transform in hierarchy tree }.
 		AnimationClip anim = AddClip(path);
+		if (anim == null) { return; }
 		string clipName = anim.name;
 		SetLength(anim.name, animDuration);			
 		_animation[clipName].AddMixingTransform(modelNodeTransform, false);
@@ -322,6 +324,7 @@ public class AnimationUtil : MonoBehaviour
 	public float GetAnimClipLength(string path)
 	{
 		AnimationClip clip = AddClip(path);
+		if (clip == null) { return 0; }
 		return clip.length;
 	}
 	
