@@ -50,7 +50,7 @@ public class AssetCacheManager : Singleton<AssetCacheManager> {
                 IsFound |= playerData.IsPathInVisualData(path.Replace(".fbx", string.Empty));
             }
 
-            if(!IsFound)
+            if(!IsFound && mDictionary.ContainsKey(path))
             {
                 GameObject.Destroy(mDictionary[path]);
                 mDictionary.Remove(path);
@@ -165,7 +165,10 @@ public class AssetCacheManager : Singleton<AssetCacheManager> {
         {
             string key = mUnUsedKeyStack[removableIndex];
 
-            GameObject.Destroy(mDictionary[key]);
+            if (mDictionary.ContainsKey(key))
+            {
+                GameObject.Destroy(mDictionary[key]);
+            }
             mDictionary.Remove(key);
             mUnUsedKeyStack.RemoveAt(removableIndex);
             Resources.UnloadUnusedAssets();
