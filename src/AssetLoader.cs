@@ -56,6 +56,10 @@ public class AssetLoader : MonoBehaviour
     public Object LoadAsset(string assetPath, string bundleName, BundleHandle bundleHandle)
     {
         BundleData data = GetBundleData(bundleName);
+        if (data == null)
+        {
+            return null;
+        }
         System.Type assetType = GetAssetType(assetPath);
         Object asset = data.Load(assetPath, assetType, bundleHandle);
 
@@ -159,6 +163,7 @@ public class AssetLoader : MonoBehaviour
         if (mAssetBundleDataByBundleName.ContainsKey(bundleName))
         {
             // the bundle was loaded by another GameObject while we were waiting.
+            bundleHandle.AddRef(mAssetBundleDataByBundleName[bundleName]);
             onComplete();
             yield break;
         }
