@@ -32,6 +32,7 @@ public class AudioTrack
 	public void Stop(float fadeTime)
 	{
 		StopBuffer(mCurrent, fadeTime);
+		mStopped = true;
 	}
 	
 	public AudioObject Play(string name)
@@ -53,7 +54,7 @@ public class AudioTrack
 		AudioObject current = mAudioObjects[mCurrent];
 		
 		// Asking for the clip already current returns null and restarts nothing.
-		if (current != null && current.Clip == obj.Clip) 
+		if (current != null && !mStopped && current.Clip == obj.Clip) 
 		{
 			return null;
 		}
@@ -79,6 +80,7 @@ public class AudioTrack
 		obj.Play(fadeTime);
 		
 		mAudioObjects[mCurrent] = obj;
+		mStopped = false;
 		
 		// previous was saved before the slot advanced, so this fades out the sound that was
 		// playing until now.
@@ -129,4 +131,6 @@ public class AudioTrack
 	private AudioObject[] mAudioObjects;
 	
 	private int mCurrent;
+	
+	private bool mStopped;
 }
