@@ -82,7 +82,7 @@ public class Bar : MonoBehaviour
 		
 		if(_updateNumberValue)
 		{
-			_showCurrentValue.text = "" + Mathf.Ceil(val);
+			_showCurrentValue.text = "" + Mathf.Ceil(_current);
 		}
 	}
 	
