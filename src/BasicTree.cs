@@ -45,9 +45,13 @@ public class BasicTree<T> where T : BasicTree<T>
                     
                 }
                 node.Parent = (T)this;
-                break;
+                return;
             }
             count++;
+        }
+        if (count == position)
+        {
+            AddChildToEnd(node);
         }
     }
 
