@@ -56,6 +56,7 @@ public class BuildInfoPanel
 	public void SetVisible(bool isVisible, float timeOut)
 	{
 		mTimeOut = timeOut;
+		mTime = 0f;
 
 		if (isVisible == false)
 		{
@@ -64,6 +65,10 @@ public class BuildInfoPanel
 		}
 		else
 		{
+			if (mPanel != null)
+			{
+				GameObject.Destroy(mPanel);
+			}
 			mPanel = Object.Instantiate(HdResources.Load("Core/Prefabs/BuildInfoPanel", null)) as GameObject;
 			HdGameObjectUtils.AddChild(mParent, mPanel);
 			mPanel.transform.localPosition = new Vector3(0f, 0f, -100f);
