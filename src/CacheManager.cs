@@ -310,6 +310,11 @@ public class CacheManager : Singleton<CacheManager>
 		{
 			if ((mReadManifestVersionRetriesRemaining--) > 0)
 				Initialize();
+			else
+			{
+				mManifestVersionOrServerManifestReceiveFailed = true;
+				SetState(eState.Ready);
+			}
 			return;
 		}
 		mReadManifestVersionRetriesRemaining = 5;
@@ -384,6 +389,12 @@ public class CacheManager : Singleton<CacheManager>
 		{
 			string tmpFilePath = filePath + ".tmp";
 			bool result = HdNativeUtils.Unzip(filePath, tmpFilePath);
+			if (!result)
+			{
+				HdDebug.Warning(string.Format("CacheManager : Failed to unzip {0}", fileKey));
+				HdUtils.DeleteFileIfExists(tmpFilePath);
+				return;
+			}
 			HdUtils.DeleteFileIfExists(filePath);
 			File.Move(tmpFilePath, filePath);
 		}
