@@ -34,7 +34,7 @@ public class CameraEventListener : MonoBehaviour
             {
                 // mTimer is the fraction of mDuration that has elapsed. Example: start 60, target
                 // 40 and duration 2 s give 50 after one second.
-                mTimer += Time.deltaTime / mDuration;
+                mTimer = Mathf.Clamp01(mTimer + Time.deltaTime / mDuration);
                 float change = (mTargetFOV - mStartFOV) * mTimer;
                 mCamera.fieldOfView = mStartFOV + change;
                 // Within 0.5 degrees the value snaps to the target and mStartFOV moves there, so
@@ -62,6 +62,8 @@ public class CameraEventListener : MonoBehaviour
         // Expects "target,duration", such as "40,2". Fewer than two parts or non-numeric text
         // throws.
         string[] args = arg.Split(',');
+        if (mCamera != null)
+            mStartFOV = mCamera.fieldOfView;
         mTargetFOV = float.Parse(args[0]);
         mDuration = float.Parse(args[1]);
         mTimer = 0;
@@ -94,6 +96,6 @@ public class CameraEventListener : MonoBehaviour
             Debug.Log(" Event: SlowDown " + slowDownTime);
         }
 
-		Time.timeScale = 1f;
+		Time.timeScale = slowDownTime;
     }
 }
