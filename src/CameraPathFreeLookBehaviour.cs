@@ -58,7 +58,7 @@ public class CameraPathFreeLookBehaviour : ICameraBehaviour
 			mCameraPathCurrentTime += Time.deltaTime;
 		}
 
-		float t = Mathf.Sin((Mathf.PI / 2.0f) * (mCameraPathCurrentTime / mCameraPath.Time));
+		float t = -Mathf.Cos((Mathf.PI / 2.0f) * (mCameraPathCurrentTime / mCameraPath.Time));
 		t = t * 0.5f + 0.5f;
 
 		if (Input.touchCount > 0 && CanUseTouch)
