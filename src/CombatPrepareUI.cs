@@ -99,6 +99,11 @@ public class CombatPrepareUI : MonoBehaviour
 				mSCRewardData.Text = HdUtils.GetStringForCostAmount(num);
 				mSCRewardData.ForceUpdate = false;
 			}
+			else
+			{
+				mSCRewardData.Text = string.Empty;
+				mSCRewardData.ForceUpdate = false;
+			}
 			if (num2 > 0)
 			{
 				mHCRoot.SetActive(true);
