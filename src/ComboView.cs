@@ -94,6 +94,7 @@ public class ComboView : MonoBehaviour
         Utils.DestroyGameObject(mComboName.gameObject);
         Utils.DestroyGameObject(mEnemySelect.gameObject);
         Utils.DestroyGameObject(mSearchBox.gameObject);
+        Utils.DestroyGameObject(mComboQueueGrid.gameObject);
 
         mCameraControls.Destroy();
         mAnimQueueControls.Destroy();
