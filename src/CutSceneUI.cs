@@ -30,6 +30,7 @@ public class CutSceneUI : MonoBehaviour
 
 	private List<GameObject> mSequenceTextItems;
 	private List<GameObject> mSequenceCharacterItems;
+	private List<Material> mCharacterMaterials = new List<Material>();
 
 	private string mCutSceneId = null;
 
@@ -83,6 +84,7 @@ public class CutSceneUI : MonoBehaviour
 			Resources.UnloadAsset(this.mDefaultMaterialPrefab);
 			this.mDefaultMaterialPrefab = null;
 		}
+		DestroyCharacterMaterials();
 		if(this.mBundleHandle != null)
 		{
 			this.mBundleHandle.Release();
@@ -235,6 +237,7 @@ public class CutSceneUI : MonoBehaviour
 		string texPath = Main.Instance.CutSceneDataManager.GetCharacterById(item.Character).FilePath;
 		Texture2D texture = BundleManager.Instance.LoadAsset(texPath,this.mBundleHandle,BundleJob.AssetType.Image) as Texture2D;
 		Material newMat = Instantiate(this.mDefaultMaterialPrefab) as Material;
+		mCharacterMaterials.Add(newMat);
 		newMat.mainTexture = texture;
  
 		UITexture texObj = newObj.GetComponentInChildren<UITexture>();
@@ -335,6 +338,19 @@ public class CutSceneUI : MonoBehaviour
 			}
 			mSequenceCharacterItems.Clear();
 		}
+		DestroyCharacterMaterials();
+	}
+
+	private void DestroyCharacterMaterials()
+	{
+		foreach (Material mat in mCharacterMaterials)
+		{
+			if (mat != null)
+			{
+				Destroy(mat);
+			}
+		}
+		mCharacterMaterials.Clear();
 	}
 	
 	#region PRIVATE Functions
@@ -365,6 +381,10 @@ public class CutSceneUI : MonoBehaviour
 					HdDebug.Log("No file path defined for the character in Cut Scene Data");
 				}
 			}
+		}
+		if (this.mCutSceneCharBundleHandle.Count == 0)
+		{
+			this.mCutSceneController.Initialized = true;
 		}
 	}
 	private void OnCutSceneCharBundleLoaded(string bundleName)
