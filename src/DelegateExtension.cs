@@ -15,7 +15,7 @@ public static class DelegateExtension
             foreach (Delegate d in action.GetInvocationList())
             {
 
-                result += "-> " + d.Target.GetType() + "\n";
+                result += "-> " + (d.Target != null ? d.Target.GetType() : d.Method.DeclaringType) + "\n";
             }
             Debug.Log(result);
         }
