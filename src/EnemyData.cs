@@ -191,8 +191,8 @@ public class EnemyData
 		
 		public EnemyTagData(XmlNode node)
 		{
-			mMinHPPercentToAllowTag = HdXmlUtils.GetFloat(node, "Min_HP_Percent_To_Allow_Tag", 0.0f);
-			mMaxLossOfHPPercentToTag = HdXmlUtils.GetFloat(node, "Max_Loss_Of_HP_Percent_To_Tag", 0.0f);
+			mMinHPPercentToAllowTag = HdXmlUtils.GetFloat(node, "Min_HP_Percent_To_Allow_Tag", mMinHPPercentToAllowTag);
+			mMaxLossOfHPPercentToTag = HdXmlUtils.GetFloat(node, "Max_Loss_Of_HP_Percent_To_Tag", mMaxLossOfHPPercentToTag);
 		}
 	
 		public float MinHPPercentToAllowTag
