@@ -93,6 +93,9 @@ public class EnemyEffectsController : MonoBehaviour, IEnemyEffectsController
 		GameObject effectObj = null;
 		switch(type)
 		{
+		case EffectType.Common:
+			effectObj = Instantiate(_commonEffect, initialPos, initialRot) as GameObject;
+			break;
 		case EffectType.Block:
 			effectObj = Instantiate(_blocklessEffect, initialPos, initialRot) as GameObject;
 			break;
