@@ -3,6 +3,7 @@ using System.Text;
 using System.Xml;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class EnemyFightStyleData
 {
@@ -220,7 +221,7 @@ public class EnemyFightStyleData
             _animHeadLeft = HdXmlUtils.GetString(node, "anim_head_left", string.Empty);
 
             // Blend weight
-            TargetWeight = HdXmlUtils.GetFloat(node, "target_weight", 0.0f);
+            TargetWeight = HdXmlUtils.GetFloat(node, "target_weight", 1.0f);
         }
         
         /////////////////////////////////////////////////////////////////////////////
@@ -554,7 +555,7 @@ public class EnemyFightStyleData
             AnimDeadTimes = new List<float>();
             for (XmlNode childNode = timesNode.FirstChild; childNode != null; childNode = childNode.NextSibling)
             {
-                AnimDeadTimes.Add( float.Parse( childNode.InnerXml ));
+                AnimDeadTimes.Add( float.Parse( childNode.InnerXml, CultureInfo.InvariantCulture ));
             }
 
             _bloodPool = HdXmlUtils.GetString(node, "blood_pool", string.Empty);
