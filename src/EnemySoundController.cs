@@ -600,7 +600,7 @@ public class EnemySoundController : ParticipantSoundController {
             }
             else
             {
-                if (lowerName.Contains("strong"))
+                if (lowerName.Contains("strong") && !lowerName.Contains("attackstrong"))
                 {
                     if (bankIndex == -1)
                     {
