@@ -79,6 +79,9 @@ public class EnemyStageData
                 RareComboProbability = HdEnemyAttackComboProbabilityManager.Instance.GetAttackProbability(lMissionType, EnemyAttackComboProbability.eType.Rare, lDifficultyLevel);
                 CounterAttackProbability = lDifficultyLevel;
 
+                string lCheckpointAnimation = HdXmlUtils.GetString(node, "check_point_animation", string.Empty);
+                CheckpointAnimation = HdEnemyDataManager.Instance.GetComboDataById(attackStyle, lCheckpointAnimation);
+
                 StageCombos = new List<EnemyComboData>();
                 StageCombos = HdEnemyDataManager.Instance.GetAttackComboDataListByFightStyle(attackStyle);
 
