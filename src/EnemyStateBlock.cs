@@ -32,7 +32,6 @@ public class EnemyStateBlock : EnemyController.EnemyState
 		_blockStateData = _owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateBlock;
 		_crossFadeData = _owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateCrossFade;
 		_counterAttackProbability = _owner.EnemyDataWrapper.EnemyStageVariationList[_owner.CurrentStage].EnemyStage.CounterAttackProbability;
-		_counterAttackProbability = 1f;
 		_currentCounterAttackProbability = -1f;
 		_owner.SetDefaultAnimUtilSpeed();
 		if (this._fsm.PreviousState == this._owner.StateIdle)
