@@ -297,6 +297,7 @@ public class EnemyStateVulnerable : EnemyController.EnemyState
 			_vulnerableDamageIdle = false;
 			_vulnerableTiredIdle = false;
 			_vulnerableDamageBlock = false;
+			_vulnerableTiredDodge = false;
 			_vulnerableDamageParry = false;
 			_vulnerableDamageParryIdle = false;
 
