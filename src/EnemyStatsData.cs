@@ -39,7 +39,10 @@ public class EnemyStatsData
         // Stats
         HdXmlUtils.GetFloatRange(statsNode, "hit_points", out mHitPointsMin, out mHitPointsMax);
         if(Main.Instance.Settings.GetFloat("GlobalHealthEnemy") != null)
-            mHitPoints = mHitPoints * Main.Instance.Settings.GetFloat("GlobalHealthEnemy").Value;
+        {
+            mHitPointsMin = mHitPointsMin * Main.Instance.Settings.GetFloat("GlobalHealthEnemy").Value;
+            mHitPointsMax = mHitPointsMax * Main.Instance.Settings.GetFloat("GlobalHealthEnemy").Value;
+        }
         HdXmlUtils.GetFloatRange(statsNode, "attack_power_weak", out mAttackPowerWeakMin, out mAttackPowerWeakMax);
         HdXmlUtils.GetFloatRange(statsNode, "attack_power_strong", out mAttackPowerStrongMin, out mAttackPowerStrongMax);
 
