@@ -173,7 +173,7 @@ public class EnemyWeaponTrail : MonoBehaviour
 			// Is the queue full?
 			if(_sampleNumber >= MAX_SAMPLED_POINTS)
 			{
-				_sampleNumber = MAX_SAMPLED_POINTS;
+				_sampleNumber = MAX_SAMPLED_POINTS - 1;
 				_sampleStartIndex = ++_sampleStartIndex % MAX_SAMPLED_POINTS;
 			}
 		}
@@ -200,7 +200,7 @@ public class EnemyWeaponTrail : MonoBehaviour
 			// Is the queue full?
 			if(_sampleNumber >= MAX_SAMPLED_POINTS)
 			{
-				_sampleNumber = MAX_SAMPLED_POINTS;
+				_sampleNumber = MAX_SAMPLED_POINTS - 1;
 				_sampleStartIndex = ++_sampleStartIndex % MAX_SAMPLED_POINTS;
 			}
 		}
@@ -370,6 +370,12 @@ public class EnemyWeaponTrail : MonoBehaviour
 	{
 		_stopping						= true;
 		_currentFadeTime				= 0.0f;
+	}
+	
+	void OnDestroy()
+	{
+		if(_mesh != null)
+			Destroy(_mesh);
 	}
 	
 }
