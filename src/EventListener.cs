@@ -361,7 +361,7 @@ public class EventListener : MonoBehaviour
             Debug.Log(" Event: SlowDown " + slowDownTime);
         }
 
-		Time.timeScale = 1f;
+		Time.timeScale = slowDownTime;
     }
     public void ShowComboGesture()
     {
