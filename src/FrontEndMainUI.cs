@@ -282,6 +282,8 @@ public class FrontEndMainUI : MonoBehaviour
 		case "Spanish":
 			buttonBase += "Spanish";
 			break;				
+		default:
+			return;
 		}
 		
 		_buttonSocialSignIn.normalSprite  = buttonBase + ".png";
@@ -460,7 +462,6 @@ public class FrontEndMainUI : MonoBehaviour
     {
         Main.Instance.PreLoadedSounds.GameplaySounds.OnButtonClick();
         Main.Instance.GamePlayUIManager.DestroyTOS();
-        Main.Instance.PreLoadedSounds.GameplaySounds.OnButtonClick();
     }
 
     private void ShowPopUp() 
