@@ -20,6 +20,7 @@ public class GCLeaderboardUI : MonoBehaviour
     private GameObject mNamePosition;
     private GameObject mRankPosition;
     private GameObject mScorePosition;
+    private List<Material> mAvatarMaterials = new List<Material>();
 
     // Use this for initialization
     void Start()
@@ -40,7 +41,25 @@ public class GCLeaderboardUI : MonoBehaviour
 		UIGrid uiGrid = mGridPoint.GetComponentInChildren<UIGrid>();
 		uiGrid.ResetGrid();
 		uiGrid.DestoryChildren();
+		DestroyAvatarMaterials();
      }
+
+    void OnDestroy()
+    {
+        DestroyAvatarMaterials();
+    }
+
+    private void DestroyAvatarMaterials()
+    {
+        for (int i = 0; i < mAvatarMaterials.Count; ++i)
+        {
+            if (mAvatarMaterials[i] != null)
+            {
+                Destroy(mAvatarMaterials[i]);
+            }
+        }
+        mAvatarMaterials.Clear();
+    }
 
 	public void InitializeLeaderboadrs(List<GameCenterLeaderboard> allLeaderboards)
     {
@@ -276,6 +295,7 @@ public class GCLeaderboardUI : MonoBehaviour
         {
             image.material = UnityEngine.GameObject.Instantiate(Resources.Load("Material/Image", typeof(Material))) as Material;
             image.material.mainTexture = texture;
+            mAvatarMaterials.Add(image.material);
         }
     }
 
