@@ -226,6 +226,7 @@ public class GeneralEffectsController : MonoBehaviour , IGeneralEffectsControlle
         if (_enemyPosition != null)
         {
             spawner.position = new Vector3(_enemyPosition.position.x + offSet.x, _enemyPosition.position.y + offSet.y, _enemyPosition.position.z + offSet.z);
+            spawner.rotation = Quaternion.identity;
             spawner.RotateAround(_enemyPosition.position, Vector3.up, GetEffectAngle());
             return spawner;
         }
