@@ -227,7 +227,7 @@ public class Gesture
 			dir = CombatEnums.Direction.DownRight;
 		}
 		else if ((angle > mController.DirectionRange[4] && angle <= 180f) || 
-				 (angle > -180f && angle < mController.DirectionRange[5]))
+				 (angle > -180f && angle <= mController.DirectionRange[5]))
 		{
 			dir = CombatEnums.Direction.Down;
 		}
