@@ -141,8 +141,8 @@ public class HdAchievementWinSingleBattleData : HdAchievementData
         mTargetDamageTaken = HdXmlUtils.GetInt(node, "target_damage_taken", -1);
         mTargetTime = HdXmlUtils.GetInt(node, "target_time_in_sec", -1);
         mTargetPlayerName = HdXmlUtils.GetString(node, "player_name", string.Empty);
-        // Names which condition scales with the challenge iteration; the tracker uses it as a key
-        // into the inherited property dictionary, so it must match a registered key.
+        // Names which condition scales with the challenge iteration; the tracker compares it with
+        // each condition's element name, such as "target_time_in_sec" or "rage".
         mTargetProperty = HdXmlUtils.GetString(node, "target_property", string.Empty);
 
         // Registered under the same keys as the XML elements, so target_property can name either
@@ -475,11 +475,14 @@ public class HdAchievementPlayerBlock : HdAchievementRunTimeData
         mCurrentBattleCount++;
 
         // On leaving the window all progress is wiped: with TargetBattleCount 3, the fourth combat
-        // start raises the counter to 4 and Reset sets it to 0, so blocks in that battle start a
-        // new window.
+        // start raises the counter to 4, progress is cleared and the counter restarts at 1, so
+        // blocks in that battle start a new window.
         if (mCurrentBattleCount > mData.TargetBattleCount && !mAchievementCompleted)
         {
+            bool wasActive = mIsActive;
             Reset();
+            mIsActive = wasActive;
+            mCurrentBattleCount = 1;
         }
     }
 
@@ -1035,9 +1038,9 @@ public class HdAchievementWinSingleBattle : HdAchievementRunTimeData
     bool IsValidTargetTime()
     {
         TimeSpan timeStamp = DateTime.Now - mStartTime;
-        // The scaled limit applies when the value registered under TargetProperty equals the time
-        // limit; otherwise the fixed time limit from the XML is used.
-        if (mData.ListOfTargetProperties[mData.TargetProperty].Equals(mData.TargetTime))
+        // The scaled limit applies when TargetProperty selects the time limit; otherwise the fixed
+        // time limit from the XML is used.
+        if (mData.TargetProperty == "target_time_in_sec")
         {
             int target = mData.MinTarget + (mIterationForChallenges * mData.Increament);
             TimeSpan targetTimeStamp = new TimeSpan(0, 0, target);
@@ -1055,7 +1058,7 @@ public class HdAchievementWinSingleBattle : HdAchievementRunTimeData
 
     bool IsValidDamageTaken()
     {
-        if (mData.ListOfTargetProperties[mData.TargetProperty].Equals(mData.TargetDamageTaken))
+        if (mData.TargetProperty == "target_damage_taken")
         {
             // The scaled target is used when TargetProperty selects the damage condition; the
             // configured damage value is passed as the last argument.
@@ -1074,7 +1077,7 @@ public class HdAchievementWinSingleBattle : HdAchievementRunTimeData
         // Rage, parry, block, scratch, slash and tag checks all follow this pattern: the scaled
         // target when TargetProperty selects that stat, otherwise the fixed value, each read from
         // the victory's combat stats.
-        if (mData.ListOfTargetProperties[mData.TargetProperty].Equals(mData.TargetRageCount))
+        if (mData.TargetProperty == "rage")
         {
             int target = mData.MinTarget + (mIterationForChallenges * mData.Increament);
             return CheckStatValidity(combatStats.RageCount, target, mData.TargetRageCount);
@@ -1087,7 +1090,7 @@ public class HdAchievementWinSingleBattle : HdAchievementRunTimeData
 
     bool IsValidParry(ExtraStatsRegardingCombat combatStats)
     {
-        if (mData.ListOfTargetProperties[mData.TargetProperty].Equals(mData.TargetParryCount))
+        if (mData.TargetProperty == "parry")
         {
             int target = mData.MinTarget + (mIterationForChallenges * mData.Increament);
             return CheckStatValidity(combatStats.ParryCount, target, mData.TargetParryCount);
@@ -1100,7 +1103,7 @@ public class HdAchievementWinSingleBattle : HdAchievementRunTimeData
 
     bool IsValidBlock(ExtraStatsRegardingCombat combatStats)
     {
-        if (mData.ListOfTargetProperties[mData.TargetProperty].Equals(mData.TargetBlockCount))
+        if (mData.TargetProperty == "block")
         {
             int target = mData.MinTarget + (mIterationForChallenges * mData.Increament);
             return CheckStatValidity(combatStats.BlockCount, target, mData.TargetBlockCount);
@@ -1113,7 +1116,7 @@ public class HdAchievementWinSingleBattle : HdAchievementRunTimeData
 
     bool IsValidScratch(ExtraStatsRegardingCombat combatStats)
     {
-        if (mData.ListOfTargetProperties[mData.TargetProperty].Equals(mData.TargetScratchCount))
+        if (mData.TargetProperty == "scratch")
         {
             int target = mData.MinTarget + (mIterationForChallenges * mData.Increament);
             return CheckStatValidity(combatStats.ScratchCount, target, mData.TargetScratchCount);
@@ -1126,7 +1129,7 @@ public class HdAchievementWinSingleBattle : HdAchievementRunTimeData
 
     bool IsValidSlash(ExtraStatsRegardingCombat combatStats)
     {
-        if (mData.ListOfTargetProperties[mData.TargetProperty].Equals(mData.TargetSlashCount))
+        if (mData.TargetProperty == "slash")
         {
             int target = mData.MinTarget + (mIterationForChallenges * mData.Increament);
             return CheckStatValidity(combatStats.SlashCount, target, mData.TargetSlashCount);
@@ -1139,7 +1142,7 @@ public class HdAchievementWinSingleBattle : HdAchievementRunTimeData
 
     bool IsValidTagging(ExtraStatsRegardingCombat combatStats)
     {
-        if (mData.ListOfTargetProperties[mData.TargetProperty].Equals(mData.TargetTagCount))
+        if (mData.TargetProperty == "tagging")
         {
             int target = mData.MinTarget + (mIterationForChallenges * mData.Increament);
             return CheckStatValidity(combatStats.TagCount, target, mData.TargetTagCount);
@@ -1157,7 +1160,7 @@ public class HdAchievementWinSingleBattle : HdAchievementRunTimeData
         int playerHealth = (int)((player.CurrentHp / (float)player.Config.Stats.TotalHp) * 100.0f);
         bool result;
 
-        if (mData.ListOfTargetProperties[mData.TargetProperty].Equals(mData.TargetHealth))
+        if (mData.TargetProperty == "health")
         {
             int target = mData.MinTarget + (mIterationForChallenges * mData.Increament);
             // Passes when no health limit is set or when health is at or below the limit, so a
