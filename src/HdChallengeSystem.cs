@@ -640,6 +640,10 @@ public class HdChallengeSystem
                 }
             }
         }
+
+        _heros.Clear();
+        _victory = false;
+        _noDamageTaken = false;
     }
 
     private void GoogleAchievementComplete( HdAchievementRunTimeData _achievement )
@@ -803,6 +807,11 @@ public class HdChallengeSystem
         for ( int i = 0; i < mOldSet.Count; ++i )
         {
             mOldSet[i].Reset();
+            if ( mCurrentSet.Contains( mOldSet[i] ) )
+            {
+                mOldSet[i].IsActive = true;
+                mOldSet[i].SetDynamicTarget();
+            }
         }
 
         if ( save)
