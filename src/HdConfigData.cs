@@ -29,6 +29,6 @@ public class HdConfigData
 
     public static string GetDownloadUrl( string folderName)
     {
-      return HdUtils.Reduce<string>(Path.Combine, new string[]{ ServerURL, Bucket, Platform, folderName, StagingFolder });
+      return HdUtils.Reduce<string>((a, b) => a + "/" + b, new string[]{ ServerURL, Bucket, Platform, folderName, StagingFolder });
     }
 }
