@@ -46,17 +46,17 @@ public class HdFadeInOut : MonoBehaviour
 		
 	public void Update()
 	{
-		// Dividing by timeScale makes fades run at real-time speed even while game time is slowed.
-		float timeStep = Time.deltaTime * 1.0f / Time.timeScale;
+		// Using unscaled time makes fades run at real-time speed even while game time is slowed.
+		float timeStep = Time.unscaledDeltaTime;
 		
 		if( mCurrentScreenOverlayColor != mTargetScreenOverlayColor) 
 		{			
 			if ( mSprite != null )  mSprite.enabled = true;
 				
-			// Completion is decided by alpha alone. Example: a 0.5 s fade-in changes alpha by -2
+			// Completion is decided by the remaining distance over all channels. Example: a 0.5 s fade-in changes alpha by -2
 			// per second, which is about 0.033 per frame at 60 fps, so the fade snaps to the
 			// target when less than that remains.
-			if( Mathf.Abs( mCurrentScreenOverlayColor.a - mTargetScreenOverlayColor.a ) < Mathf.Abs( mDeltaColor.a ) * timeStep )
+			if( ((Vector4)( mCurrentScreenOverlayColor - mTargetScreenOverlayColor )).magnitude < ((Vector4)mDeltaColor).magnitude * timeStep )
 			{
 				mCurrentScreenOverlayColor = mTargetScreenOverlayColor;
 				SetScreenOverlayColor( mCurrentScreenOverlayColor );
@@ -121,9 +121,10 @@ public class HdFadeInOut : MonoBehaviour
 		
 		if( mFadeFinishCallBack != null )
 		{
-			// The callback is cleared after it runs, so it fires only once per fade.
-			mFadeFinishCallBack();
+			// The callback is cleared before it runs, so it fires only once per fade.
+			FadeFinishCallback callback = mFadeFinishCallBack;
 			mFadeFinishCallBack = null;
+			callback();
 		}
 	}
 	
