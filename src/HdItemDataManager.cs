@@ -269,7 +269,10 @@ public class HdItemDataManager : Singleton<HdItemDataManager>
             string equipType = HdXmlUtils.GetString(child, "type", string.Empty);
 
             ItemEquippable.EquipType parsedType;
-            HdUtils.stringToEnum<ItemEquippable.EquipType>(equipType, out parsedType);
+            if (!HdUtils.stringToEnum<ItemEquippable.EquipType>(equipType, out parsedType))
+            {
+                continue;
+            }
             ItemVisual visual = new ItemVisual();
             XmlNode upgradeNode = child["upgrades"];
             if (!visual.Parse(upgradeNode))
