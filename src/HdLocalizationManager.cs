@@ -132,7 +132,7 @@ public class HdLocalizationManager
             }
 
             XmlAttributeCollection attributes = loc.Attributes;
-            string name = attributes["name"].Value;
+            string name = attributes["name"].Value.ToLower();
             string text = loc.InnerText;
             mData.Add(name, text);
         }
