@@ -196,7 +196,10 @@ public class HdScoreboard
             RemoveEntry(currentScore);
         }
 
-        mHighestScoreOfCurrentUser = score;
+        if (score > mHighestScoreOfCurrentUser)
+        {
+            mHighestScoreOfCurrentUser = score;
+        }
 
         AddEntry(playerId, user, 1, score, isFriend);
     }
