@@ -71,7 +71,7 @@ public class HdVersion
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return unchecked((mMajor * 397 + mMinor) * 397 + mMicro);
     }
 
     public override String ToString()
