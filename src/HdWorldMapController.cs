@@ -452,6 +452,7 @@ public class HdWorldMapController
             mAllBattleButtons.RemoveAt(0);
         }
         mAllBattleButtons.Clear();
+        ClearAllHeroButtons();
     }
 
     private void RecreateBattles(bool success)
@@ -893,7 +894,6 @@ public class HdWorldMapController
 
         mPreviousButton = currentHero.GetComponent<UIImageButton>();
         mHeroIndex = mPlayerIndex;
-        Main.Instance.PreLoadedSounds.GameplaySounds.OnButtonClick();
     }
 
     private void OnOkButtonPressed(object userData)
