@@ -82,6 +82,10 @@ public class HeroItemUI : MonoBehaviour
 			if(playerInfo != null && playerInfo.IsUnlocked == true)
 			{
 				mLockIcon.gameObject.SetActive(false);
+				if(mUnknownHeroIcon != null)
+				{
+					mUnknownHeroIcon.gameObject.SetActive(false);
+				}
 				mPlayerImage.color = Color.white;
 			}
 			else if(mHeroData.ObjectId == "hero_rhesus") //if its rhesus - show question mark and dont even show original icon or hero name.
