@@ -118,6 +118,7 @@ public class HeroUIAnimationData
 					ModelUpgradeType key;
 					if (!HdUtils.stringToEnum<ModelUpgradeType>(xmlNode2.Name, out key))
 					{
+						continue;
 					}
 					this.mUpgradeUIAnimDict.Add(key, new HeroUIAnimationData.UpgradeUIAnimData(xmlNode2));
 				}
@@ -203,6 +204,7 @@ public class HeroUIAnimationData
 				ItemEquippable.EquipType key;
 				if (!HdUtils.stringToEnum<ItemEquippable.EquipType>(xmlNode2.Name, out key))
 				{
+					continue;
 				}
 				this.mEquipmentUIAnimDict.Add(key, new HeroUIAnimationData.EquipmentUIAnimData(xmlNode2));
 			}
