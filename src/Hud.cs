@@ -160,9 +160,9 @@ public class Hud
             if (texture != null)
             {
                 mEnemyHeadTexture = texture;
-                mEnemyHeadTextureLoaded = true;
             }
         }
+        mEnemyHeadTextureLoaded = true;
     }
 
     private IEnumerator CreateEnemyHeadIcons()
@@ -189,7 +189,7 @@ public class Hud
                     }
 
                     UITexture imageSprite = headIcon.GetComponent<UITexture>(); 
-                    if(imageSprite != null)
+                    if(imageSprite != null && mEnemyHeadTexture != null)
                     {
                         imageSprite.enabled = false;
                         imageSprite.material = Object.Instantiate(Resources.Load("Material/Image", typeof(Material))) as Material;
@@ -517,7 +517,7 @@ public class Hud
             {
                 if (mEnemyHealthBars[i] != null)
                 {
-                    Utils.SafeDestroy(mEnemyHealthBars[i].gameObject);
+                    Utils.SafeDestroy(mEnemyHealthBars[i].transform.parent.gameObject);
                     mEnemyHealthBars[i] = null;
                 }
             }
@@ -1108,6 +1108,7 @@ public class Hud
         TweenPosition topCinemaScopeTweenPosition = mCinemaScopeTop.GetComponent<TweenPosition>();
         TweenPosition lowerCinemaScopeTweenPosition = mCinemaScopeBottom.GetComponent<TweenPosition>();
 
+        topCinemaScopeTweenPosition.onFinished -= new UITweener.OnFinished(CinemaScopeAnimationComplete);
         topCinemaScopeTweenPosition.onFinished += new UITweener.OnFinished(CinemaScopeAnimationComplete);
 
         mCinematicBarAnimFinishedEvent = eventAnim;
