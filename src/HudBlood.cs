@@ -108,6 +108,7 @@ public class HudBlood : MonoBehaviour
 			{
 				if (!HdPlatform.Instance.ViolenceEnabled)
 				{
+					_blood[i].renderer.enabled = false;
 					continue;
 				}
 				
