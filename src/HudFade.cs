@@ -84,6 +84,7 @@ public class HudFade : Singleton<HudFade>
 		mSprite.enabled = true;
 		
 		_fadeState = State.FadeIn;
+		_currentTime = 0.0f;
 		
 		if (EventChangeState != null)
 		{
