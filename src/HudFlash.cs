@@ -46,6 +46,7 @@ public class HudFlash
 		Color c;
 		
 		c = Color.white;
+		c.a = initialAlpha;
 		
 		HdNGui.Instance.FadeInOut.Fade(c, Color.clear, lifeTime, null);
 	}
