@@ -23,6 +23,7 @@ public class ItemButtonUI : MonoBehaviour
 	
 	private GameObject mPriceButtonInstance;
 	private GameObject mHCButtonInstance;
+	private Material mImageMaterial;
 	
 	void Start()
 	{
@@ -35,6 +36,11 @@ public class ItemButtonUI : MonoBehaviour
 	
 	void OnDestroy()
 	{
+		if(mImageMaterial != null)
+		{
+			Destroy(mImageMaterial);
+			mImageMaterial = null;
+		}
 	}
 	
 	public void SetItemData()
@@ -56,7 +62,8 @@ public class ItemButtonUI : MonoBehaviour
 			
 			if(uiTexture!=null)
 			{
-				uiTexture.material = Instantiate(Resources.Load("Material/Image",typeof(Material))) as Material;
+				mImageMaterial = Instantiate(Resources.Load("Material/Image",typeof(Material))) as Material;
+				uiTexture.material = mImageMaterial;
 				uiTexture.material.mainTexture = itemTexture;
 			}
 			
