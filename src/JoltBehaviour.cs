@@ -10,6 +10,7 @@ public class JoltBehaviour : ICameraBehaviour
     private Vector3 m_preJoltPosition;
     private Vector3 m_joltToPosition;
     private Vector3 m_lookAtPos;
+    private Vector3 m_velocity;
 
     /// <summary>
     /// Instantiates a new instance of JoltBehaviour on the provided controller.
@@ -39,6 +40,7 @@ public class JoltBehaviour : ICameraBehaviour
         Vector3 direction = CameraController.DirectionToCameraSpaceVector(camera, dir);
         m_preJoltPosition = camera.transform.position;
         m_joltToPosition = camera.transform.position + (direction * amplitude);
+        m_velocity = Vector3.zero;
     }
 	
 	/// <summary>
@@ -50,8 +52,7 @@ public class JoltBehaviour : ICameraBehaviour
         if (m_jolted)
         {
 		    Vector3 target = m_joltToPosition;
-		   	Vector3 vel = Vector3.zero;
-		    camera.transform.position = Vector3.SmoothDamp(camera.transform.position, target, ref vel, CameraController.JoltDampTime);
+		    camera.transform.position = Vector3.SmoothDamp(camera.transform.position, target, ref m_velocity, CameraController.JoltDampTime);
             camera.transform.LookAt(m_lookAtPos);
             if (camera.transform.position == m_joltToPosition)
             {
@@ -62,8 +63,7 @@ public class JoltBehaviour : ICameraBehaviour
         else if (m_comingBackFromJolt)
         {
             Vector3 target = m_preJoltPosition;
-            Vector3 vel = Vector3.zero;
-            camera.transform.position = Vector3.SmoothDamp(camera.transform.position, target, ref vel, CameraController.JoltDampTime * 5);
+            camera.transform.position = Vector3.SmoothDamp(camera.transform.position, target, ref m_velocity, CameraController.JoltDampTime * 5);
             camera.transform.LookAt(m_lookAtPos);
             if (camera.transform.position == m_preJoltPosition)
             {
