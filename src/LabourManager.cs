@@ -257,6 +257,8 @@ public class  LabourManager
 		{
 			mAllLabours[i].ResetLabour();
 		}
+		mLastUnlockedLabourIndex = 0;
+		mSelectedLabourIndex = 0;
 	}
 
 
