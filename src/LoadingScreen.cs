@@ -146,9 +146,11 @@ public class LoadingScreen {
 
         if(mGUI != null)
         {
+            mGUI.gameObject.SetActive(false);
             GameObject.Destroy(mGUI.gameObject);
         }
         mGUI = null;
+        mRootGameObject = null;
 
         //Clear all managed resources (resource manager registry resources)
 		Singleton<ResourceManager>.Instance.ClearAll();        
