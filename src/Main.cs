@@ -491,7 +491,10 @@ public class Main : MonoBehaviour
 		mDeltaTime = Time.deltaTime;
 		ReportMemory(true);
 
-		mFrameDeltaTime.AddValue(mDeltaTime / Time.timeScale);
+		if (Time.timeScale != 0.0f)
+		{
+			mFrameDeltaTime.AddValue(mDeltaTime / Time.timeScale);
+		}
 
 		Singleton<InternetReachability>.Instance.Update();
 
@@ -560,7 +563,10 @@ public class Main : MonoBehaviour
 			debugMenu.UpdateInput(screenPosition, true);
 		}
 
-		Singleton<AssetValidator>.Instance.Update(mDeltaTime / Time.timeScale);
+		if (Time.timeScale != 0.0f)
+		{
+			Singleton<AssetValidator>.Instance.Update(mDeltaTime / Time.timeScale);
+		}
 		UpdateLoadingScreen();
 
 		if (mSceneLoader != null)
