@@ -63,7 +63,7 @@ public class ModelController
 
         SetCenterListActive(true);
 
-        ItemEquippable.EquipType[] equipTypes = null;
+        ItemEquippable.EquipType[] equipTypes = new ItemEquippable.EquipType[0];
         if (equipmentType == "LeftHand" || equipmentType == "RightHand")
         {
             equipTypes = new ItemEquippable.EquipType[] { ItemEquippable.EquipType.Weapon, ItemEquippable.EquipType.Shield };
@@ -262,7 +262,10 @@ public class ModelController
     private void ChangeEquipment(ref GameObject currentEquipmentBeingChanged, string equipmentID, EquipmentType equipmentType)
     {
         if (mModel == null)
+        {
             HdDebug.Warning("There's no model in the scene to attach to");
+            return;
+        }
 
         var data = Singleton<HdItemDataManager>.Instance.GetDataById(equipmentID);
         ItemEquippable itemEquippable = data as ItemEquippable;
