@@ -111,7 +111,6 @@ public class MotionBlurController : MonoBehaviour
 		if (enabled && _enabled)
 		{
 			_motionBlurState = MotionBlurState.EasingOut;
-			_motionBlur.enabled = false;
 			_motionBlurTime = 0;
 		}
 	}
