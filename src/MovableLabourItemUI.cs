@@ -12,6 +12,7 @@ public class MovableLabourItemUI : MonoBehaviour {
     public GameObject mSFHPivot;
     private HdWorldMapController mController;
     private Vector3 mInitialPosition;
+    private Material mLabourMaterial;
     public HdWorldMapController WorldMapController
     {
         get { return mController; }
@@ -30,7 +31,9 @@ public class MovableLabourItemUI : MonoBehaviour {
         if (mController != null)
         {
             int index = Mathf.Clamp(mController.ShowingLabourIndex, 0, Main.Instance.playerProfile.LabourManager.AllLabours.Count - 1);
-            mLabourBackgroundTexture.material = Instantiate(Resources.Load("Material/Image", typeof(Material))) as Material;
+            if (mLabourMaterial != null) Destroy(mLabourMaterial);
+            mLabourMaterial = Instantiate(Resources.Load("Material/Image", typeof(Material))) as Material;
+            mLabourBackgroundTexture.material = mLabourMaterial;
             Texture2D tex = Resources.Load(Main.Instance.playerProfile.LabourManager.AllLabours[index].LabourPackageData.ImagePath, typeof(Texture2D)) as Texture2D; ;
             mLabourBackgroundTexture.material.mainTexture = tex;
         }
@@ -41,7 +44,9 @@ public class MovableLabourItemUI : MonoBehaviour {
         if (mController != null)
         {
             int index = Mathf.Clamp(mController.ShowingLabourIndex, 0, Main.Instance.playerProfile.LabourManager.AllLabours.Count - 1);
-            mLabourBackgroundTexture.material = Instantiate(Resources.Load("Material/Image", typeof(Material))) as Material;
+            if (mLabourMaterial != null) Destroy(mLabourMaterial);
+            mLabourMaterial = Instantiate(Resources.Load("Material/Image", typeof(Material))) as Material;
+            mLabourBackgroundTexture.material = mLabourMaterial;
             Texture2D tex = Resources.Load(Main.Instance.playerProfile.LabourManager.AllLabours[index].LabourPackageData.ImagePath, typeof(Texture2D)) as Texture2D; ;
             mLabourBackgroundTexture.material.mainTexture = tex;
         }
