@@ -296,6 +296,15 @@ public class OptionPanelUI : MonoBehaviour
 				}
 			}
 
+			if (count > 0)
+			{
+				if (buffer.Length != 0)
+				{
+					buffer += "\n";
+				}
+				buffer += text.Substring(start, count);
+			}
+
 			secondObject = (GameObject)GameObject.Instantiate(mCreditsText.gameObject) as GameObject;
 			secondObject.SetActive(true);
 			newText = secondObject.GetComponent<UISysFontLabel>();
@@ -687,6 +696,7 @@ public class OptionPanelUI : MonoBehaviour
 	{
 		if(count > 0)
 		{
+			mCustomerCareIconText.Text = count.ToString();
 			mCustomerCareIconText.gameObject.SetActive(true);
 			mCustomerCareIcon.gameObject.SetActive(true);
 		} else {
