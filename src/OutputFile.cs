@@ -33,6 +33,10 @@ public class OutputFile
 	public void write(string text)
 	{
 		mFile.WriteLine(text);
+		if (mConsoleEcho)
+		{
+			Debug.Log(text);
+		}
 	}
 	
 	public void flush()
