@@ -11,6 +11,7 @@ public class PackButtonUI : MonoBehaviour
 	private UISysFontLabel mItemDataText;
 	
 	private ItemData mItemData;
+	private Material mPackMaterial;
 
 	private void Start()
 	{
@@ -18,6 +19,15 @@ public class PackButtonUI : MonoBehaviour
 
 	private void Update()
 	{
+	}
+
+	private void OnDestroy()
+	{
+		if (mPackMaterial != null)
+		{
+			Object.Destroy(mPackMaterial);
+			mPackMaterial = null;
+		}
 	}
 
 	public void SetItemData(ItemData data)
@@ -32,7 +42,8 @@ public class PackButtonUI : MonoBehaviour
             UITexture lTexPackImage = lSkillCardItem.GetComponent<UITexture>();
             if (lTexPackImage != null)
             {
-                lTexPackImage.material = Object.Instantiate(Resources.Load("Material/Image", typeof(Material))) as Material;
+                mPackMaterial = Object.Instantiate(Resources.Load("Material/Image", typeof(Material))) as Material;
+                lTexPackImage.material = mPackMaterial;
                 lTexPackImage.material.mainTexture = tex;
             }
 
