@@ -374,7 +374,7 @@ public abstract class ParticipantSoundController
         int index = 0;
 		if(stagesToPlay > 0)
 		{
-			index = UnityEngine.Random.Range(0, clips.Count-1);
+			index = UnityEngine.Random.Range(0, clips.Count);
 		}
 		else
 		{
@@ -486,7 +486,7 @@ public abstract class ParticipantSoundController
 		if(lowerName.Contains("voiceover") || lowerName.Contains("voiceover"))
 		{
 			
-            if (i < _voicesOver.Count)
+            if (i >= 0 && i < _voicesOver.Count)
             {
                 Singleton<SoundManager>.Instance.PlaySoundEffect(_voicesOver[i]);
             }
@@ -505,7 +505,7 @@ public abstract class ParticipantSoundController
 
 		if(lowerName.Contains("screams"))
 		{
-			if(i < ScreamsClips.Count)
+			if(i >= 0 && i < ScreamsClips.Count)
             {
 				Singleton<SoundManager>.Instance.PlaySoundEffect(ScreamsClips[i]);
             }
@@ -517,7 +517,7 @@ public abstract class ParticipantSoundController
 
 		if(lowerName.Contains("effects"))
 		{
-			if(i < EffectsClips.Count)
+			if(i >= 0 && i < EffectsClips.Count)
             {
 				Singleton<SoundManager>.Instance.PlaySoundEffect(EffectsClips[i]);
             }
@@ -529,7 +529,7 @@ public abstract class ParticipantSoundController
 
 		if(lowerName.Contains("combat"))
 		{
-			if(i < CombatClips.Count)
+			if(i >= 0 && i < CombatClips.Count)
             {
 				Singleton<SoundManager>.Instance.PlaySoundEffect(CombatClips[i]);
             }
@@ -541,7 +541,7 @@ public abstract class ParticipantSoundController
 
         if (lowerName.Contains("block"))
         {
-			if (i < BlockClip.Count)
+			if (i >= 0 && i < BlockClip.Count)
             {
 				Singleton<SoundManager>.Instance.PlaySoundEffect(BlockClip[i]);
             }
@@ -587,7 +587,7 @@ public abstract class ParticipantSoundController
 
 		if (lowerName.Contains("slowdown"))
         {
-			if (i < SlowDownClip.Count)
+			if (i >= 0 && i < SlowDownClip.Count)
             {
 				Singleton<SoundManager>.Instance.PlaySoundEffect(SlowDownClip[i]);
             }
@@ -599,7 +599,7 @@ public abstract class ParticipantSoundController
 
 		if (lowerName.Contains("raiseshield"))
         {
-			if (i < RaiseShieldClip.Count)
+			if (i >= 0 && i < RaiseShieldClip.Count)
             {
 				Singleton<SoundManager>.Instance.PlaySoundEffect(RaiseShieldClip[i]);
             }
