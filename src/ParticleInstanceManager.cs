@@ -200,6 +200,7 @@ public class ParticleInstanceManager
             particleSystem.Stop (true);
             oldestParticle.SetActive (false);
             oldestParticle.transform.position = particlePosition;
+            oldestParticle.transform.rotation = rotation;
 
             GameObject groundPlane = GameObjectUtils.FindChildRecursively (oldestParticle, "GroundPlane");
 
