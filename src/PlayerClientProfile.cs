@@ -130,6 +130,8 @@ public class PlayerClientProfile
 
 		if (!useDefault)
 		{
+			try
+			{
 			int size = (int)file.Length;
 			byte [] buffer = new byte[size];
 
@@ -150,7 +152,11 @@ public class PlayerClientProfile
 				useDefault = true;
 			}
 
-			file.Close();
+			}
+			finally
+			{
+				file.Close();
+			}
 		}
 
 		if (useDefault)
