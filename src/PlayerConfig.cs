@@ -56,8 +56,10 @@ public class PlayerConfig
 
         public PlayerStats(PlayerStats stats)
         {
+            mSkillPoints = stats.SkillPoints;
             mCurrentHp = stats.CurrentHp;
             mTotalHp = stats.TotalHp;
+            mFightStartHp = stats.FightStartHp;
             mCurrentAttackPower = stats.CurrentAttackPower;
             mTotalAttackPower = stats.TotalAttackPower;
             mCurrentFightStamina = stats.CurrentFightStamina;
