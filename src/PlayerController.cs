@@ -778,7 +778,10 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
         StateAttack.ClearDamageTexture();
 
         ChangeNode("AttachRightHand");
-        ChangeNode("AttackLeftHand");
+        if (mCurrentHeroData.FightStyle != CombatEnums.FightStyles.PoleArm)
+        {
+            ChangeNode("AttachLeftHand");
+        }
 
     }
 
@@ -959,6 +962,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
 
         mDefaultAnimSpeed = Main.Instance.Settings.GetFloat("default_player_anim_speed");
         AnimationUtil.TimeScale = mDefaultAnimSpeed.Value;
+        mDefaultAnimSpeed.changedEvent -= OnAnimSpeedChange;
         mDefaultAnimSpeed.changedEvent += OnAnimSpeedChange;
 
         mLeftSparkSpawner = null;
@@ -1085,10 +1089,13 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
             UnityEngine.Object.Destroy(mTrailObj);
 
         if (mLeftWeaponTrail != null)
-            UnityEngine.Object.Destroy(mLeftWeaponTrail);
+            UnityEngine.Object.Destroy(mLeftWeaponTrail.gameObject);
 
         if (mRightWeaponTrail != null)
-            UnityEngine.Object.Destroy(mRightWeaponTrail);
+            UnityEngine.Object.Destroy(mRightWeaponTrail.gameObject);
+
+        if (mDefaultAnimSpeed != null)
+            mDefaultAnimSpeed.changedEvent -= OnAnimSpeedChange;
 
         if (null != mCurrentModelSpawner)
         {
@@ -2128,7 +2135,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
             deltaAmount = playerStats.TotalFightStamina * depletionRate * CombatTimeWrapper.RealDeltaTime;
             playerStats.CurrentFightStamina -= deltaAmount;
 
-            ExecuteStaminaChangeDelegates(deltaAmount);
+            ExecuteStaminaChangeDelegates(-1.0f * deltaAmount);
         }
         else
         {
