@@ -259,7 +259,7 @@ public class PlayerEffectsController : MonoBehaviour, IPlayerEffectsController
 		_leechEffectGo.transform.parent = GetSpawnDrainPosition();				
 		_leechEffectGo.transform.localPosition = Vector3.zero;
 		
-		Vector3 v = new Vector3(_leechEffectGo.transform.rotation.x, _leechEffectGo.transform.rotation.y + angle, _leechEffectGo.transform.rotation.z);
+		Vector3 v = new Vector3(0f, angle, 0f);
 		
 		_leechEffectGo.transform.Rotate(v);
 		
