@@ -16,7 +16,7 @@ public class PlayerEquipment {
   public PlayerEquipment(PlayerEquipment rootItem) {
     mItems = new InventoryItem[(int)eType.MaxCount];
     for (int idx = 0; idx < (int)eType.MaxCount; ++idx) {
-      mItems[idx] = new InventoryItem(rootItem.mItems[idx]);
+      mItems[idx] = rootItem.mItems[idx] == null ? null : new InventoryItem(rootItem.mItems[idx]);
     }
   }
 
