@@ -90,6 +90,7 @@ public class PlayerInventory {
       _inventory[id] = currAmount;
     }
     else {
+      item.SetAmount(amount);
       _inventory.Add(id, item);
     }
   }
