@@ -176,7 +176,7 @@ public class PlayerSelectionPanelUI : MonoBehaviour
     {
         foreach (var selectionPoint in mPlayerSelectionPoints)
         {
-            DragDropObjectUI dragDropObj = selectionPoint.GetComponent<DragDropObjectUI>();
+            DragDropObjectUI dragDropObj = selectionPoint.GetComponentInChildren<DragDropObjectUI>();
             if (dragDropObj != null)
             {
                 dragDropObj.enabled = status;
