@@ -167,7 +167,7 @@ public class PlayerSelectionUI : MonoBehaviour
 
         foreach ( Rule rule in battleData.ConstraintData)
         {
-            valid &= rule.IsValid( Condition.Required, true, false );
+            valid = rule.IsValid( Condition.Required, true, false );
             if ( valid == false )
             {
                 mRequirementPopUpScript = Main.Instance.PopUpUIManager.InitializeRequirementPopUp();
