@@ -480,6 +480,8 @@ public class PlayerServerProfile
 
         XmlNode achievementNode = xmlDoc["profile"][ "achievements" ];
 
+        mAchievementList.Clear();
+
         if ( achievementNode != null )
         {
             for ( XmlNode child = achievementNode.FirstChild; child != null; child = child.NextSibling )
