@@ -242,6 +242,8 @@ public class PlayerStateAttack : PlayerController.State
         _applydamage = true;
         _applyDamageCurTime = 0f;
         _timeOut = false;
+        _executionElapsedTime = 0f;
+        _attackLinkCurTime = 0f;
 
         _overrideCurTime = 0f;
         _slowDownCurtime = 0f;
