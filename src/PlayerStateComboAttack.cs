@@ -246,11 +246,12 @@ public class PlayerStateComboAttack : PlayerController.State
         float gestureTime      =    mComboPrepTimeScale * mResponseTime + unitEvasiveReaction;
         float remainClipLength =    clipLength - gestureTime;
 
+        mSlowdownDuration      =    0.1f;
         mSlowDownStartTime     =    remainClipLength - mSlowdownDuration;
         if (mSlowDownStartTime < 0.06f)
         {
             mSlowDownStartTime = 0;
-            mSlowdownDuration = clipLength - remainClipLength;
+            mSlowdownDuration = remainClipLength;
         }
 
         Debug.Log(string.Format(" Prep TimeScale: {0}\n Total Clip Length: {1}\n Req SwipeTime: {2}\n Remain Length: {3}\n SlowDownStart: {4}\n SlowDown Dura:{5}",
