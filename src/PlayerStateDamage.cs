@@ -29,7 +29,7 @@ public class PlayerStateDamage : PlayerController.State
     {
         if (!_owner.AnimationUtil.IsPlaying())
         {
-            if (_owner.PlayerConfig.Stats.CurrentHp > 1)
+            if (_owner.PlayerConfig.Stats.CurrentHp >= 1)
             {
                 _fsm.SetNextState(_owner.StateIdle);
             }
@@ -82,7 +82,7 @@ public class PlayerStateDamage : PlayerController.State
             _damageAnimName = tDamageData.DamageDown;
             break;
         case CombatEnums.Direction.DownLeft:
-            _damageAnimName = tDamageData.DamageRight;
+            _damageAnimName = tDamageData.DamageDownRight;
             break;
         case CombatEnums.Direction.Left:
             _damageAnimName = tDamageData.DamageRight;
