@@ -25,6 +25,7 @@ public class PlayerStateDodge : PlayerController.State
         _dodgeData = _owner.CurrentPlayerCombatData.Dodge;
         _dodgeState = DodgeStates.Start;
         _dodgeHoldCurTime = 0;
+        _dodgeHold = false;
         _dodgeOverrideCurTime = 0;
         _isDodgeActive = false;
         _dodgeToleranceCurTime = 0;
