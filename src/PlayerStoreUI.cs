@@ -641,6 +641,8 @@ public class PlayerStoreUI : MonoBehaviour
 					{
 						ShowHints(Main.Instance.playerProfile.LabourManager.CurrentBattleData.GetParentRule(mSelectedHeroData.ObjectId), RuleProperty.Stamina, mStaminaRuleParent.transform, 2);
 					}
+
+					SetGlowStatusForRootButtonIcon("Block");
 				}
 				break;
 		}
@@ -1021,6 +1023,11 @@ public class PlayerStoreUI : MonoBehaviour
 		{
 			mIsBundleLoaded = false;
 
+			if (mBundleHandle != null)
+			{
+				mBundleHandle.Release();
+			}
+
 
 			mBundleHandle = new BundleHandle(mSelectedHeroData.HeroData.UIAnimationData.BundleName); 
 			BundleManager.Instance.LoadBundleAsync(mSelectedHeroData.HeroData.UIAnimationData.BundleName, OnBundleLoaded, mBundleHandle, BundleJob.AssetType.Anim);
@@ -1034,6 +1041,8 @@ public class PlayerStoreUI : MonoBehaviour
 		}
 
 
+		mSelectedHeroData.Model.onUpgradeObjectLoaded -= OnUpgradeObjectLoaded;
+		mSelectedHeroData.onModelInitialized -= SetModelBeforeCamera;
 		mSelectedHeroData.Model.onUpgradeObjectLoaded += new ModelSpawner.OnUpgradeObjectLoaded(OnUpgradeObjectLoaded);
 		mSelectedHeroData.onModelInitialized += new PlayerInfoData.OnModelInitialized(SetModelBeforeCamera);
 
