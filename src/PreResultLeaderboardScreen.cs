@@ -9,6 +9,7 @@ public class PreResultLeaderboardScreen : MonoBehaviour
     UIImageButton mPreviousButton;
     string mSelectedPit;
     private FightingPitScore.LeaderBoardScoreData mAnimScoreData;
+    private List<Material> mAvatarMaterials = new List<Material>();
 
     private bool mGoingToWorldMap;
 
@@ -194,13 +195,12 @@ public class PreResultLeaderboardScreen : MonoBehaviour
         {
             if(Main.Instance.playerProfile.LabourManager.CurrentLabour.GetSelectedMission().IsFightingPit)
             {
-                GameObject.Find("FriendButton").SetActive(false);
+                NGUITools.SetActive(GetButton("FriendButton").gameObject, false);
                 GameObject.Find("FriendScore").SetActive(false);
 
-                GameObject.Find("GlobalButton").SetActive(false);
+                NGUITools.SetActive(GetButton("GlobalButton").gameObject, false);
                 GameObject.Find("LeftTitle").SetActive(false);
                 GameObject.Find("PlayerRank").SetActive(false);
-                GameObject.Find("Rank").SetActive(false);
 
                 Camera.main.transform.localPosition = new Vector3(-1.63f, Camera.main.transform.localPosition.y, Camera.main.transform.localPosition.z);
             }
@@ -253,6 +253,13 @@ public class PreResultLeaderboardScreen : MonoBehaviour
         //remove all the delegates.
         Singleton<HdGameCenter>.Instance.onWorldRankReceived -=OnWorldRankReceived;
         Singleton<HdGameCenter>.Instance.onScoreRetrieved -= OnAllScoresLoaded;
+        Singleton<HdGameCenter>.Instance.onPlayerLoggedIn -= OnLogIn;
+        for (int i = 0; i < mAvatarMaterials.Count; i++)
+        {
+            if (mAvatarMaterials[i] != null)
+                Destroy(mAvatarMaterials[i]);
+        }
+        mAvatarMaterials.Clear();
     }
 
     void OnLogIn()
@@ -513,7 +520,11 @@ public class PreResultLeaderboardScreen : MonoBehaviour
     {
         if(texture != null && image != null)
         {
-            image.material = Object.Instantiate(Resources.Load("Material/FriendProfileImage", typeof(Material))) as Material;
+            if (!mAvatarMaterials.Contains(image.material))
+            {
+                image.material = Object.Instantiate(Resources.Load("Material/FriendProfileImage", typeof(Material))) as Material;
+                mAvatarMaterials.Add(image.material);
+            }
             image.material.mainTexture = texture;
         }
     }
