@@ -16,9 +16,10 @@ public class ReflectionScript : MonoBehaviour {
 	// Update is called once per frame
 	void Update () 
 	{
-		if( Camera.current != null && mMaterial != null )
+		Camera cam = Camera.current != null ? Camera.current : Camera.main;
+		if( cam != null && mMaterial != null )
 		{
-			Vector3 lookAt = Camera.current.transform.forward;
+			Vector3 lookAt = cam.transform.forward;
 			lookAt.Normalize();
 			Vector4 reflVector = new Vector4( lookAt.x, lookAt.y, lookAt.z, 0 );
 		    mMaterial.SetVector("_ReflVector", reflVector);
