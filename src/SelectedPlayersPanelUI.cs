@@ -151,7 +151,7 @@ public class SelectedPlayersPanelUI : MonoBehaviour
     {
          foreach (GameObject tDragDropSurfacce in mPlayerSelectionPoints)
         {
-            DragDropObjectUI tDragDropObject = tDragDropSurfacce.GetComponent<DragDropObjectUI>();
+            DragDropObjectUI tDragDropObject = tDragDropSurfacce.GetComponentInChildren<DragDropObjectUI>();
             if(tDragDropObject != null)
             {
                 tDragDropObject.enabled = status;
