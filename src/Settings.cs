@@ -99,7 +99,7 @@ public class Settings
 				case SettingsItem.Type.String:
 				{
 					string value = item.asString().Value;
-					xml += string.Format("    <value>{0}</value>\n", value);
+					xml += string.Format("    <value>{0}</value>\n", value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"));
 					break;
 				}
 			}
