@@ -24,6 +24,12 @@ public class SoundManager : Singleton<SoundManager>
 					_bgmSeeker.LastClipTime = this._bgmSource.time;
 					mCurrentBGMState = BGMState.State_Disabled;
 				}
+				else if (_bgmSource != null)
+				{
+					_bgmSeeker.LastClipName = this._currentBGM;
+					_bgmSeeker.LastClipTime = this.mSeekTime;
+					mCurrentBGMState = BGMState.State_Disabled;
+				}
 				
 			}
 			else if(!_enableBGM && value)
@@ -161,7 +167,7 @@ public class SoundManager : Singleton<SoundManager>
 	{
 		for (int i = 0; i < Main.Instance.playerProfile.LabourManager.AllLabours.Count; ++i)
 		{
-			string bossBundleName = string.Format("audio_enemyspecific_labour{0}boss", i);
+			string bossBundleName = string.Format("audio_enemyspecific_labour{0}boss", i + 1);
 			UnLoadGamePlayAudioBundle(bossBundleName);
 		}
 	}
@@ -212,7 +218,7 @@ public class SoundManager : Singleton<SoundManager>
 						break;
 					}
 				}
-				if (!string.IsNullOrEmpty (playerBundleName))
+				if (!string.IsNullOrEmpty (playerBundleName) && !HasAudioBundleHandle(playerBundleName))
 				{
 					LoadBundleForAudio (playerBundleName);
 				}
@@ -302,6 +308,18 @@ public class SoundManager : Singleton<SoundManager>
 		
 	}
 	
+	private bool HasAudioBundleHandle(string bundleName)
+	{
+		foreach (BundleHandle handle in mBundleHandles)
+		{
+			if (handle != null && handle.DebugName == bundleName)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	private void LoadBundleForAudio(string bundleName)
 	{
 		var bundleHandle = new BundleHandle(bundleName);
@@ -486,7 +504,10 @@ public class SoundManager : Singleton<SoundManager>
 			{
 				_bgmSource.clip = clip;
 
-				mCurrentBGMState = BGMState.State_Ready;
+				if (_enableBGM)
+				{
+					mCurrentBGMState = BGMState.State_Ready;
+				}
 			}
 		}
 	}
