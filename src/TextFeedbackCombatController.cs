@@ -468,7 +468,7 @@ public class TextFeedbackCombatController {
 			textObj.mTextGameObject = obj;
 			textObj.mSysFont = textObj.mTextGameObject.GetComponentInChildren<TextFeedbackSysFont>();
 			textObj.mType = TextFeedbackObjects.TextType.ComboHint;
-			textObj.mSysFont.SetText(id, kFeedbackColourPositive, kFeedbackColourPositiveOutline);
+			textObj.mSysFont.SetText(id, kFeedbackColourNegative, kFeedbackColourNegativeOutline);
 		
 			mTextObjects.Add(id, textObj);
         }
@@ -755,6 +755,7 @@ public class TextFeedbackCombatController {
 		if (!_enable)
 			return;
 
+		HideAll();
 		ShowTextObject(_attackMissedTextId);
 	}
 
