@@ -115,7 +115,7 @@ public class TextureScrollSprite
 		if(mIsVertical)
 		{
 			mStartIndexV += mUVDistPerSecond;
-			if(mStartIndexV < mImageHeightInUVSpace * (mCurrentImageId + 1))
+			if(mStartIndexV >= mImageHeightInUVSpace * (mCurrentImageId + 1))
 			{
 				++mCurrentIteration;
 				++mCurrentImageId;
@@ -144,7 +144,7 @@ public class TextureScrollSprite
 			{
 				if(mStartIndexV + mImageHeightInUVSpace < mVCoordinateEnd)	// there is next row to that
 				{
-					mStartIndexV -= mImageHeightInUVSpace;	// Next row
+					mStartIndexV += mImageHeightInUVSpace;	// Next row
 				}
 				mStartIndexU = mUCoordinateStart;
 			}
