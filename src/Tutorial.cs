@@ -234,8 +234,7 @@ public class Tutorial
             {
                 if (CombatController.Instance.PlayerControllerWrapper.CurrentStateName == split[1])
                 {
-                    mStepIndex = int.Parse(split[2]);
-                    mState = eState.Start;
+                    GotoStep(int.Parse(split[2]));
                 }
             }
         }
