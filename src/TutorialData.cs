@@ -157,6 +157,7 @@ public class TutorialData
                     eEventType type;
                     if (!HdUtils.stringToEnum(item.Name, out type))
                     {
+                        continue;
                     }
 
                     mStartEvents.Add(new EventItem(type, item.InnerXml));
@@ -171,6 +172,7 @@ public class TutorialData
                     eCondition type;
                     if (!HdUtils.stringToEnum(item.Name, out type))
                     {
+                        continue;
                     }
 
                     mConditions.Add(new Condition(type, item.InnerXml));
@@ -185,6 +187,7 @@ public class TutorialData
                     eEventType type;
                     if (!HdUtils.stringToEnum(item.Name, out type))
                     {
+                        continue;
                     }
 
                     mOnConditionsEvents.Add(new EventItem(type, item.InnerXml));
@@ -199,6 +202,7 @@ public class TutorialData
                     eCondition type;
                     if (!HdUtils.stringToEnum(item.Name, out type))
                     {
+                        continue;
                     }
 
                     mUserConditions.Add(new Condition(type, item.InnerXml));
@@ -213,6 +217,7 @@ public class TutorialData
                     eEventType type;
                     if (!HdUtils.stringToEnum(item.Name, out type))
                     {
+                        continue;
                     }
 
                     mOnUserEvents.Add(new EventItem(type, item.InnerXml));
@@ -228,6 +233,7 @@ public class TutorialData
                     eCondition type;
                     if (!HdUtils.stringToEnum(item.Name, out type))
                     {
+                        continue;
                     }
 
                     mEndConditions.Add(new Condition(type, item.InnerXml));
@@ -321,6 +327,7 @@ public class TutorialData
                 eCondition type;
                 if (!HdUtils.stringToEnum(item.Name, out type))
                 {
+                    continue;
                 }
 
                 mStartConditions.Add(new Condition(type, item.InnerXml)); 
@@ -336,6 +343,7 @@ public class TutorialData
                 eCondition type;
                 if (!HdUtils.stringToEnum(item.Name, out type))
                 {
+                    continue;
                 }
 
                 mFinishConditions.Add(new Condition(type, item.InnerXml));
