@@ -88,9 +88,12 @@ public class TutorialManager : Singleton<TutorialManager>
 	public void EndTutorial()
 	{
 		// Runs for whichever Tutorial is current, including a conditional one started by
-		// CheckForConditionalTutorial, and advances the index either way.
+		// CheckForConditionalTutorial, and advances the index only for a linear step.
 		mFinishedTutorials.Add(mCurrentTutorial.Data.Name);
-		mCurrentTutorialIndex++;
+		if (mCurrentTutorial.Data != mTagTutorial && mCurrentTutorial.Data != mHeroSelectionTutorial)
+		{
+			mCurrentTutorialIndex++;
+		}
 		// Analytics gets the index after the increment, so finishing step 0 reports 1.
 		AnalyticsEvents.TutorialStepCompleted(mCurrentTutorial.Data.Name, mCurrentTutorialIndex);
 		if (mCurrentTutorialIndex < mTutorialList.Count)
@@ -391,12 +394,15 @@ public class TutorialManager : Singleton<TutorialManager>
 
 	private void OnHintOkPressed(UIImageButton button, string msg)
 	{
-		// Serves both the plain OK hint and the pause hint. For a pause hint, HidePauseHint also
-		// clears the flag and resumes combat.
-		Main.Instance.GamePlayUIManager.DestroyTOS();
+		// Serves both the plain OK hint and the pause hint. For a pause hint, HidePauseHint removes
+		// it, clears the flag and resumes combat.
 		if (mPauseHintShown)
 		{
 			HidePauseHint();
+		}
+		else
+		{
+			Main.Instance.GamePlayUIManager.DestroyTOS();
 		}
 
 		Main.Instance.PreLoadedSounds.GameplaySounds.OnButtonClick();
