@@ -37,7 +37,9 @@ public class TutorialUtils
 			} else if (condition.type == TutorialData.eCondition.Scratch) {
 				if (string.IsNullOrEmpty(condition.args)) {
                     // no args to check, just any scratch is okay
-					return true;
+					if (condition.type == type) {
+						return true;
+					}
 				} else {
                     // multiple args, check for the current step counter
 					string[] conditionArgs = condition.args.Split(',');
