@@ -121,7 +121,7 @@ public class VelocityFieldMotionBlur : MonoBehaviour
 
         if (m_VelocityCamera != null)
         {
-            GameObject.Destroy(m_VelocityCamera.gameObject);
+            DestroyImmediate(m_VelocityCamera.gameObject);
             m_VelocityCamera = null;
         }
 
@@ -145,7 +145,7 @@ public class VelocityFieldMotionBlur : MonoBehaviour
             return;
         }
 
-        if (m_VelocityField == null || ((source.width / m_velocityBufferDownsampleBy) != m_VelocityField.width))
+        if (m_VelocityField == null || ((source.width / m_velocityBufferDownsampleBy) != m_VelocityField.width) || ((source.height / m_velocityBufferDownsampleBy) != m_VelocityField.height))
         {
             if (m_VelocityField != null)
             {
