@@ -157,7 +157,14 @@ public class WorldMapCameraController : MonoBehaviour
 
 			if (_hasTouched)
 			{
-				_pointerPosition = Input.GetTouch(0).position;
+				if (Input.touches.Length > 0)
+				{
+					_pointerPosition = Input.GetTouch(0).position;
+				}
+				else
+				{
+					_hasTouched = false;
+				}
 			}
 		}
 		
