@@ -1211,7 +1211,7 @@ public class WorldMapPanelUI : MonoBehaviour
     {
         float currentPosition = mAllMovableObjects[mController.ShowingLabourIndex].transform.localPosition.x;
         
-        float direction = currentPosition - mCurrentLabourInitialPosition / Mathf.Abs(currentPosition - mCurrentLabourInitialPosition);
+        float direction = (currentPosition - mCurrentLabourInitialPosition) / Mathf.Abs(currentPosition - mCurrentLabourInitialPosition);
         
         if (Mathf.Abs(currentPosition - mCurrentLabourInitialPosition) > 10.0f)
         {
