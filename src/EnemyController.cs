@@ -1250,7 +1250,10 @@ public class EnemyController : CharacterBase, IEnemyController
         this.mGameObject.transform.localPosition = new Vector3(0f, 0f, (float)this.mDistanceFromPlayer.Value);
         this.mGameObject.transform.localEulerAngles = new Vector3(0f, (float)this.mRotationWrtPlayer.Value, 0f);
         this.ChangeNode("AttachRightHand");
-        this.ChangeNode("AttackLeftHand");
+        if (this._leftHandObject != null)
+        {
+            this.ChangeNode("AttachLeftHand");
+        }
         if (this.EventEnemyInitialized != null)
         {
             this.EventEnemyInitialized(CombatEnums.Character.Enemy, CombatController.Instance.EnemyTeamSize);
@@ -1968,6 +1971,9 @@ public class EnemyController : CharacterBase, IEnemyController
         {
             UnityEngine.Object.Destroy(this.mTrailObj);
         }
+        this.mDefaultAnimSpeed.changedEvent -= this.OnAnimSpeedChange;
+        this.mDistanceFromPlayer.changedEvent -= this.OnEnemyDistanceChange;
+        this.mRotationWrtPlayer.changedEvent -= this.OnEnemyRotationChange;
         EnemyModelSpawner.ClearMemory(true, true);
         SoundController.Destroy();
         PlayerController = null;
