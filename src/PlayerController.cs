@@ -1050,7 +1050,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
         _playerConfig.Stats.CurrentFightStamina += staminaToGive;
         ExecuteStaminaChangeDelegates(staminaToGive);
 
-        if (_playerConfig.Stats.CurrentHp > 1.0f)
+        if (_playerConfig.Stats.CurrentHp >= 1.0f)
         {
             ForceIdle();
         }
@@ -2103,7 +2103,7 @@ public class PlayerController : CharacterBase, IPlayerController, IPlayerInput
         {
             if (ReduceHp(enemyAttack.AttackPower, enemyAttack))
             {
-                if (_playerConfig.Stats.CurrentHp > 1.0f && _fsm.CurrentState != StateDamage && _fsm.CurrentState != StateVulnerable)
+                if (_playerConfig.Stats.CurrentHp >= 1.0f && _fsm.CurrentState != StateDamage && _fsm.CurrentState != StateVulnerable)
                 {
                     _fsm.SetState(StateDamage);
                 }
