@@ -567,7 +567,7 @@ public class Hud
         // Decrement destroy time by delta.
         if (mTagTimer > 0f)
         {
-            mTagTimer -= deltaTime / Time.timeScale;
+            mTagTimer -= Time.timeScale > 0f ? deltaTime / Time.timeScale : 0f;
         }
 
         if (mIsTagInActive)

@@ -89,7 +89,7 @@ public class PlayerStateComboAttack : PlayerController.State
             {
                 if (mIsGestureShown)
                 {
-                    mGestureTimer += Time.deltaTime / Time.timeScale;
+                    mGestureTimer += Time.timeScale > 0f ? Time.deltaTime / Time.timeScale : 0f;
                     if (mGestureTimer > mResponseTime)
                         Time.timeScale = 1.0f;
                 }

@@ -77,7 +77,7 @@ public class PlayerStateTagIn : PlayerController.State
         {
             if (mTime >= 0)
             {
-                mTime -= Time.deltaTime / Time.timeScale;
+                mTime -= Time.timeScale > 0f ? Time.deltaTime / Time.timeScale : 0f;
             }
             else
             {
