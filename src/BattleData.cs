@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 public class BattleData
 {
@@ -446,7 +447,7 @@ public class BattleData
 
         if (rule != null)
         {
-            float.TryParse(rule.TargetData, out value);
+            float.TryParse(rule.TargetData, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
         }
 
         return value;

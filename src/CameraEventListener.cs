@@ -4,6 +4,7 @@
  * current field of view as both start and target, and enables any child PostProcessManager.
  */
 using UnityEngine;
+using System.Globalization;
 
 public class CameraEventListener : MonoBehaviour
 {
@@ -64,8 +65,8 @@ public class CameraEventListener : MonoBehaviour
         string[] args = arg.Split(',');
         if (mCamera != null)
             mStartFOV = mCamera.fieldOfView;
-        mTargetFOV = float.Parse(args[0]);
-        mDuration = float.Parse(args[1]);
+        mTargetFOV = float.Parse(args[0], CultureInfo.InvariantCulture);
+        mDuration = float.Parse(args[1], CultureInfo.InvariantCulture);
         mTimer = 0;
     }
 
@@ -79,7 +80,7 @@ public class CameraEventListener : MonoBehaviour
 
         if (args.Length == 2)
         {
-            slowDownTime = float.Parse(args[1]);
+            slowDownTime = float.Parse(args[1], CultureInfo.InvariantCulture);
         }
         else
         {

@@ -782,7 +782,7 @@ public class EnemyFightStyleData
                 for (XmlNode childNode = node["spawn_object_time"].FirstChild; childNode != null; childNode = childNode.NextSibling)
                 {
                     float time;
-                    float.TryParse(childNode.InnerXml, out time);
+                    float.TryParse(childNode.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out time);
                     ObjectSpawnTime.Add(time);
                 }
             }

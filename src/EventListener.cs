@@ -8,6 +8,7 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 public class EventListener : MonoBehaviour
@@ -306,7 +307,7 @@ public class EventListener : MonoBehaviour
         {
 			// TryParse writes 0 on failure, so the multiplier is reset to 1 rather than dealing
 			// zero damage.
-			if(!float.TryParse(arg, out damageMulti))
+			if(!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out damageMulti))
 			{
 				damageMulti = 1f;
 			}
@@ -344,7 +345,7 @@ public class EventListener : MonoBehaviour
 
         if (args.Length == 2)
         {
-            slowDownTime = float.Parse(args[1]);
+            slowDownTime = float.Parse(args[1], CultureInfo.InvariantCulture);
         }
         else
         {
@@ -380,7 +381,7 @@ public class EventListener : MonoBehaviour
             if (args.Length > 0)
             {
                 Debug.Log("Event 1: ThrowObject " + args[0]);
-                float.TryParse(args[0], out delay);
+                float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out delay);
             }
 
             if (args.Length > 1)

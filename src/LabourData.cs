@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class LabourData
 {
@@ -54,13 +55,13 @@ public class LabourData
     public void SetDiffcultydata(XmlNode node)
     {
 
-        mDifficultyRange = float.Parse(HdXmlUtils.GetAttributeValueFromNode(node, "range", "10"));
-        mMaxDiffcultyValue = float.Parse(HdXmlUtils.GetAttributeValueFromNode(node, "max", "100"));
+        mDifficultyRange = float.Parse(HdXmlUtils.GetAttributeValueFromNode(node, "range", "10"), CultureInfo.InvariantCulture);
+        mMaxDiffcultyValue = float.Parse(HdXmlUtils.GetAttributeValueFromNode(node, "max", "100"), CultureInfo.InvariantCulture);
 
         for (XmlNode grandChild = node.FirstChild; grandChild != null; grandChild = grandChild.NextSibling)
         {
             int key = int.Parse(grandChild.Attributes["val"].Value);
-            float value = float.Parse(grandChild.InnerXml);
+            float value = float.Parse(grandChild.InnerXml, CultureInfo.InvariantCulture);
 
             mDifficultyGainDict.Add(key, value);
         }

@@ -9,6 +9,7 @@
  */
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 public class SettingsItem
 {
@@ -139,28 +140,28 @@ public class SettingsItem
         mValue = value;
         float flMin;
 
-        if (float.TryParse(HdXmlUtils.GetString(node, "min", null), out flMin))
+        if (float.TryParse(HdXmlUtils.GetString(node, "min", null), NumberStyles.Float, CultureInfo.InvariantCulture, out flMin))
         {
             value.setMin(flMin);
         }
 
         float flMax;
 
-        if (float.TryParse(HdXmlUtils.GetString(node, "max", null), out flMax))
+        if (float.TryParse(HdXmlUtils.GetString(node, "max", null), NumberStyles.Float, CultureInfo.InvariantCulture, out flMax))
         {
             value.setMax(flMax);
         }
 
         float flDefault;
 
-        if (!float.TryParse(HdXmlUtils.GetString(node, "default", null), out flDefault))
+        if (!float.TryParse(HdXmlUtils.GetString(node, "default", null), NumberStyles.Float, CultureInfo.InvariantCulture, out flDefault))
         {
             flDefault = flMin;
         }
 
         float flStep;
 
-        if (float.TryParse(HdXmlUtils.GetString(node, "step", null), out flStep))
+        if (float.TryParse(HdXmlUtils.GetString(node, "step", null), NumberStyles.Float, CultureInfo.InvariantCulture, out flStep))
         {
             value.setStep(flStep);
         }

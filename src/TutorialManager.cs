@@ -10,6 +10,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 public class TutorialManager : Singleton<TutorialManager>
 {
@@ -221,8 +222,8 @@ public class TutorialManager : Singleton<TutorialManager>
 		string tHINTkey = array[0];
 		if (array.Length == 3)
 		{
-			x = float.Parse(array[1]);
-			y = float.Parse(array[2]);
+			x = float.Parse(array[1], CultureInfo.InvariantCulture);
+			y = float.Parse(array[2], CultureInfo.InvariantCulture);
 		}
 
 		if (!hasOK)
@@ -273,9 +274,9 @@ public class TutorialManager : Singleton<TutorialManager>
 		// "Btn,45,10,20" turns the icon 45 degrees, 10 right and 20 up of the button.
 		string[] array = arg.Split(',');
 		GameObject buttonByName = GameUtils.GetButtonByName(rootTransform, array[0]);
-		float z = float.Parse(array[1]);
-		float x = float.Parse(array[2]);
-		float y = float.Parse(array[3]);
+		float z = float.Parse(array[1], CultureInfo.InvariantCulture);
+		float x = float.Parse(array[2], CultureInfo.InvariantCulture);
+		float y = float.Parse(array[3], CultureInfo.InvariantCulture);
 		if (mHandIcon != null)
 		{
 			Object.Destroy(mHandIcon);

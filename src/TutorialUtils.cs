@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 /// <summary>
@@ -265,7 +266,7 @@ public class TutorialUtils
 			} else if (eventItem.type == TutorialData.eEventType.SetEnemyStamina) {
                 // set enemy's stamina to a fixed value
                 if (CombatController.Instance.IsCombatInProgress()) {
-                    CombatController.Instance.EnemyControllerWrapper.EnemyRunTimeData.CurrentFightStamina = Single.Parse(eventItem.args);
+                    CombatController.Instance.EnemyControllerWrapper.EnemyRunTimeData.CurrentFightStamina = Single.Parse(eventItem.args, CultureInfo.InvariantCulture);
                 } else {
                     result = false;
                 }
@@ -412,7 +413,7 @@ public class TutorialUtils
 			// wait for certain time after the tutorial steps finish executing
 			// args - time
 			string[] waitTimes = cond.args.Split(',');
-			float waitTime = Single.Parse(waitTimes[Singleton<TutorialManager>.Instance.CurrentTutorial.StepPlayCount - 1]);
+			float waitTime = Single.Parse(waitTimes[Singleton<TutorialManager>.Instance.CurrentTutorial.StepPlayCount - 1], CultureInfo.InvariantCulture);
 			if (Singleton<TutorialManager>.Instance.CurrentTutorial.StepTimer >= waitTime) {
 				return true;
 			}
@@ -565,7 +566,7 @@ public class TutorialUtils
             } else if (condition.type == TutorialData.eCondition.EnemyHealthPercentage) {
                 if (CombatController.Instance.IsCombatInProgress()) {
                     // check for enemy health
-                    float enemyHealth = Single.Parse(condition.args);
+                    float enemyHealth = Single.Parse(condition.args, CultureInfo.InvariantCulture);
                     if (CombatController.Instance.EnemyControllerWrapper.HealthPercentage <= enemyHealth) {
                         conditionUsed = true;
                     }
