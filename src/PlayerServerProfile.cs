@@ -188,6 +188,8 @@ public class PlayerServerProfile
 
         if (!isDefault)
         {
+            try
+            {
             int bufferSize = (int)fs.Length;
 
             byte[] buffer = new byte[bufferSize];
@@ -208,7 +210,11 @@ public class PlayerServerProfile
                 isDefault = true;
             }
 
-            fs.Close();
+            }
+            finally
+            {
+                fs.Close();
+            }
         }
 
         if (isDefault)
