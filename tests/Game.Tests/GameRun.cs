@@ -14,7 +14,7 @@ public sealed class GameRun : IDisposable
 
     public string DataPath { get; private set; }
 
-    public string Play(string commands, string platform = "Android")
+    public string Play(string commands, string platform = "Android", string culture = null)
     {
         string runner = Path.Combine(AppContext.BaseDirectory, "Runner.dll");
         ProcessStartInfo start = new ProcessStartInfo("dotnet", string.Format("\"{0}\" --platform {1} --data \"{2}\"", runner, platform, DataPath))
@@ -25,6 +25,10 @@ public sealed class GameRun : IDisposable
             UseShellExecute = false,
             WorkingDirectory = AppContext.BaseDirectory
         };
+        if (culture != null)
+        {
+            start.Environment["LC_ALL"] = culture;
+        }
         using (Process process = Process.Start(start))
         {
             process.StandardInput.Write(commands.Replace(';', '\n') + "\nquit\n");

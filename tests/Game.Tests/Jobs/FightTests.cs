@@ -246,4 +246,15 @@ public class FightTests
             Assert.DoesNotContain("Exception", fight);
         }
     }
+
+    // A device set to a comma-decimal language reads the fight data's decimals ("1.5") as written: the fight starts.
+    [Fact]
+    public void TheFirstFightStartsOnADeviceSetToFrench()
+    {
+        using (GameRun game = new GameRun())
+        {
+            string output = game.Play(ToFight + "screen", culture: "fr_FR.UTF-8");
+            Assert.Contains("CombatHUDPanel(Clone)/AnchorTop/EnemyName text \"Swordsman\"", output);
+        }
+    }
 }

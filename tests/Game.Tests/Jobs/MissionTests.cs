@@ -18,6 +18,7 @@ public class MissionTests
             Assert.Contains("PopUpUnlockHero(Clone)/UserText text \"Unlock this hero first.\"", refused);
             Assert.Contains("BottomAnchorObjects/HeroSelection [button off]", refused);
             Assert.Contains("WorldMapPanel(Clone)/LabourDescription text \"THE LION'S LAIR\"", refused);
+            Assert.DoesNotContain("UnknownHeroIcon", refused);
             string team = Screens.At(output, 2);
             Assert.Contains("Team/TeamPoint0/selected_hero_button/NameLabel text \"Hercules\"", team);
             Assert.Contains("locked_button/NameLabel text \"Tydeus\"", team);

@@ -57,6 +57,7 @@ public class StoreTests
                 "click ItemButton(Clone)/Button#2;frames 20;click SCBuyButton;frames 30;click Yes;frames 60;screen");
             Assert.Contains("PlayerItemStore(Clone)/Top/Name text \"Tydeus\"", store);
             Assert.Contains("PlayerItemStore(Clone)/TopLeft/Block/Label text \"Defender\"", store);
+            Assert.Contains("PlayerItemStore(Clone)/TopLeft/Block/glowBG", store);
             Assert.Contains("ECO.SC_SINK.Defender Defender value:250", store);
             Assert.Contains("AnchorTopRight/ValueSC text \"350\"", store);
             Assert.Contains("Top/Banner text \"Equipped\"", store);
