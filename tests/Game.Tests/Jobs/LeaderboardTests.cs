@@ -40,6 +40,7 @@ public class LeaderboardTests
                 Assert.Contains("PROG.MISSION_COMPLETED. endless", log);
                 Assert.Matches("Current score of HERCULES_FIGHTING_PIT_1 is [1-9]", log);
                 Assert.Contains("PreResultLeaderboardScreen(Clone)/Left/PlayerRank/Rank text \"1\"", screen);
+                Assert.DoesNotContain("Failed to hide items", log);
                 total = int.Parse(Regex.Match(log, "Fighting pit stage 2 won: [0-9]+ points, total ([0-9]+)").Groups[1].Value);
                 Assert.Contains("PreResultLeaderboardScreen(Clone)/Right/NextStreak text \"Next Streak: 3\"", screen);
                 Assert.Single(Regex.Matches(paid, "Kontagent: Event ECO.SC_SOURCE.Mission Reward value:" + total + " "));
