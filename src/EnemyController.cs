@@ -861,16 +861,16 @@ public class EnemyController : CharacterBase, IEnemyController
 
     public void SetDefaultAnimUtilSpeed()
     {
-        float num = (float)this.mDefaultAnimSpeed.Value * this.EnemyData.AnimSpeedMultiplier;
+        float animSpeed = this.mDefaultAnimSpeed.Value * this.EnemyData.AnimSpeedMultiplier;
         if (Main.Instance.playerProfile.LabourManager.CurrentLabour.GetSelectedMission().IsFightingPit)
         {
-            num += Singleton<HdFightingPitEventDataManager>.Instance.GetCurrentFightingPit().AnimSpeedGain;
+            animSpeed += Singleton<HdFightingPitEventDataManager>.Instance.GetCurrentFightingPit().AnimSpeedGain;
         }
         else if (Main.Instance.playerProfile.LabourManager.CurrentLabour.GetSelectedMission().IsContractFight)
         {
-            num += Singleton<HdContractFightEventDataManager>.Instance.AnimSpeedGain();
+            animSpeed += Singleton<HdContractFightEventDataManager>.Instance.AnimSpeedGain();
         }
-        this.AnimationUtil.TimeScale = num;
+        this.AnimationUtil.TimeScale = animSpeed;
     }
 
     public int TotalStageVariations()
@@ -892,14 +892,14 @@ public class EnemyController : CharacterBase, IEnemyController
 
     private void OnEnemyDistanceChange(SettingsValue val)
     {
-        this.mGameObject.transform.localPosition = new Vector3(0f, 0f, (float)this.mDistanceFromPlayer.Value);
-        this.mGameObject.transform.localEulerAngles = new Vector3(0f, (float)this.mRotationWrtPlayer.Value, 0f);
+        this.mGameObject.transform.localPosition = new Vector3(0f, 0f, this.mDistanceFromPlayer.Value);
+        this.mGameObject.transform.localEulerAngles = new Vector3(0f, this.mRotationWrtPlayer.Value, 0f);
     }
 
     private void OnEnemyRotationChange(SettingsValue val)
     {
-        this.mGameObject.transform.localPosition = new Vector3(0f, 0f, (float)this.mDistanceFromPlayer.Value);
-        this.mGameObject.transform.localEulerAngles = new Vector3(0f, (float)this.mRotationWrtPlayer.Value, 0f);
+        this.mGameObject.transform.localPosition = new Vector3(0f, 0f, this.mDistanceFromPlayer.Value);
+        this.mGameObject.transform.localEulerAngles = new Vector3(0f, this.mRotationWrtPlayer.Value, 0f);
     }
 
     private void OnAnimSpeedChange(SettingsValue val)
@@ -990,65 +990,65 @@ public class EnemyController : CharacterBase, IEnemyController
     {
         this.mUnusedTextures.Clear();
 
-        Renderer componentInChildren = this._modelSpawner.ModelBodyInstance.GetComponentInChildren<Renderer>();
-        if (componentInChildren != null)
+        Renderer bodyRenderer = this._modelSpawner.ModelBodyInstance.GetComponentInChildren<Renderer>();
+        if (bodyRenderer != null)
         {
-            Material material = componentInChildren.material;
-            Texture2D texture2D = material.GetTexture(fieldName) as Texture2D;
+            Material material = bodyRenderer.material;
+            Texture2D bodyTexture = material.GetTexture(fieldName) as Texture2D;
             
-            this.mUnusedTextures.Add(texture2D);
+            this.mUnusedTextures.Add(bodyTexture);
             
-            if (texture2D != null)
+            if (bodyTexture != null)
             {
-                Texture2D texture2D2 = HdUtils.ChangeCompressFormatToRGBA32(texture2D, texture2D.width, texture2D.height);
-                Renderer componentInChildren1 = this._modelSpawner.ModelRightHandInstance.GetComponentInChildren<Renderer>();
+                Texture2D atlas = HdUtils.ChangeCompressFormatToRGBA32(bodyTexture, bodyTexture.width, bodyTexture.height);
+                Renderer rightHandRenderer = this._modelSpawner.ModelRightHandInstance.GetComponentInChildren<Renderer>();
                 
-                if (componentInChildren1 != null)
+                if (rightHandRenderer != null)
                 {
-                    Texture2D texture2D3 = componentInChildren1.material.GetTexture(fieldName) as Texture2D;
-                    Texture2D texture2D4 = HdUtils.ChangeCompressFormatToRGBA32(texture2D3, 256, 256);
+                    Texture2D partTexture = rightHandRenderer.material.GetTexture(fieldName) as Texture2D;
+                    Texture2D rgbaPartTexture = HdUtils.ChangeCompressFormatToRGBA32(partTexture, 256, 256);
                     Rect rect = new Rect(0, 512, 256, 256);
-                    HdUtils.UpdateAtlas(ref texture2D2, texture2D4, rect);
+                    HdUtils.UpdateAtlas(ref atlas, rgbaPartTexture, rect);
 
-                    this.mUnusedTextures.Add(texture2D3);
+                    this.mUnusedTextures.Add(partTexture);
                 }
 
-                Renderer componentInChildren2 = this._modelSpawner.ModelLeftHandInstance.GetComponentInChildren<Renderer>();
-                if (componentInChildren2 != null)
+                Renderer leftHandRenderer = this._modelSpawner.ModelLeftHandInstance.GetComponentInChildren<Renderer>();
+                if (leftHandRenderer != null)
                 {
-                    Texture2D texture2D3 = componentInChildren2.material.GetTexture(fieldName) as Texture2D;
-                    Texture2D texture2D4 = HdUtils.ChangeCompressFormatToRGBA32(texture2D3, 256, 256);
+                    Texture2D partTexture = leftHandRenderer.material.GetTexture(fieldName) as Texture2D;
+                    Texture2D rgbaPartTexture = HdUtils.ChangeCompressFormatToRGBA32(partTexture, 256, 256);
                     Rect rect = new Rect(256, 512, 256, 256);
-                    HdUtils.UpdateAtlas(ref texture2D2, texture2D4, rect);
+                    HdUtils.UpdateAtlas(ref atlas, rgbaPartTexture, rect);
 
-                    this.mUnusedTextures.Add(texture2D3);
+                    this.mUnusedTextures.Add(partTexture);
                 }
 
-                Renderer componentInChildren3 = this._modelSpawner.ModelHeadInstance.GetComponentInChildren<Renderer>();
-                if (componentInChildren3 != null)
+                Renderer headRenderer = this._modelSpawner.ModelHeadInstance.GetComponentInChildren<Renderer>();
+                if (headRenderer != null)
                 {
-                    Texture2D texture2D3 = componentInChildren3.material.GetTexture(fieldName) as Texture2D;
-                    Texture2D texture2D4 = HdUtils.ChangeCompressFormatToRGBA32(texture2D3, 256, 256);
+                    Texture2D partTexture = headRenderer.material.GetTexture(fieldName) as Texture2D;
+                    Texture2D rgbaPartTexture = HdUtils.ChangeCompressFormatToRGBA32(partTexture, 256, 256);
                     Rect rect = new Rect(0, 768, 256, 256);
-                    HdUtils.UpdateAtlas(ref texture2D2, texture2D4, rect);
+                    HdUtils.UpdateAtlas(ref atlas, rgbaPartTexture, rect);
 
-                    this.mUnusedTextures.Add(texture2D3);
+                    this.mUnusedTextures.Add(partTexture);
                 }
 
                 if (saveForDebugging)
                 {
-                    byte[] array = texture2D2.EncodeToPNG();
+                    byte[] pngBytes = atlas.EncodeToPNG();
                     string path = OutputFile.getAppRoot() + filename + ".png";
 
-                    File.WriteAllBytes(path, array);
+                    File.WriteAllBytes(path, pngBytes);
                 }
                 
-                texture2D2.Compress(false);
+                atlas.Compress(false);
 
-                componentInChildren.material.SetTexture(fieldName, texture2D2);
-                componentInChildren1.material.SetTexture(fieldName, texture2D2);
-                componentInChildren2.material.SetTexture(fieldName, texture2D2);
-                componentInChildren3.material.SetTexture(fieldName, texture2D2);
+                bodyRenderer.material.SetTexture(fieldName, atlas);
+                rightHandRenderer.material.SetTexture(fieldName, atlas);
+                leftHandRenderer.material.SetTexture(fieldName, atlas);
+                headRenderer.material.SetTexture(fieldName, atlas);
 
                 while (this.mUnusedTextures.Count > 0)
                 {
@@ -1082,37 +1082,37 @@ public class EnemyController : CharacterBase, IEnemyController
             float recommendedValue = Main.Instance.playerProfile.LabourManager.CurrentBattleData.GetRecommendedValue(RuleProperty.Attack, 0);
             if (recommendedValue > totalAttackPower)
             {
-                float num = (recommendedValue - totalAttackPower) / recommendedValue * 100f;
-                float differenceGainPercentage = Main.Instance.playerProfile.LabourManager.CurrentLabour.LabourData.GetDifficultyGain(num);
-                float num2 = this.mTotalHitPoints * differenceGainPercentage / 100f;
+                float attackDifferencePercentage = (recommendedValue - totalAttackPower) / recommendedValue * 100f;
+                float differenceGainPercentage = Main.Instance.playerProfile.LabourManager.CurrentLabour.LabourData.GetDifficultyGain(attackDifferencePercentage);
+                float hitPointsGain = this.mTotalHitPoints * differenceGainPercentage / 100f;
                 Debug.Log(string.Format("Player Attack:{0}/{1} ,differPer:{2}, GainPer:{3}  Enemy Health Increased {4} to {5}  ", new object[]
                 {
                     totalAttackPower,
                     recommendedValue,
-                    num,
+                    attackDifferencePercentage,
                     differenceGainPercentage,
                     this.mTotalHitPoints,
-                    this.mTotalHitPoints + num2
+                    this.mTotalHitPoints + hitPointsGain
                 }));
-                this.mTotalHitPoints += num2;
+                this.mTotalHitPoints += hitPointsGain;
             }
             float totalFightStamina = Main.Instance.playerProfile.PlayerManager.CurrentPlayer.Config.Stats.TotalFightStamina;
             float recommendedValue2 = Main.Instance.playerProfile.LabourManager.CurrentBattleData.GetRecommendedValue(RuleProperty.Stamina, 0);
             if (recommendedValue2 > totalFightStamina)
             {
-                float num3 = (recommendedValue2 - totalFightStamina) / recommendedValue2 * 100f;
-                float differenceGainPercentage2 = Main.Instance.playerProfile.LabourManager.CurrentLabour.LabourData.GetDifficultyGain(num3);
-                float num4 = this._playerStaminaDrain * differenceGainPercentage2 / 100f;
+                float staminaDifferencePercentage = (recommendedValue2 - totalFightStamina) / recommendedValue2 * 100f;
+                float differenceGainPercentage2 = Main.Instance.playerProfile.LabourManager.CurrentLabour.LabourData.GetDifficultyGain(staminaDifferencePercentage);
+                float staminaDrainGain = this._playerStaminaDrain * differenceGainPercentage2 / 100f;
                 Debug.Log(string.Format("Player Stamina:{0}/{1} ,differPer:{2}, GainPer:{3}  EnemyStaminaDrain Increased {4} to {5}  ", new object[]
                 {
                     totalFightStamina,
                     recommendedValue2,
-                    num3,
+                    staminaDifferencePercentage,
                     differenceGainPercentage2,
                     this._playerStaminaDrain,
-                    this._playerStaminaDrain + num4
+                    this._playerStaminaDrain + staminaDrainGain
                 }));
-                this._playerStaminaDrain += num4;
+                this._playerStaminaDrain += staminaDrainGain;
             }
         }
         this._currentHitPoints = this.mTotalHitPoints;
@@ -1174,8 +1174,8 @@ public class EnemyController : CharacterBase, IEnemyController
 
     public void PostLoadStart()
     {
-        this.mGameObject.transform.localPosition = new Vector3(0f, 0f, (float)this.mDistanceFromPlayer.Value);
-        this.mGameObject.transform.localEulerAngles = new Vector3(0f, (float)this.mRotationWrtPlayer.Value, 0f);
+        this.mGameObject.transform.localPosition = new Vector3(0f, 0f, this.mDistanceFromPlayer.Value);
+        this.mGameObject.transform.localEulerAngles = new Vector3(0f, this.mRotationWrtPlayer.Value, 0f);
         this.mInitialPosition = this.mGameObject.transform.position;
         this.mTeamMemberId = CombatController.Instance.EnemyTeamSize;
         this.InitStateMachine();
@@ -1247,8 +1247,8 @@ public class EnemyController : CharacterBase, IEnemyController
         this._canExitIdleToAttack = true;
         this._enemyImmortal = false;
         this._additionalDamage = 0f;
-        this.mGameObject.transform.localPosition = new Vector3(0f, 0f, (float)this.mDistanceFromPlayer.Value);
-        this.mGameObject.transform.localEulerAngles = new Vector3(0f, (float)this.mRotationWrtPlayer.Value, 0f);
+        this.mGameObject.transform.localPosition = new Vector3(0f, 0f, this.mDistanceFromPlayer.Value);
+        this.mGameObject.transform.localEulerAngles = new Vector3(0f, this.mRotationWrtPlayer.Value, 0f);
         this.ChangeNode("AttachRightHand");
         if (this._leftHandObject != null)
         {
@@ -1348,15 +1348,15 @@ public class EnemyController : CharacterBase, IEnemyController
         {
             Debug.Log(" Apply damage to enemy in Player Combo " + damageMultiplier);
             float damageMultipler = CombatEnums.GetDamageMultipler(this._playerController.CurrentHeroData.Trait, this._enemyData.Trait);
-            float num = Main.Instance.playerProfile.CurrentPlayerConfig.Stats.CurrentAttackPower * damageMultipler;
+            float damage = Main.Instance.playerProfile.CurrentPlayerConfig.Stats.CurrentAttackPower * damageMultipler;
             if (this._playerController.IsAutoCombo)
             {
-                num = 0f;
+                damage = 0f;
             }
-            num *= damageMultiplier;
+            damage *= damageMultiplier;
             
             this.StateVulnerable.AttackCountMultiplier += damageMultiplier;
-            PlayerAttack playerAttack = new PlayerAttack(num, 0f, CombatEnums.AttackType.Strong, CombatEnums.Direction.Down, 0f, 0f, this._playerController.CurrentHeroData.ComboAttackType);
+            PlayerAttack playerAttack = new PlayerAttack(damage, 0f, CombatEnums.AttackType.Strong, CombatEnums.Direction.Down, 0f, 0f, this._playerController.CurrentHeroData.ComboAttackType);
             this.PlayerStartedAttack(playerAttack);
             this.Attacked(playerAttack);
             this.StateVulnerable.ShowComboDamageText();
@@ -1476,30 +1476,29 @@ public class EnemyController : CharacterBase, IEnemyController
         {
             if (next)
             {
-                int num = this._currentStage;
-                if (num < this._enemyData.EnemyStageVariationList.Count - 1)
+                if (this._currentStage < this._enemyData.EnemyStageVariationList.Count - 1)
                 {
                     this._changedStage = true;
-                    this._currentStage = num + 1;
+                    this._currentStage++;
                 }
             }
         }
         else
         {
-            int num2 = 0;
-            float num3 = (this.mTotalHitPoints - this._currentHitPoints) / this.mTotalHitPoints;
+            int newStage = 0;
+            float hitPointsLostPercentage = (this.mTotalHitPoints - this._currentHitPoints) / this.mTotalHitPoints;
             for (int i = 0; i < this._enemyData.EnemyStageVariationList.Count; i++)
             {
-                if (num3 >= this._enemyData.EnemyStageVariationList[i].HitPointsLostPercentage)
+                if (hitPointsLostPercentage >= this._enemyData.EnemyStageVariationList[i].HitPointsLostPercentage)
                 {
-                    num2 = i;
+                    newStage = i;
                 }
             }
-            if (this._currentStage != num2)
+            if (this._currentStage != newStage)
             {
                 this._changedStage = true;
             }
-            this._currentStage = num2;
+            this._currentStage = newStage;
         }
     }
 
@@ -1614,19 +1613,19 @@ public class EnemyController : CharacterBase, IEnemyController
         float recommendedValue = Main.Instance.playerProfile.LabourManager.CurrentBattleData.GetRecommendedValue(RuleProperty.Health, 0);
         if (recommendedValue > totalHp)
         {
-            float num = (recommendedValue - totalHp) / recommendedValue * 100f;
-            float differenceGainPercentage = Main.Instance.playerProfile.LabourManager.CurrentLabour.LabourData.GetDifficultyGain(num);
-            float num2 = attack * differenceGainPercentage / 100f;
+            float healthDifferencePercentage = (recommendedValue - totalHp) / recommendedValue * 100f;
+            float differenceGainPercentage = Main.Instance.playerProfile.LabourManager.CurrentLabour.LabourData.GetDifficultyGain(healthDifferencePercentage);
+            float attackGain = attack * differenceGainPercentage / 100f;
             Debug.Log(string.Format("Player Health:{0}/{1} ,differPer:{2}, GainPer:{3}  EnemyAttacked Increased {4} to {5}  ", new object[]
             {
                 totalHp,
                 recommendedValue,
-                num,
+                healthDifferencePercentage,
                 differenceGainPercentage,
                 attack,
-                attack + num2
+                attack + attackGain
             }));
-            return num2;
+            return attackGain;
         }
         return 0f;
     }
@@ -1864,8 +1863,7 @@ public class EnemyController : CharacterBase, IEnemyController
         {
             return;
         }
-        string text = bodyPart;
-        switch (text)
+        switch (bodyPart)
         {
             case "Neck":
                 this._effectsController.FlowEnemyBlood(this._neckBloodSpawner.transform, "Neck");
@@ -1881,8 +1879,7 @@ public class EnemyController : CharacterBase, IEnemyController
 
     public void ChangeNode(string nodeToChange)
     {
-        string text = nodeToChange;
-        switch (text)
+        switch (nodeToChange)
         {
             case "AttachRightHand":
                 this._rightHandObject.parent = this._rightHandNode.transform;
@@ -2060,14 +2057,14 @@ public class EnemyController : CharacterBase, IEnemyController
 
     public bool IsLowOnStamina()
     {
-        float num = EnemyData.EnemyStats.StaminaData.StaminaMinFactor * EnemyData.EnemyStats.StaminaData.BaseStamina;
-        return mEnemyRunTimeData.CurrentFightStamina < num;
+        float minStamina = EnemyData.EnemyStats.StaminaData.StaminaMinFactor * EnemyData.EnemyStats.StaminaData.BaseStamina;
+        return mEnemyRunTimeData.CurrentFightStamina < minStamina;
     }
 
     public bool HasSafeAmountOfStamina()
     {
-        float num = EnemyData.EnemyStats.StaminaData.SafeStaminaFactor * EnemyData.EnemyStats.StaminaData.BaseStamina;
-        return mEnemyRunTimeData.CurrentFightStamina > num;
+        float safeStamina = EnemyData.EnemyStats.StaminaData.SafeStaminaFactor * EnemyData.EnemyStats.StaminaData.BaseStamina;
+        return mEnemyRunTimeData.CurrentFightStamina > safeStamina;
     }
 
     public bool IsTaggedOut()
