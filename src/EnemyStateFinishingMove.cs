@@ -20,11 +20,11 @@ public class EnemyStateFinishingMove : EnemyController.EnemyState
 
 	public override CombatEnums.AttackedResult Attacked(PlayerAttack playerAttack)
 	{
-		bool flag = false;
+		bool useGenericDamageSound = false;
 		switch (_owner.PlayerController.CurrentHeroData.ComboAttackType)
 		{
 			case CombatEnums.ComboAttackType.Sword:
-				flag = true;
+				useGenericDamageSound = true;
 				break;
 			
 			case CombatEnums.ComboAttackType.Club:
@@ -32,7 +32,7 @@ public class EnemyStateFinishingMove : EnemyController.EnemyState
 				break;
 			
 			case CombatEnums.ComboAttackType.DualAxe:
-				flag = true;
+				useGenericDamageSound = true;
 				break;
 			
 			case CombatEnums.ComboAttackType.Bow:
@@ -56,18 +56,18 @@ public class EnemyStateFinishingMove : EnemyController.EnemyState
 				break;
 			
 			case CombatEnums.ComboAttackType.DualSword:
-				flag = true;
+				useGenericDamageSound = true;
 				break;
 			
 			case CombatEnums.ComboAttackType.PoleArm:
-				flag = true;
+				useGenericDamageSound = true;
 				break;
 			
 			default:
-				flag = true;
+				useGenericDamageSound = true;
 				break;
 		}
-		if (flag)
+		if (useGenericDamageSound)
 		{
 			if (playerAttack != null)
 			{
