@@ -42,12 +42,12 @@ public class EnemyStateTaggedIn : EnemyController.EnemyState
 	public override void OnExitState()
 	{
 		this._owner.TagTrail.DisableEffect();
-		bool flag = false;
+		bool combatStarted = false;
 		if (CombatController.Instance != null)
 		{
-			flag = CombatController.Instance.CombatStarted;
+			combatStarted = CombatController.Instance.CombatStarted;
 		}
-		if (flag)
+		if (combatStarted)
 		{
 			this._fsm.SetNextState(this._owner.StateIdle);
 		}
