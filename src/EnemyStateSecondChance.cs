@@ -25,9 +25,9 @@ public class EnemyStateSecondChance : EnemyController.EnemyState
 	public override void OnEnterState()
 	{
 		this._owner.AnimationUtil.TimeScale = 1f;
-		int num = UnityEngine.Random.Range(0, this._owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateSecondChance.AnimsReviveTaunts.Count);
-		string empty = this._owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateSecondChance.AnimsReviveTaunts[num];
-		this._owner.AnimationUtil.CrossFade(_owner.GetAnimPath(empty));
+		int tauntIndex = UnityEngine.Random.Range(0, this._owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateSecondChance.AnimsReviveTaunts.Count);
+		string reviveTaunt = this._owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateSecondChance.AnimsReviveTaunts[tauntIndex];
+		this._owner.AnimationUtil.CrossFade(_owner.GetAnimPath(reviveTaunt));
 		this._readyToLeaveState = false;
 	}
 	
