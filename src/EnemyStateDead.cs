@@ -23,8 +23,8 @@ public class EnemyStateDead : EnemyController.EnemyState
 	
 	public override void OnEnterState()
 	{
-		int num = _owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateDead.AnimsDead.Count;
-		this._selectedAnimationIndice = Random.Range(0, num);
+		int deadAnimCount = _owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateDead.AnimsDead.Count;
+		this._selectedAnimationIndice = Random.Range(0, deadAnimCount);
 		this._selectedDeadAnimation = this._owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateDead.AnimsDead[this._selectedAnimationIndice];
 		
 		this._owner.AnimationUtil.TimeScale = 1f;
@@ -32,7 +32,7 @@ public class EnemyStateDead : EnemyController.EnemyState
 		this._owner.EffectsController.StopBleed();
 		
 		this._stateDeadData = _owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateDead;
-		this._owner.AnimationUtil.CrossFade(_owner.GetAnimPath(this._selectedDeadAnimation), (float)this._stateDeadData.AnimDeadTimes[this._selectedAnimationIndice], 0.10f);
+		this._owner.AnimationUtil.CrossFade(_owner.GetAnimPath(this._selectedDeadAnimation), this._stateDeadData.AnimDeadTimes[this._selectedAnimationIndice], 0.10f);
 		this._bloodPool = false;
 	}
 	
