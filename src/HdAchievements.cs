@@ -142,14 +142,11 @@ public class HdAchievements : Singleton<HdAchievements>
 	public bool load()
 	{
 		byte[] buffer = HdUtils.loadFile(HdAchievements.kFileName);
-		bool result;
 		if (buffer == null)
 		{
-			result = false;
-			return result;
+			return false;
 		}
-		result = this.loadFromBuffer(buffer);
-		return result;
+		return this.loadFromBuffer(buffer);
 	}
 	
 	/// <summary>
@@ -162,7 +159,7 @@ public class HdAchievements : Singleton<HdAchievements>
 		XmlDocument xmlDocument = new XmlDocument();
 		xmlDocument.XmlResolver = null;
 		MemoryStream memoryStream = new MemoryStream(buffer, 0, buffer.Length);
-		bool flag = true;
+		bool parsed = true;
 		try
 		{
 			xmlDocument.Load(memoryStream);
@@ -170,34 +167,33 @@ public class HdAchievements : Singleton<HdAchievements>
 		catch (XmlException ex)
 		{
 			HdDebug.Log(string.Format("Exception: {0}", ex.ToString()));
-			flag = false;
+			parsed = false;
 		}
-		if (!flag)
+		if (!parsed)
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 		// The expected layout is an <Achievements> root with <AchievementSaveData> children, each
 		// holding <type> and <flurryLogged>. Other children, unknown type names and indices
 		// outside the array are skipped.
-		XmlNode xmlNode = xmlDocument["Achievements"];
-		if (xmlNode != null)
+		XmlNode achievementsNode = xmlDocument["Achievements"];
+		if (achievementsNode != null)
 		{
-			foreach (XmlNode xmlNode2 in xmlNode.ChildNodes)
+			foreach (XmlNode saveDataNode in achievementsNode.ChildNodes)
 			{
-				if (xmlNode2.Name == "AchievementSaveData")
+				if (saveDataNode.Name == "AchievementSaveData")
 				{
-					XmlNode xmlNode3 = xmlNode2["type"];
-					XmlNode xmlNode4 = xmlNode2["flurryLogged"];
-					HdAchievements.eType eType;
-					if (xmlNode3 != null && HdUtils.stringToEnum<HdAchievements.eType>(xmlNode3.InnerXml, out eType))
+					XmlNode typeNode = saveDataNode["type"];
+					XmlNode flurryLoggedNode = saveDataNode["flurryLogged"];
+					HdAchievements.eType type;
+					if (typeNode != null && HdUtils.stringToEnum<HdAchievements.eType>(typeNode.InnerXml, out type))
 					{
-						int num = (int)eType;
+						int index = (int)type;
 						// This range matches the one-slot array made in reset; a type at index 1
 						// or more would index past it.
-						if (num >= 0 && num < 1)
+						if (index >= 0 && index < (int)HdAchievements.eType.Count)
 						{
-							this.mFlurryEventLogged[num] = bool.Parse(xmlNode4.InnerXml);
+							this.mFlurryEventLogged[index] = bool.Parse(flurryLoggedNode.InnerXml);
 						}
 					}
 				}
@@ -232,17 +228,17 @@ public class HdAchievements : Singleton<HdAchievements>
 		{
 			if (type != HdAchievements.eType.Internal)
 			{
-				int num = (int)type;
-				if (num < 0 || num >= 1){}
+				int index = (int)type;
+				if (index < 0 || index >= (int)HdAchievements.eType.Count){}
 				else
 				{
 					if (percent > 100f)
 					{
 						percent = 100f;
 					}
-					if (percent >= 100f && !this.mFlurryEventLogged[num])
+					if (percent >= 100f && !this.mFlurryEventLogged[index])
 					{
-						this.mFlurryEventLogged[num] = true;
+						this.mFlurryEventLogged[index] = true;
 					}
 				}
 				return;
@@ -255,7 +251,6 @@ public class HdAchievements : Singleton<HdAchievements>
 	/// </summary>
 	private void reset()
 	{
-		int num = 1;
-		this.mFlurryEventLogged = new bool[num];
+		this.mFlurryEventLogged = new bool[(int)HdAchievements.eType.Count];
 	}
 }
