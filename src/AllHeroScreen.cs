@@ -44,12 +44,12 @@ public class AllHeroScreen : MonoBehaviour
 
 	private void Start()
 	{
-		UIAnchor uIAnchorBySide = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Top);
-		mTopAnchor.transform.position = uIAnchorBySide.gameObject.transform.position;
-		UIAnchor uIAnchorBySide2 = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Bottom);
-		mBottomCenterAnchor.transform.position = uIAnchorBySide2.gameObject.transform.position;
-		UIAnchor uIAnchorBySide3 = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
-		mCenterAnchor.transform.position = uIAnchorBySide3.gameObject.transform.position;
+		UIAnchor topAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Top);
+		mTopAnchor.transform.position = topAnchor.gameObject.transform.position;
+		UIAnchor bottomAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Bottom);
+		mBottomCenterAnchor.transform.position = bottomAnchor.gameObject.transform.position;
+		UIAnchor centerAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Center);
+		mCenterAnchor.transform.position = centerAnchor.gameObject.transform.position;
 		mPrevButton = null;
 		mHeroIndex = -1;
 		InitUITopBar();
@@ -99,10 +99,10 @@ public class AllHeroScreen : MonoBehaviour
 			}
 			else
 			{
-				HeroDataUI heroDataUI2 = new HeroDataUI();
-				heroDataUI2.HeroData = Singleton<HdHeroDataManager>.Instance.DataList[i];
-				heroDataUI2.IsUnlocked = false;
-				mLockedPlayers.Add(heroDataUI2);
+				HeroDataUI lockedHeroDataUI = new HeroDataUI();
+				lockedHeroDataUI.HeroData = Singleton<HdHeroDataManager>.Instance.DataList[i];
+				lockedHeroDataUI.IsUnlocked = false;
+				mLockedPlayers.Add(lockedHeroDataUI);
 			}
 		}
 		if (mLockedPlayers.Count <= 2)
@@ -119,32 +119,31 @@ public class AllHeroScreen : MonoBehaviour
 
 	private void CreateHeroButtons(int startIndex, List<HeroDataUI> players, GameObject rootObject)
 	{
-		Vector3 vector = new Vector3(180f, 0f, 0f);
+		Vector3 spacing = new Vector3(180f, 0f, 0f);
 		int count = players.Count;
-		float num = (float)(-count + 1) * (vector.x / 2f);
-		Vector3 localPosition = new Vector3(num, 0f, -2f);
+		float startX = (float)(-count + 1) * (spacing.x / 2f);
+		Vector3 localPosition = new Vector3(startX, 0f, -2f);
 		for (int i = 0; i < count; i++)
 		{
-			GameObject gameObject = null;
-			gameObject = ((!players[i].IsUnlocked) ? (Object.Instantiate(mHeroButtonLocked) as GameObject) : (Object.Instantiate(mHeroButtonUnlocked) as GameObject));
-			gameObject.SetActive(true);
-			HeroItemUI component = gameObject.GetComponent<HeroItemUI>();
-			if (component != null)
+			GameObject heroButton = ((!players[i].IsUnlocked) ? (Object.Instantiate(mHeroButtonLocked) as GameObject) : (Object.Instantiate(mHeroButtonUnlocked) as GameObject));
+			heroButton.SetActive(true);
+			HeroItemUI heroItemUI = heroButton.GetComponent<HeroItemUI>();
+			if (heroItemUI != null)
 			{
-				component.HeroData = players[i].HeroData;
-				component.DisableAllRules();
-				component.SetStatusOfLockIcon();
+				heroItemUI.HeroData = players[i].HeroData;
+				heroItemUI.DisableAllRules();
+				heroItemUI.SetStatusOfLockIcon();
 			}
-			UIImageButton uIImageButton = gameObject.GetComponentInChildren<UIImageButton>();
-			if (uIImageButton != null)
+			UIImageButton imageButton = heroButton.GetComponentInChildren<UIImageButton>();
+			if (imageButton != null)
 			{
-				uIImageButton.name = players[i].HeroData.ObjectId;
-				uIImageButton.SetOnReleased(ProcessButton, players[i].HeroData.ObjectId);
+				imageButton.name = players[i].HeroData.ObjectId;
+				imageButton.SetOnReleased(ProcessButton, players[i].HeroData.ObjectId);
 			}
-			gameObject.transform.parent = rootObject.transform;
-			gameObject.transform.localPosition = localPosition;
-			gameObject.transform.localScale = Vector3.one;
-			localPosition += vector;
+			heroButton.transform.parent = rootObject.transform;
+			heroButton.transform.localPosition = localPosition;
+			heroButton.transform.localScale = Vector3.one;
+			localPosition += spacing;
 		}
 	}
 
@@ -155,12 +154,12 @@ public class AllHeroScreen : MonoBehaviour
 		{
 		default:
 		{
-			int num = -1;
+			int heroIndex = -1;
 			for (int i = 0; i < Singleton<HdHeroDataManager>.Instance.DataList.Count; i++)
 			{
 				if (Singleton<HdHeroDataManager>.Instance.DataList[i].ObjectId == data)
 				{
-					num = i;
+					heroIndex = i;
 					break;
 				}
 			}
@@ -185,12 +184,12 @@ public class AllHeroScreen : MonoBehaviour
 				mHeroButtonIsPressed = false;
 				button.Selected = false;
 			}
-			if (mPrevButton != null && mHeroIndex != num)
+			if (mPrevButton != null && mHeroIndex != heroIndex)
 			{
 				mPrevButton.Selected = false;
 			}
 			mPrevButton = button;
-			mHeroIndex = num;
+			mHeroIndex = heroIndex;
 			break;
 		}
 		}
