@@ -53,33 +53,33 @@ public class TutorialManager : Singleton<TutorialManager>
 	{
 		// Element names must match those read in LoadFromProfile, or saved progress is lost on the
 		// next load.
-		XmlNode xmlNode = doc.CreateElement("tutorials");
+		XmlNode tutorialsNode = doc.CreateElement("tutorials");
 
-		XmlNode xmlNode2 = doc.CreateElement("current_tutorial_index");
-		xmlNode2.InnerXml = mCurrentTutorialIndex.ToString();
-		xmlNode.AppendChild(xmlNode2);
-		XmlNode xmlNode3 = doc.CreateElement("is_upgrade_done");
-		xmlNode3.InnerXml = mIsAnyUpgradeDone.ToString();
-		xmlNode.AppendChild(xmlNode3);
-		XmlNode xmlNode4 = doc.CreateElement("finished");
+		XmlNode indexNode = doc.CreateElement("current_tutorial_index");
+		indexNode.InnerXml = mCurrentTutorialIndex.ToString();
+		tutorialsNode.AppendChild(indexNode);
+		XmlNode upgradeDoneNode = doc.CreateElement("is_upgrade_done");
+		upgradeDoneNode.InnerXml = mIsAnyUpgradeDone.ToString();
+		tutorialsNode.AppendChild(upgradeDoneNode);
+		XmlNode finishedNode = doc.CreateElement("finished");
 		for (int i = 0; i < mFinishedTutorials.Count; i++)
 		{
-			XmlNode xmlNode5 = doc.CreateElement("tutorial");
-			xmlNode5.InnerXml = mFinishedTutorials[i];
-			xmlNode4.AppendChild(xmlNode5);
+			XmlNode tutorialNode = doc.CreateElement("tutorial");
+			tutorialNode.InnerXml = mFinishedTutorials[i];
+			finishedNode.AppendChild(tutorialNode);
 		}
 
-		xmlNode.AppendChild(xmlNode4);
-		return xmlNode;
+		tutorialsNode.AppendChild(finishedNode);
+		return tutorialsNode;
 	}
 
 	public TutorialData GetDataByName(string name)
 	{
-		foreach (TutorialData mTutorial in mTutorialList)
+		foreach (TutorialData tutorialData in mTutorialList)
 		{
-			if (mTutorial.Name == name)
+			if (tutorialData.Name == name)
 			{
-				return mTutorial;
+				return tutorialData;
 			}
 		}
 
@@ -216,23 +216,23 @@ public class TutorialManager : Singleton<TutorialManager>
 	{
 		// Arg is "key" or "key,x,y"; any other field count keeps the default (0,50). For example,
 		// "KEY,10,-30" places the hint at (10,-30,-20).
-		string[] array = arg.Split(',');
+		string[] fields = arg.Split(',');
 		float x = 0f;
 		float y = 50f;
-		string tHINTkey = array[0];
-		if (array.Length == 3)
+		string hintKey = fields[0];
+		if (fields.Length == 3)
 		{
-			x = float.Parse(array[1], CultureInfo.InvariantCulture);
-			y = float.Parse(array[2], CultureInfo.InvariantCulture);
+			x = float.Parse(fields[1], CultureInfo.InvariantCulture);
+			y = float.Parse(fields[2], CultureInfo.InvariantCulture);
 		}
 
 		if (!hasOK)
 		{
-			Main.Instance.GamePlayUIManager.ShowTutorialHint(tHINTkey, new Vector3(x, y, -20f));
+			Main.Instance.GamePlayUIManager.ShowTutorialHint(hintKey, new Vector3(x, y, -20f));
 		}
 		else
 		{
-			Main.Instance.GamePlayUIManager.ShowTutorialHintOk(tHINTkey, new Vector3(x, y, -20f), OnHintOkPressed);
+			Main.Instance.GamePlayUIManager.ShowTutorialHintOk(hintKey, new Vector3(x, y, -20f), OnHintOkPressed);
 		}
 	}
 
@@ -272,11 +272,11 @@ public class TutorialManager : Singleton<TutorialManager>
 	{
 		// Arg is "button,rotationZ,offsetX,offsetY"; rotation comes first. For example,
 		// "Btn,45,10,20" turns the icon 45 degrees, 10 right and 20 up of the button.
-		string[] array = arg.Split(',');
-		GameObject buttonByName = GameUtils.GetButtonByName(rootTransform, array[0]);
-		float z = float.Parse(array[1], CultureInfo.InvariantCulture);
-		float x = float.Parse(array[2], CultureInfo.InvariantCulture);
-		float y = float.Parse(array[3], CultureInfo.InvariantCulture);
+		string[] fields = arg.Split(',');
+		GameObject buttonByName = GameUtils.GetButtonByName(rootTransform, fields[0]);
+		float z = float.Parse(fields[1], CultureInfo.InvariantCulture);
+		float x = float.Parse(fields[2], CultureInfo.InvariantCulture);
+		float y = float.Parse(fields[3], CultureInfo.InvariantCulture);
 		if (mHandIcon != null)
 		{
 			Object.Destroy(mHandIcon);
