@@ -107,9 +107,9 @@ public class OptionPanelUI : MonoBehaviour
 		GameObject gameCenterButton = GameObject.Find("GameCenterButton");
 		if(gameCenterButton != null)
 		{
-			UISysFontLabel text = gameCenterButton.GetComponentInChildren<UISysFontLabel>();
-			text.Text = LocaleManager.GetString("customer_care");
-			text.FontSize = 16;
+			UISysFontLabel buttonLabel = gameCenterButton.GetComponentInChildren<UISysFontLabel>();
+			buttonLabel.Text = LocaleManager.GetString("customer_care");
+			buttonLabel.FontSize = 16;
 		}
 	}
 	
@@ -249,13 +249,13 @@ public class OptionPanelUI : MonoBehaviour
 				}
 				else
 				{
-					int num3 = 0;
+					int lineBreakChars = 0;
 					for (int j = i; (j < (i + 4)) && (j < text.Length); j++)
 					{
 						str = text.Substring(j, 1);
 						if ((str == "\r") || (str == "\n"))
 						{
-							num3++;
+							lineBreakChars++;
 						}
 					}
 					if (buffer.Length != 0)
@@ -264,13 +264,13 @@ public class OptionPanelUI : MonoBehaviour
 					}
 
 					buffer += text.Substring(start, count);
-					start = start + count + num3;
+					start = start + count + lineBreakChars;
 					count = 0;
 
-					i += num3 - 1;
+					i += lineBreakChars - 1;
 					lineCount++;
 
-					if(num3 > 2) // acts as a new line
+					if(lineBreakChars > 2) // acts as a new line
 					{
 						buffer += "\n";
 						lineCount++;
@@ -305,7 +305,7 @@ public class OptionPanelUI : MonoBehaviour
 				buffer += text.Substring(start, count);
 			}
 
-			secondObject = (GameObject)GameObject.Instantiate(mCreditsText.gameObject) as GameObject;
+			secondObject = GameObject.Instantiate(mCreditsText.gameObject) as GameObject;
 			secondObject.SetActive(true);
 			newText = secondObject.GetComponent<UISysFontLabel>();
 			if(newText != null)
@@ -347,13 +347,13 @@ public class OptionPanelUI : MonoBehaviour
 				}
 				else
 				{
-					int num3 = 0;
+					int lineBreakChars = 0;
 					for (int j = i; (j < (i + 4)) && (j < text.Length); j++)
 					{
 						str = text.Substring(j, 1);
 						if ((str == "\r") || (str == "\n"))
 						{
-							num3++;
+							lineBreakChars++;
 						}
 					}
 
@@ -364,16 +364,16 @@ public class OptionPanelUI : MonoBehaviour
 					{
 						script.Text = text.Substring(start, count);
 						script.ForceUpdate = false;
-						start = start + count + num3;
+						start = start + count + lineBreakChars;
 						count = 0;
 						
-						i += num3 - 1;
+						i += lineBreakChars - 1;
 					}
 					instance.transform.parent = mCreditGrid.gameObject.transform;
 					instance.transform.localScale = Vector3.one;
 					instance.transform.localPosition = new Vector3(0,0,-2);
 
-					if(num3 > 2)
+					if(lineBreakChars > 2)
 					{	// acts as a new line...
 						instance = GameObject.Instantiate(mCreditsText.gameObject) as GameObject;
 						instance.SetActive(true);
@@ -511,10 +511,10 @@ public class OptionPanelUI : MonoBehaviour
        		GameObject child = childTransform.gameObject;
 			allChildren.Add(child);
 
-			foreach (Transform child2 in child.transform)
+			foreach (Transform grandchildTransform in child.transform)
 			{
-       			GameObject child_2 = child2.gameObject;
-				allChildren.Add(child_2);
+       			GameObject grandchild = grandchildTransform.gameObject;
+				allChildren.Add(grandchild);
 			}
 		}
 		
@@ -596,19 +596,19 @@ public class OptionPanelUI : MonoBehaviour
 			Main.numberOfNotifs = 0;
 			break;
 		case "MusicButton":
-			GameObject button1 = GetSettingButton("Music");
-			SettingsButtonUI buttonUI = button1.GetComponent<SettingsButtonUI>();
-			if(buttonUI != null)
+			GameObject musicButton = GetSettingButton("Music");
+			SettingsButtonUI musicButtonUI = musicButton.GetComponent<SettingsButtonUI>();
+			if(musicButtonUI != null)
 			{
-				buttonUI.SetData(userData);
+				musicButtonUI.SetData(userData);
 			}
 			break;
 		case "SfxButton":
-			GameObject button2 = GetSettingButton("Sfx");
-			SettingsButtonUI buttonUI2 = button2.GetComponent<SettingsButtonUI>();
-			if(buttonUI2 != null)
+			GameObject sfxButton = GetSettingButton("Sfx");
+			SettingsButtonUI sfxButtonUI = sfxButton.GetComponent<SettingsButtonUI>();
+			if(sfxButtonUI != null)
 			{
-				buttonUI2.SetData(userData);
+				sfxButtonUI.SetData(userData);
 			}
 			break;
 		}
@@ -668,11 +668,11 @@ public class OptionPanelUI : MonoBehaviour
 		mCustomerCareIcon = HdResources.InstantiateAndGetComponent<UISprite>("Core/GUI/CountBg");
 		mCustomerCareIconText = HdResources.InstantiateAndGetComponent<UISysFontLabel>("Core/GUI/SysLabel");
 
-		foreach(UIImageButton r in mAllButtons)
+		foreach(UIImageButton button in mAllButtons)
 		{
-			if(r.name == "GameCenterButton")
+			if(button.name == "GameCenterButton")
 			{
-				gameCenterButton = r;
+				gameCenterButton = button;
 				break;
 			}
 		}
