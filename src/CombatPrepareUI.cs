@@ -35,14 +35,14 @@ public class CombatPrepareUI : MonoBehaviour
 	private void Start()
 	{
 		mFightButton.SetOnReleased(OnFightButton, string.Empty);
-		UIAnchor uIAnchorBySide = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.BottomRight);
-		UIAnchor uIAnchorBySide2 = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.BottomLeft);
-		UIAnchor uIAnchorBySide3 = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Bottom);
-		UIAnchor uIAnchorBySide4 = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Top);
-		mTopCenterObjects.transform.position = uIAnchorBySide4.gameObject.transform.position;
-		mBottomLeftObjects.transform.position = uIAnchorBySide2.gameObject.transform.position;
-		mBottomCenterObjects.transform.position = uIAnchorBySide3.gameObject.transform.position;
-		mBottomRightObjects.transform.position = uIAnchorBySide.gameObject.transform.position;
+		UIAnchor bottomRightAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.BottomRight);
+		UIAnchor bottomLeftAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.BottomLeft);
+		UIAnchor bottomAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Bottom);
+		UIAnchor topAnchor = Main.Instance.GetUIAnchorBySide(UIAnchor.Side.Top);
+		mTopCenterObjects.transform.position = topAnchor.gameObject.transform.position;
+		mBottomLeftObjects.transform.position = bottomLeftAnchor.gameObject.transform.position;
+		mBottomCenterObjects.transform.position = bottomAnchor.gameObject.transform.position;
+		mBottomRightObjects.transform.position = bottomRightAnchor.gameObject.transform.position;
 		gameObject.SetActive(false);
 		mIsActive = true;
 	}
@@ -88,15 +88,15 @@ public class CombatPrepareUI : MonoBehaviour
 		{
 			mRewardRoot.SetActive(true);
 			HdReward reward = battle.BattleData.Reward;
-			int num = reward.SoftCurrency;
-			int num2 = reward.HardCurrency;
+			int softCurrency = reward.SoftCurrency;
+			int hardCurrency = reward.HardCurrency;
 			if (battle.ParentMission.CurrentMissionData.MissionType == eMissionType.ContractFight)
 			{
-				num = Singleton<HdContractFightEventDataManager>.Instance.GetNextStageRewardSC();
+				softCurrency = Singleton<HdContractFightEventDataManager>.Instance.GetNextStageRewardSC();
 			}
-			if (num > 0)
+			if (softCurrency > 0)
 			{
-				mSCRewardData.Text = HdUtils.GetStringForCostAmount(num);
+				mSCRewardData.Text = HdUtils.GetStringForCostAmount(softCurrency);
 				mSCRewardData.ForceUpdate = false;
 			}
 			else
@@ -104,10 +104,10 @@ public class CombatPrepareUI : MonoBehaviour
 				mSCRewardData.Text = string.Empty;
 				mSCRewardData.ForceUpdate = false;
 			}
-			if (num2 > 0)
+			if (hardCurrency > 0)
 			{
 				mHCRoot.SetActive(true);
-				mHCRewardData.Text = HdUtils.GetStringForCostAmount(num2);
+				mHCRewardData.Text = HdUtils.GetStringForCostAmount(hardCurrency);
 				mHCRewardData.ForceUpdate = false;
 			}
 			else
@@ -118,10 +118,10 @@ public class CombatPrepareUI : MonoBehaviour
 			{
 				mUnlockedHeroRoot.SetActive(true);
 				HeroData heroData = Singleton<HdHeroDataManager>.Instance.GetDataById(reward.HeroName);
-				HeroItemUI componentInChildren = mUnlockedHeroRoot.GetComponentInChildren<HeroItemUI>();
-				if (componentInChildren != null)
+				HeroItemUI heroItemUI = mUnlockedHeroRoot.GetComponentInChildren<HeroItemUI>();
+				if (heroItemUI != null)
 				{
-					componentInChildren.HeroData = heroData;
+					heroItemUI.HeroData = heroData;
 				}
 				mUnlockedHeroName.Text = LocaleManager.GetString(heroData.DisplayName);
 				mUnlockedHeroName.ForceUpdate = false;
