@@ -192,12 +192,12 @@ public class UIImageButton : MonoBehaviour
         {
             // Hovering never shows hoverSprite; it shows the normal sprite, or the selected one
             // when selected.
-            string s = normalSprite;
+            string spriteName = normalSprite;
             if (mSelected && !string.IsNullOrEmpty(selectedSprite))
             {
-                s = selectedSprite;
+                spriteName = selectedSprite;
             }
-            target.spriteName = s;
+            target.spriteName = spriteName;
 
             if (makePixelPerfect)
             {
