@@ -253,16 +253,16 @@ public class PlayerClientProfile
 			XmlNode achievements = doc.CreateElement("achievements");
 			for (int ii = 0; ii < mAchievementManager.AchievementList.Count; ii++)
 			{
-				XmlNode a = mAchievementManager.AchievementList[ii].CreateNode(doc);
-				achievements.AppendChild(a);
+				XmlNode achievementNode = mAchievementManager.AchievementList[ii].CreateNode(doc);
+				achievements.AppendChild(achievementNode);
 			}
 			profileNode.AppendChild(achievements);
 
 			XmlNode leaderboards = doc.CreateElement("leaderboards");
 			for (int ii = 0; ii < mLeaderboardManager.LeaderboardList.Count; ii++)
 			{
-				XmlNode a = mLeaderboardManager.LeaderboardList[ii].CreateNode(doc);
-				leaderboards.AppendChild(a);
+				XmlNode leaderboardNode = mLeaderboardManager.LeaderboardList[ii].CreateNode(doc);
+				leaderboards.AppendChild(leaderboardNode);
 			}
 			profileNode.AppendChild(leaderboards);
 
@@ -341,10 +341,10 @@ public class PlayerClientProfile
 // Achievements
 	public bool IsAchievementFinished(string name)
 	{
-		HdAchievementRunTimeData a = AchievementManager.GetAchievement(name);
-		if (a != null)
+		HdAchievementRunTimeData achievement = AchievementManager.GetAchievement(name);
+		if (achievement != null)
 		{
-			return a.AchievementCompleted;
+			return achievement.AchievementCompleted;
 		}
 		return false;
 	}
@@ -680,9 +680,9 @@ public class PlayerClientProfile
 		mPlayerData.setUint(PublicPlayerData.eUint.AudioEnable, newValue);
 	}
 
-	public void SetHasUserRatedTheGame(bool flag)
+	public void SetHasUserRatedTheGame(bool hasRated)
 	{
-		uint value = (uint)(flag ? 1 : 0);
+		uint value = (uint)(hasRated ? 1 : 0);
 		mPlayerData.setUint(PublicPlayerData.eUint.HasUserRatedTheGame, value);
 	}
 
