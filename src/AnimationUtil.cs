@@ -230,7 +230,7 @@ public class AnimationUtil : MonoBehaviour
 
 	public void PlayMixing(string path, float animDuration, float targetWeight, Transform modelNodeTransform)
 	{
-        if ((int)Singleton<HdPlatform>.Instance.DeviceGeneration < 2)
+        if (Singleton<HdPlatform>.Instance.DeviceGeneration < eGeneration.High)
 		{
 			// mixing is too slow for old devices
 			return;
