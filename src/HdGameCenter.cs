@@ -346,9 +346,9 @@ public class HdGameCenter : Singleton<HdGameCenter> {
 
 		if(mFriendsList != null)
 		{
-			HdFriend _friend = mFriendsList.GetFriend(userID);
-			if( _friend != null )
-				LoadAvatarImage(_friend, image, onLoadedDelegate);
+			HdFriend friend = mFriendsList.GetFriend(userID);
+			if( friend != null )
+				LoadAvatarImage(friend, image, onLoadedDelegate);
 			else
 			{
 				HdFriend myself = new HdFriend(LocalPlayerId, User);
@@ -413,7 +413,7 @@ public class HdGameCenter : Singleton<HdGameCenter> {
 		
         // LoadImage replaces the 32x32 starting size with the PNG's own dimensions.
         Texture2D resultTexture = new Texture2D(32, 32);
-        bool result = resultTexture.LoadImage(imageBits);
+        resultTexture.LoadImage(imageBits);
         if (onLoadedDelegate != null)
         {
             onLoadedDelegate(resultTexture, image, friend);
