@@ -332,19 +332,19 @@ public class DebugMenuItem
 
         float x = rect.x + rect.width;
         float y = 0.0f;
-        float width2 = 0.0f;
+        float maxChildWidth = 0.0f;
 
-        foreach (DebugMenuItem child2 in children)
+        foreach (DebugMenuItem child in children)
         {
-            if (child2.labelSize.x > width2)
+            if (child.labelSize.x > maxChildWidth)
             {
-                width2 = child2.labelSize.x;
+                maxChildWidth = child.labelSize.x;
             }
         }
 
         foreach (DebugMenuItem child in children)
         {
-            child.UpdatePosition(x + 0.0f, y, width2);
+            child.UpdatePosition(x + 0.0f, y, maxChildWidth);
             y -= child.labelSize.y;
         }
     }
@@ -397,15 +397,15 @@ public class DebugMenuItem
             float brightness = 0.9f;
             float invBrightness = 1.1f;
 
-            Color itemColor2 = new Color(itemColor.r * brightness, itemColor.g * brightness, itemColor.b * brightness, itemColor.a);
+            Color darkItemColor = new Color(itemColor.r * brightness, itemColor.g * brightness, itemColor.b * brightness, itemColor.a);
             Color invItemColor = new Color(itemColor.r * invBrightness, itemColor.g * invBrightness, itemColor.b * invBrightness, itemColor.a);
 
             // The top and left edges use the brightened colour and the right and bottom edges the
             // darkened one, giving a raised look.
             dr.Rect2d(new Rect(rect.x, rect.y, rect.width - 2.0f, 2.0f), invItemColor);
             dr.Rect2d(new Rect(rect.x, rect.y - 2.0f, 2.0f, rect.height - 4.0f), invItemColor);
-            dr.Rect2d(new Rect(rect.x + rect.width - 2.0f, rect.y, 2.0f, rect.height), itemColor2);
-            dr.Rect2d(new Rect(rect.x, rect.y - (rect.height - 2.0f), rect.width - 2.0f, 2.0f), itemColor2);
+            dr.Rect2d(new Rect(rect.x + rect.width - 2.0f, rect.y, 2.0f, rect.height), darkItemColor);
+            dr.Rect2d(new Rect(rect.x, rect.y - (rect.height - 2.0f), rect.width - 2.0f, 2.0f), darkItemColor);
 
             Rect labelPos = new Rect(rect);
             labelPos.x += BorderSize;
@@ -479,9 +479,9 @@ public class DebugMenuItem
         }
     }
 
-    public void SetVisible(bool flag)
+    public void SetVisible(bool visible)
     {
-        isVisible = flag;
+        isVisible = visible;
     }
 
     public bool IsVisible()
