@@ -16,18 +16,18 @@ public class WorldMapEventViewDataPrefab
         _id = HdXmlUtils.GetString(node, "Id", string.Empty);
         _animated = HdXmlUtils.GetBool(node, "is_animated", false);
         
-        XmlNode nodeArray = node["gameobjects"];
+        XmlNode gameObjectsNode = node["gameobjects"];
         
-        if(nodeArray != null)
+        if(gameObjectsNode != null)
         {
             // Without a gameobjects element the list stays null, so StatePrefab returns null
             // rather than an empty list.
             _statePrefabList = new List<string>();
             
-            for (System.Xml.XmlNode stateArray = nodeArray.FirstChild; stateArray != null; stateArray = stateArray.NextSibling)
+            for (System.Xml.XmlNode stateNode = gameObjectsNode.FirstChild; stateNode != null; stateNode = stateNode.NextSibling)
             {
                 // InnerXml keeps any markup inside the child, not only its text.
-                _statePrefabList.Add(stateArray.InnerXml);
+                _statePrefabList.Add(stateNode.InnerXml);
             }
         }
         
