@@ -43,7 +43,7 @@ public class PlayerSelectionPanelUI : MonoBehaviour
 
         mListOfHeroesAdded = new List<string>();
 
-        int rex_count = 0;
+        int unlockedCount = 0;
         foreach (PlayerInfoData hero in heroes)
         {
             if (mCountOfUsedPanels >= pointsAvailable)
@@ -57,7 +57,7 @@ public class PlayerSelectionPanelUI : MonoBehaviour
                 GameObject heroButtonObj = Instantiate(mHeroButtonPrefab) as GameObject;
                 if (hero.IsUnlocked)
                 {
-                    if (rex_count == 0)
+                    if (unlockedCount == 0)
                     {
                         heroButtonObj.name = "unlocked_hero_button_0";
                     }
@@ -65,7 +65,7 @@ public class PlayerSelectionPanelUI : MonoBehaviour
                     {
                         heroButtonObj.name = "unlocked_hero_button";
                     }
-                    rex_count++;
+                    unlockedCount++;
                 }
                 else
                 {
@@ -155,9 +155,9 @@ public class PlayerSelectionPanelUI : MonoBehaviour
     {
         foreach (var selectionPoint in mPlayerSelectionPoints)
         {
-            UIImageButton DragDropSurface = selectionPoint.GetComponentInChildren<UIImageButton>();
+            UIImageButton attachedButton = selectionPoint.GetComponentInChildren<UIImageButton>();
             // if there is already a button in this surface, we don't add it here.
-            if (DragDropSurface == null)
+            if (attachedButton == null)
             {
                 DragDropSurfaceUI dragSurface = selectionPoint.GetComponentInChildren<DragDropSurfaceUI>();
                 dragSurface.AttachToSurface(heroButtonObj, false);
@@ -188,9 +188,9 @@ public class PlayerSelectionPanelUI : MonoBehaviour
     {
         foreach (var selectionPoint in mPlayerSelectionPoints)
         {
-            DragDropObjectUI obj = selectionPoint.GetComponentInChildren<DragDropObjectUI>();
+            DragDropObjectUI dragDropObj = selectionPoint.GetComponentInChildren<DragDropObjectUI>();
             // if there is no button in this surface, we are not adding it here.
-            if (obj == null)
+            if (dragDropObj == null)
             {
                 selectionPoint.SetActive(false);
             }
