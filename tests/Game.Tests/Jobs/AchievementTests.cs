@@ -1,4 +1,4 @@
-// Job 7: the challenge screen lists the set with its progress and rewards; a won story battle completes the kill
+// The challenge screen lists the set with its progress and rewards; a won story battle completes the kill
 // challenge, which posts its notification and shows ticked off on the challenge screen after the fight. Once the set's
 // time runs out (a one-second window in the user settings, the clock from the server stand-in), the completed
 // challenge's reward is collected and a new set is dealt.

@@ -1,4 +1,4 @@
-// Job 15: the backend through the Runner against the server stand-in on a free port: login, server time, and a refund
+// The backend through the Runner against the server stand-in on a free port: login, server time, and a refund
 // queued on the server credited to the profile with its popup.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Job 13: the bank's free-gold offer as the ad stand-ins answer it: no video to show, so the "no videos" popup and no currency.
+// The bank's free-gold offer as the ad stand-ins answer it: no video to show, so the "no videos" popup and no currency.
 using Xunit;
 
 namespace Jobs

@@ -1,4 +1,4 @@
-// Job 1: boot to the front end on a new profile (the saved profile's next start is SaveTests').
+// Boot to the front end on a new profile (the saved profile's next start is SaveTests').
 using Xunit;
 
 public class BootTests

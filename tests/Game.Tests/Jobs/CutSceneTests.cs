@@ -1,4 +1,4 @@
-// Job 10: the first story battle's pre-fight cut scene: its lines shown one after another, then skipped into the fight.
+// The first story battle's pre-fight cut scene: its lines shown one after another, then skipped into the fight.
 using Xunit;
 
 public class CutSceneTests

@@ -1,4 +1,4 @@
-// Job 18: the debug menu (drawn by DebugRenderer, clicked with the mouse at its rows) opens the debug modes' scenes: Level
+// The debug menu (drawn by DebugRenderer, clicked with the mouse at its rows) opens the debug modes' scenes: Level
 // Select lists the SceneData scenes, Battle Select the story and generic battles, Profile Select the debug profiles;
 // the Combat menu's kill fells the enemy on stage.
 using UnityEngine;

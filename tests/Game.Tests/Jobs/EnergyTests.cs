@@ -1,4 +1,4 @@
-// Job 6: energy in the top bar: a battle after the tutorial spends one, hard currency refills it, and on the next start
+// Energy in the top bar: a battle after the tutorial spends one, hard currency refills it, and on the next start
 // the time passed since the last spend gives it back (the refill interval set short through the user settings overlay).
 using System.IO;
 using System.Text.RegularExpressions;

@@ -1,7 +1,7 @@
-// Job 3: the first story battle fought from the Runner: won by blocks, swipes and a combo whose gestures are read
+// The first story battle fought from the Runner: won by blocks, swipes and a combo whose gestures are read
 // from the game's log as a player reads them from the screen; the second won by a team of two, tagged in the fight,
-// with the level-up it brings (job 4); the boss battle's second enemy brought in when the first falls; a held block, pause, resume and quit;
-// dodges with the dodge buttons; a parry answered along the hint's arrow, after a wrong one. Job 19: the fight's
+// with the level-up it brings; the boss battle's second enemy brought in when the first falls; a held block, pause, resume and quit;
+// dodges with the dodge buttons; a parry answered along the hint's arrow, after a wrong one. The fight's
 // camera, effects and sounds run without an error in the log.
 using System;
 using System.Diagnostics;
@@ -144,7 +144,7 @@ public class FightTests
             Assert.Contains("ResultScreenVictory(Clone)/Right/Reward/SC/Amount text \"100\"", result);
             Assert.Contains("ResultScreenVictory(Clone)/Right/Reward/UnlockedHero/Name text \"Tydeus\"", result);
             Assert.DoesNotContain("Exception", log.Substring(log.IndexOf("> click FightButton")));
-            // job 19: the combo's and the victory's camera paths each play through once
+            // the combo's and the victory's camera paths each play through once
             Assert.Contains("Starting camera animation BundleData/Animations/Camera/Combos/Sword/c_cb@Combo1_Exec", log);
             Assert.Single(Regex.Matches(log, "Starting camera animation BundleData/Animations/Camera/Victory/c_ws@VictoryLoop\n"));
 

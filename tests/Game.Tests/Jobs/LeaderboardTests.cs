@@ -1,4 +1,4 @@
-// Job 8: after two fighting-pit stages won on iOS (Game Center signed in on a start after the tutorial), the pit's score is
+// After two fighting-pit stages won on iOS (Game Center signed in on a start after the tutorial), the pit's score is
 // reported to the Game Center stand-in, and the pre-result leaderboard screen shows the player's world rank from it; its
 // Next fights the next stage with the streak kept, and its CashOut pays the winnings once, kept after a restart.
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-// Job 2: choosing missions on the world map of a new profile: a generic battle whose required hero is still locked is
+// Choosing missions on the world map of a new profile: a generic battle whose required hero is still locked is
 // refused, the contract fight is chosen and its battle prepared with the team picked on the hero selection screen,
 // where a locked hero's place refuses the team's hero.
 using Xunit;

@@ -1,4 +1,4 @@
-// Job 16: the in-game notification banner (as the challenge system posts it) slides in with its text and goes after
+// The in-game notification banner (as the challenge system posts it) slides in with its text and goes after
 // its pause; a local notification that has come due is taken in on the map.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job 11: the options panel: music and effects toggles saved and read back on a second start, and the help, credits,
+// The options panel: music and effects toggles saved and read back on a second start, and the help, credits,
 // privacy and customer-care tabs.
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Job 14: the second labour's package is downloaded from the server stand-in through CacheManager and becomes available.
+// The second labour's package is downloaded from the server stand-in through CacheManager and becomes available.
 using System.IO;
 using System.Runtime.CompilerServices;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job 17: the Android back key closes the screen on top (options, world map, cut scene, fight pause); on the iPhone
+// The Android back key closes the screen on top (options, world map, cut scene, fight pause); on the iPhone
 // the Android-only gifting button and back-key stack are absent.
 using Xunit;
 

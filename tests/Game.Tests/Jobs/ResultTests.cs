@@ -1,6 +1,6 @@
-// Job 4: the results of a lost story battle reach the player: the consolation is added to the soft currency shown on
+// The results of a lost story battle reach the player: the consolation is added to the soft currency shown on
 // the world map and saved in the profile, and the battle stays the open one. A won contract-fight stage pays that
-// stage's reward and offers the next stage; its hero was swapped into the team on the selection screen (job 2). A
+// stage's reward and offers the next stage; its hero was swapped into the team on the selection screen. A
 // battle lost at time-out by a tagged team of two is restarted from the defeat screen and fought again, first hero first.
 using System.IO;
 using System.Text;

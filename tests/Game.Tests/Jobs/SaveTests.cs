@@ -1,4 +1,4 @@
-// Job 12: the profile saved swizzled to auto.bin and loaded on the next start (its session count goes on), a damaged
+// The profile saved swizzled to auto.bin and loaded on the next start (its session count goes on), a damaged
 // save falling back to the default profile, and the cloud save's sign-in answering "not signed in".
 using System.IO;
 using System.Text;

@@ -1,4 +1,4 @@
-// Job 5: the store: an armour upgrade saved, an unpaid bank purchase, a weapon bought and equipped, too little
+// The store: an armour upgrade saved, an unpaid bank purchase, a weapon bought and equipped, too little
 // currency for armour, the second hero's own page (his defender) once he has joined, and his spear, whose model is
 // downloaded first (no server: the no-internet state).
 using System.IO;

@@ -1,4 +1,4 @@
-// Job 9: the tutorial from a new profile to its end: the welcome hint on the map, the first-fight hint, the
+// The tutorial from a new profile to its end: the welcome hint on the map, the first-fight hint, the
 // tutorial-complete event, and no tutorial again on a second start.
 using Xunit;
 
