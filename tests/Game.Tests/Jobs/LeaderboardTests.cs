@@ -1,6 +1,7 @@
-// After two fighting-pit stages won on iOS (Game Center signed in on a start after the tutorial), the pit's score is
-// reported to the Game Center stand-in, and the pre-result leaderboard screen shows the player's world rank from it; its
-// Next fights the next stage with the streak kept, and its CashOut pays the winnings once, kept after a restart.
+// After two fighting-pit stages won on iOS with the debug menu's kill (Game Center signed in on a start after the
+// tutorial), the pit's score is reported to the Game Center stand-in, and the pre-result leaderboard screen shows the
+// player's world rank from it; its Next fights the next stage with the streak kept, and its CashOut pays the winnings
+// once, kept after a restart.
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -29,10 +30,10 @@ public class LeaderboardTests
                 pit.Send("click FightingPitButton;frames 30;click HeroSelection;frames 30;" +
                     "click Fight;frames 60;click Fight;frames 60;click FightingPitPopUpCostConfirm(Clone)/Yes;frames 150;" +
                     "click FightButton;frames 30");
-                pit.Win();
+                pit.Send(FightTests.DebugKill);
                 pit.Send("wait 2;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 60;" +
                     "click PreResultLeaderboardScreen(Clone)/Bottom/Next;frames 200;click FightButton;frames 30");
-                pit.Win();
+                pit.Send(FightTests.DebugKill);
                 string screen = pit.Send("wait 2;click PreResultChallengeScreen(Clone)/Bottom/Next;frames 60;wait 3;screen");
                 string paid = pit.Send("click PreResultLeaderboardScreen(Clone)/Bottom/CashOut;frames 30;click PopUpTwoButton(Clone)/Yes;frames 200");
                 string log = pit.Log.ToString();
