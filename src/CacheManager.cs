@@ -195,7 +195,7 @@ public class CacheManager : Singleton<CacheManager>
 	private void DownloadServerManifestVersionAsync()
 	{
 		SetState(eState.GetManifestVersion);
-		string url = HdUtils.Reduce<string>((a, b) => a + "/" + b, HdConfigData.GetDownloadUrl(mS3FolderName), HdConfigData.ManifestVersionFileName);
+		string url = HdUtils.Reduce<string>(HdConfigData.JoinUrl, HdConfigData.GetDownloadUrl(mS3FolderName), HdConfigData.ManifestVersionFileName);
 		mFileDownloadManager.AddRequest(url
 		                                , mCurrentFilePriority++
 		                                , 32
@@ -206,7 +206,7 @@ public class CacheManager : Singleton<CacheManager>
 	{
 		SetState(eState.GetServerManifest);
 		string fileName = string.Format("manifest_v{0}.json", version);
-		string url = HdUtils.Reduce<string>((a, b) => a + "/" + b, HdConfigData.GetDownloadUrl(mS3FolderName), fileName);
+		string url = HdUtils.Reduce<string>(HdConfigData.JoinUrl, HdConfigData.GetDownloadUrl(mS3FolderName), fileName);
 		mFileDownloadManager.AddRequest(url
 		                                , mCurrentFilePriority++
 		                                , 0
@@ -234,7 +234,7 @@ public class CacheManager : Singleton<CacheManager>
 	{
 		mLocalManifest.RemoveFileInfoIfExists(info.GetFileKey());
 		string versionedFilePath = GetVersionedFilePath(info.GetFileKey(), info.GetVersion());
-		string url = HdUtils.Reduce<string>((a, b) => a + "/" + b, HdConfigData.GetDownloadUrl(mS3FolderName), "files", versionedFilePath);
+		string url = HdUtils.Reduce<string>(HdConfigData.JoinUrl, HdConfigData.GetDownloadUrl(mS3FolderName), "files", versionedFilePath);
 
 		string currentFileKey = info.GetFileKey();
 		FileDownloadCallback downloadCallback = null;
@@ -434,7 +434,7 @@ public class CacheManager : Singleton<CacheManager>
 			FileInfoInManifest fileInfo = mServerManifest.GetFileInfo(file);
 			string versionedPath = GetVersionedFilePath(fileInfo.GetFileKey(), fileInfo.GetVersion());
 
-			string url = HdUtils.Reduce<string>((a, b) => a + "/" + b, HdConfigData.GetDownloadUrl(mS3FolderName), "files", versionedPath);
+			string url = HdUtils.Reduce<string>(HdConfigData.JoinUrl, HdConfigData.GetDownloadUrl(mS3FolderName), "files", versionedPath);
 			if (!mFileDownloadManager.RequestExists(url))
                 remainingData += fileInfo.GetSize();
 			else
@@ -451,7 +451,7 @@ public class CacheManager : Singleton<CacheManager>
 		{
 			FileInfoInManifest info = mServerManifest.GetFileInfo(fileKey);
 			string versionedPath = GetVersionedFilePath(info.GetFileKey(), info.GetVersion());
-			string url = HdUtils.Reduce<string>((a, b) => a + "/" + b, HdConfigData.GetDownloadUrl(mS3FolderName), "files", versionedPath);
+			string url = HdUtils.Reduce<string>(HdConfigData.JoinUrl, HdConfigData.GetDownloadUrl(mS3FolderName), "files", versionedPath);
 			return mFileDownloadManager.RequestExists(url);
 		}
 		return false;

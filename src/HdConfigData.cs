@@ -29,6 +29,12 @@ public class HdConfigData
 
     public static string GetDownloadUrl( string folderName)
     {
-      return HdUtils.Reduce<string>((a, b) => a + "/" + b, new string[]{ ServerURL, Bucket, Platform, folderName, StagingFolder });
+      return HdUtils.Reduce<string>(JoinUrl, new string[]{ ServerURL, Bucket, Platform, folderName, StagingFolder });
+    }
+
+    // Joins two parts of a download URL with '/', whatever the platform's path separator.
+    public static string JoinUrl(string left, string right)
+    {
+      return left + "/" + right;
     }
 }
