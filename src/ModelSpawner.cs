@@ -1376,9 +1376,9 @@ public class ModelSpawner {
 		
 		UpdateShaderMaterials(_modelInstance);
 		
-		mAssetsRemainingCount--;
-		
 		LoadAllItemsOnArmorLoad();
+		
+		mAssetsRemainingCount--;
 		
 		GameObject root = GetNodeInModel(_rootNode);
 		if (root == null) {
