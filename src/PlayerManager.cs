@@ -12,6 +12,8 @@ public class PlayerManager
 
     List<PlayerInfoData> mStackedPlayerList;
 
+    List<PlayerInfoData> mStackedSelectedPlayerList;
+
     PlayerInfoData mPlayerSelectedInMenu;
 
     int mStackedCurrentPlayerIndex;
@@ -385,6 +387,7 @@ public class PlayerManager
                 mStackedPlayerList.Add( playerInfo );
             }
 
+            mStackedSelectedPlayerList = new List<PlayerInfoData>( mSelectedPlayerList );
             mSelectedPlayerList.Clear();
 
             foreach ( string playerId in predefinedHeros )
@@ -420,7 +423,9 @@ public class PlayerManager
 
             foreach ( PlayerInfoData playerInfo in mPlayerList )
             {
-                if ( mSelectedPlayerList.Count >= 3 )
+                // The team from before stacking comes back, with a hero who joined it while stacked.
+                if ( mSelectedPlayerList.Count >= 3 || ( !mStackedSelectedPlayerList.Contains( playerInfo ) &&
+                     ( !playerInfo.IsSelected || mStackedPlayerList.Contains( playerInfo ) ) ) )
                 {
                     playerInfo.IsSelected = false;
                 }
