@@ -228,7 +228,7 @@ public class Rule : BasicTree<Rule>
             result = true;
             for (Rule child = FirstChild; child != null; child = child.NextSibling)
             {
-                result &= child.IsValid(condition, considerChildren);
+                result &= child.IsValid(condition, considerChildren, useAttachedItem);
             }
             return result;
         }
@@ -350,7 +350,7 @@ public class Rule : BasicTree<Rule>
         {
             for (Rule child = FirstChild; child != null; child = child.NextSibling)
             {
-                result &= child.IsValid(condition, considerChildren);
+                result &= child.IsValid(condition, considerChildren, useAttachedItem);
             }
         }
 
