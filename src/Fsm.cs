@@ -104,11 +104,9 @@ public class Fsm<T>
             CurrentState.OnExitState();
 
         CurrentState = NextState;
-        CurrentState.OnEnterState();
-
-        // This is cleared after OnEnterState, so a SetNextState call made inside OnEnterState is
-        // lost.
+        // Cleared before OnEnterState, so a SetNextState call made inside OnEnterState is kept.
         NextState = null;
+        CurrentState.OnEnterState();
     }
 
     /// <summary>
@@ -125,9 +123,8 @@ public class Fsm<T>
             CurrentState.OnExitState();
 
         CurrentState = state;
-        CurrentState.OnEnterState();
-
         NextState = null;
+        CurrentState.OnEnterState();
     }
 
     public void SetNextState(StateBase state)
