@@ -121,11 +121,6 @@ public class CameraPathBehaviour : ICameraBehaviour
 
 		m_camPathFinishedCallback = null;
 		
-		if (endedCallback != null)
-		{
-			endedCallback();
-		}
-		
 		m_blendingIntoCamPath = false;
 
 		if (m_camPath != null)
@@ -141,5 +136,10 @@ public class CameraPathBehaviour : ICameraBehaviour
 		}
 
 		Controller.OnBehaviourEnded(this);
+		
+		if (endedCallback != null)
+		{
+			endedCallback();
+		}
 	}
 }
