@@ -159,7 +159,7 @@ public class StoryMissionButtonUI : MonoBehaviour
     {
         for (int i = 0; i < mBattles.Count; i++)
         {
-            if (mBattles[i].IsCompleted)
+            if (!mBattles[i].IsCompleted)
             {
                 return mBattles[i];
             }
