@@ -443,7 +443,10 @@ public class AnimationUtil : MonoBehaviour
 
          string assetPath = path + ".fbx";
 
-        mBundleHandle = new BundleHandle(path);
+        if (mBundleHandle == null)
+        {
+            mBundleHandle = new BundleHandle(path);
+        }
 
         UnityEngine.Object loaded = BundleManager.Instance.LoadAsset(assetPath, mBundleHandle, BundleJob.AssetType.Anim);
 
